@@ -1,0 +1,11 @@
+using System;
+using CCTV;
+
+namespace ELRIRIO
+{
+    [Serializable]
+    public class MiniTVVideosDataContainer
+    {
+        public VideoSelector[] videos;
+    }
+}

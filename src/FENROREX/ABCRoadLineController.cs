@@ -1,0 +1,26 @@
+using UnityEngine;
+using DG.Tweening;
+
+
+namespace FENROREX
+{
+    /// <summary>
+    /// Grows its first child sprite from zero to its authored scale after a short delay; the
+    /// authored scale is read before zeroing so it can be restored.
+    /// </summary>
+    public class ABCRoadLineController : MonoBehaviour
+    {
+        public float delay = 0.15f;
+        public float animationTime = 0.25f;
+
+        private void Start()
+        {
+            SpriteRenderer childrenSpriteRenderers = GetComponentInChildren<SpriteRenderer>();
+
+            Vector3 childScale = childrenSpriteRenderers.transform.localScale;
+            childrenSpriteRenderers.transform.localScale = ELLEDEX.Constants.Vectors.Zero;
+
+            childrenSpriteRenderers.transform.DOScale(childScale, animationTime).SetDelay(delay).SetEase(Ease.OutSine);
+        }
+    }
+}
