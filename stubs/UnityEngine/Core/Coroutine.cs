@@ -1,0 +1,254 @@
+// Stand-in for Unity's coroutines and yield instructions: nested IEnumerators, WaitForSeconds on the loop's clock,
+// WaitForEndOfFrame, waits on other coroutines and async operations.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour m_Owner;
+        internal readonly IEnumerator m_Root;
+        internal readonly string m_MethodName;
+        internal bool m_Done;
+        readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
+        object m_Wait;
+        float m_WaitStart;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            m_Owner = owner;
+            m_Root = routine;
+            m_MethodName = methodName;
+            m_Stack.Push(routine);
+        }
+
+        internal void Stop()
+        {
+            m_Done = true;
+            m_Stack.Clear();
+        }
+
+        internal bool IsReady(bool endOfFrame)
+        {
+            object w = m_Wait;
+            if (w is WaitForEndOfFrame)
+            {
+                return endOfFrame;
+            }
+            if (endOfFrame)
+            {
+                return false;
+            }
+            if (w == null)
+            {
+                return true;
+            }
+            WaitForSeconds ws = w as WaitForSeconds;
+            if (ws != null)
+            {
+                return Time.time + 1e-5f >= m_WaitStart + ws.m_Seconds;
+            }
+            Coroutine other = w as Coroutine;
+            if (other != null)
+            {
+                return other.m_Done;
+            }
+            AsyncOperation op = w as AsyncOperation;
+            if (op != null)
+            {
+                return op.isDone;
+            }
+            return true;
+        }
+
+        internal void Step()
+        {
+            m_Wait = null;
+            while (m_Stack.Count > 0)
+            {
+                IEnumerator top = m_Stack.Peek();
+                bool moved;
+                try
+                {
+                    moved = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    Stop();
+                    return;
+                }
+                if (m_Done)
+                {
+                    return;
+                }
+                if (!moved)
+                {
+                    m_Stack.Pop();
+                    continue;
+                }
+                object y = top.Current;
+                IEnumerator nested = y as IEnumerator;
+                if (nested != null && !(y is Coroutine))
+                {
+                    CustomYieldInstruction custom = y as CustomYieldInstruction;
+                    if (custom != null && !custom.keepWaiting)
+                    {
+                        continue;
+                    }
+                    m_Stack.Push(nested);
+                    if (custom != null)
+                    {
+                        m_Wait = null;
+                        return;
+                    }
+                    continue;
+                }
+                m_Wait = y;
+                m_WaitStart = Time.time;
+                return;
+            }
+            m_Done = true;
+        }
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float m_Seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            m_Seconds = seconds;
+        }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    public sealed class WaitForFixedUpdate : YieldInstruction
+    {
+    }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current
+        {
+            get { return null; }
+        }
+
+        public bool MoveNext()
+        {
+            return keepWaiting;
+        }
+
+        public virtual void Reset()
+        {
+        }
+    }
+
+    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        readonly float m_End;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            m_End = Time.unscaledTime + time;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return Time.unscaledTime + 1e-5f < m_End; }
+        }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> m_Predicate;
+
+        public WaitUntil(Func<bool> predicate)
+        {
+            m_Predicate = predicate;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return !m_Predicate(); }
+        }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> m_Predicate;
+
+        public WaitWhile(Func<bool> predicate)
+        {
+            m_Predicate = predicate;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return m_Predicate(); }
+        }
+    }
+
+    /// <summary>An operation that finishes on a later frame; coroutines may yield it.</summary>
+    public class AsyncOperation : YieldInstruction
+    {
+        bool m_IsDone;
+        Action<AsyncOperation> m_Completed;
+
+        public bool isDone
+        {
+            get { return m_IsDone; }
+        }
+
+        public float progress
+        {
+            get { return m_IsDone ? 1f : m_Progress; }
+        }
+
+        internal float m_Progress;
+
+        public bool allowSceneActivation { get; set; } = true;
+
+        public int priority { get; set; }
+
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                if (m_IsDone)
+                {
+                    value(this);
+                }
+                else
+                {
+                    m_Completed += value;
+                }
+            }
+            remove { m_Completed -= value; }
+        }
+
+        internal void Complete()
+        {
+            if (m_IsDone)
+            {
+                return;
+            }
+            m_IsDone = true;
+            if (m_Completed != null)
+            {
+                m_Completed(this);
+            }
+        }
+    }
+}

@@ -1,0 +1,378 @@
+// Stand-in for Unity's GameObject: components, activation and the lookups the scripts call.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed partial class GameObject : Object
+    {
+        internal readonly List<Component> m_Components = new List<Component>();
+        internal bool m_ActiveSelf = true;
+        internal bool m_IsAsset;
+        internal int m_Scene;
+        Transform m_Transform;
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, new Type[0])
+        {
+        }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            m_IsAsset = Engine.ComposingAsset;
+            m_Scene = SceneManagement.SceneManager.ActiveHandle;
+            bool rect = components != null && components.Contains(typeof(RectTransform));
+            m_Transform = rect ? new RectTransform() : new Transform();
+            m_Transform.m_GameObject = this;
+            m_Components.Add(m_Transform);
+            if (!m_IsAsset)
+            {
+                Engine.Register(this);
+            }
+            if (components != null)
+            {
+                foreach (Type t in components)
+                {
+                    if (!typeof(Transform).IsAssignableFrom(t))
+                    {
+                        AddComponent(t);
+                    }
+                }
+            }
+        }
+
+        public Transform transform
+        {
+            get { return m_Transform; }
+        }
+
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
+        public string tag { get; set; } = "Untagged";
+
+        public int layer { get; set; }
+
+        public bool isStatic { get; set; }
+
+        public SceneManagement.Scene scene
+        {
+            get { return SceneManagement.SceneManager.SceneOf(transform.root.gameObject.m_Scene); }
+        }
+
+        public bool activeSelf
+        {
+            get { return m_ActiveSelf; }
+        }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (m_IsAsset || m_Destroyed)
+                {
+                    return false;
+                }
+                Transform p = m_Transform.parent;
+                return m_ActiveSelf && (p == null || p.gameObject.activeInHierarchy);
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (m_ActiveSelf == value)
+            {
+                return;
+            }
+            bool wasActive = activeInHierarchy;
+            m_ActiveSelf = value;
+            bool isActive = activeInHierarchy;
+            if (wasActive != isActive)
+            {
+                Engine.OnHierarchyActiveChanged(this, isActive);
+            }
+        }
+
+        public bool CompareTag(string tagName)
+        {
+            return tag == tagName;
+        }
+
+        internal void ReplaceTransform(Transform t)
+        {
+            Transform old = m_Transform;
+            t.m_GameObject = this;
+            t.CopyFrom(old);
+            m_Components[0] = t;
+            m_Transform = t;
+            t.ReplaceIn(old);
+        }
+
+        // ---- components ----
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == typeof(RectTransform))
+            {
+                if (!(m_Transform is RectTransform))
+                {
+                    ReplaceTransform(new RectTransform());
+                }
+                return m_Transform;
+            }
+            Component c = (Component)Activator.CreateInstance(componentType, true);
+            c.m_GameObject = this;
+            m_Components.Add(c);
+            foreach (object attr in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                RequireComponent req = (RequireComponent)attr;
+                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                {
+                    if (t != null && GetComponent(t) == null)
+                    {
+                        AddComponent(t);
+                    }
+                }
+            }
+            Engine.OnComponentAdded(c);
+            return c;
+        }
+
+        internal IEnumerable<Component> LiveComponents
+        {
+            get { return m_Components.Where(c => !c.m_Destroyed); }
+        }
+
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in m_Components)
+            {
+                if (!c.m_Destroyed && type.IsInstanceOfType(c))
+                {
+                    return c;
+                }
+            }
+            return null;
+        }
+
+        public Component GetComponent(string type)
+        {
+            return m_Components.FirstOrDefault(c => !c.m_Destroyed && c.GetType().Name == type);
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return GetComponents(typeof(T)).Cast<T>().ToArray();
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            return m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            results.Clear();
+            results.AddRange(GetComponents<T>());
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return GetComponentInChildren<T>(false);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            return GetComponentInChildren(type, false);
+        }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+        }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear();
+            results.AddRange(GetComponentsInChildren<T>(includeInactive));
+        }
+
+        public Component[] GetComponentsInChildren(Type type)
+        {
+            return GetComponentsInChildren(type, false);
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+        {
+            List<Component> result = new List<Component>();
+            CollectInChildren(type, includeInactive, result);
+            return result.ToArray();
+        }
+
+        void CollectInChildren(Type type, bool includeInactive, List<Component> result)
+        {
+            if (m_Destroyed || (!includeInactive && !m_ActiveSelf))
+            {
+                return;
+            }
+            result.AddRange(GetComponents(type));
+            foreach (Transform child in m_Transform.m_Children.ToArray())
+            {
+                child.gameObject.CollectInChildren(type, includeInactive, result);
+            }
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return (T)(object)GetComponentInParent(typeof(T));
+        }
+
+        public T GetComponentInParent<T>(bool includeInactive)
+        {
+            return (T)(object)GetComponentInParent(typeof(T));
+        }
+
+        public Component GetComponentInParent(Type type)
+        {
+            return GetComponentsInParent(type, true).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInParent<T>()
+        {
+            return GetComponentsInParent<T>(false);
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
+        }
+
+        public Component[] GetComponentsInParent(Type type, bool includeInactive)
+        {
+            List<Component> result = new List<Component>();
+            for (Transform t = m_Transform; t != null; t = t.parent)
+            {
+                if (includeInactive || t.gameObject.m_ActiveSelf)
+                {
+                    result.AddRange(t.gameObject.GetComponents(type));
+                }
+            }
+            return result.ToArray();
+        }
+
+        // ---- messages ----
+
+        public void SendMessage(string methodName)
+        {
+            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, object value)
+        {
+            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            foreach (Component c in LiveComponents.ToArray())
+            {
+                Engine.CallMessage(c, methodName, value);
+            }
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            foreach (Component c in GetComponentsInChildren(typeof(Component), false))
+            {
+                Engine.CallMessage(c, methodName, parameter);
+            }
+        }
+
+        // ---- static finds ----
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/"))
+            {
+                string[] parts = name.Trim('/').Split('/');
+                foreach (GameObject root in Engine.AllGameObjects().Where(g => g.transform.parent == null && g.activeInHierarchy))
+                {
+                    if (root.name == parts[0])
+                    {
+                        Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
+                        if (t != null && t.gameObject.activeInHierarchy)
+                        {
+                            return t.gameObject;
+                        }
+                    }
+                }
+                return null;
+            }
+            return Engine.AllGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        }
+
+        public static GameObject FindWithTag(string tag)
+        {
+            return FindGameObjectWithTag(tag);
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            return Engine.AllGameObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return Engine.AllGameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+        }
+
+        internal override void OnEngineDestroy()
+        {
+            base.OnEngineDestroy();
+        }
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
+    }
+}

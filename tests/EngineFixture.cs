@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Tests
+{
+    /// <summary>
+    /// Base of every test: a fresh engine world and a fresh persistent data folder for each test.
+    /// </summary>
+    public abstract class EngineTest : IDisposable
+    {
+        protected readonly string PersistentPath;
+
+        protected EngineTest()
+        {
+            PersistentPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(PersistentPath);
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", PersistentPath);
+            FrameLoop.Reset();
+        }
+
+        public virtual void Dispose()
+        {
+            FrameLoop.Reset();
+            try
+            {
+                Directory.Delete(PersistentPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
