@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using GestureRecognizer;
 
 [System.Serializable]
 public class JsonDataContainer

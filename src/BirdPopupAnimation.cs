@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using MM.Constants;
+using static ELLEDEX.Constants;
 
 public class BirdPopupAnimation : PopupBaseAnimation
 {

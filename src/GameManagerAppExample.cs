@@ -1,6 +1,6 @@
 using JALRITO.Managers;
 using ELLEDEX;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;

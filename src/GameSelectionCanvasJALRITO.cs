@@ -1,12 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using MM.Base;
-using MM.ScenesHandler;
-using JALRITO.Sound;
 using ELLEDEX;
 using Object = UnityEngine.Object;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using UnityEngine.UI.Extensions;
 using UnityEngine.SceneManagement;
 

@@ -2,7 +2,7 @@ using System.Collections;
 using DG.Tweening;
 using ELLEDEX;
 using ELLEDEX.IAP;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;

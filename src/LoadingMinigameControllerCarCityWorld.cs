@@ -1,6 +1,6 @@
 using DG.Tweening;
 using ELLEDEX;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;

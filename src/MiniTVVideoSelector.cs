@@ -1,7 +1,7 @@
 using DG.Tweening;
 using ELLEDEX;
 using ELLEDEX.Functions;
-using MM.UIManager;
+using static ELLEDEX.UIManager;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 
 using ELLEDEX;
-using ELLEDEX.Constants;
+using static ELLEDEX.Constants;
 
 [System.Serializable]
 public class NewsElement

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using TMPro;
 using ELLEDEX;
-using ELLEDEX.Constants;
+using static ELLEDEX.Constants;
 using System.Linq;
 using JALRITO.Managers;
 using JALRITO;
@@ -480,7 +480,7 @@ public class PopupPanel : MonoBehaviour
             messageNotificationPanel.closeButtonText.text = Polyglot.Localization.Get(selectedPage.closeButtonLocKey);
         }
 
-        if (selectedPage.pageType == MessageNotificationElement.Page.PageType.NoCheckButtonAndOnlyCloseButton)
+        if (selectedPage.pageType == MessageNotificationElement.Page.PageType.CloseButton)
         {
             messageNotificationPanel.checkButton.gameObject.SetActive(false);
         }

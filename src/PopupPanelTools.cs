@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using DG.Tweening;
 using ELLEDEX;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

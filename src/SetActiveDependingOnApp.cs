@@ -1,5 +1,5 @@
 using UnityEngine;
-using ELLEDEX.Constants;
+using static ELLEDEX.Constants;
 
 public class SetActiveDependingOnApp : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using ELLEDEX.Functions;
-using MM.Constants;
+using static ELLEDEX.Constants;
 
 [RequireComponent(typeof(Camera))]
 [ExecuteInEditMode]

@@ -1,6 +1,6 @@
 using System;
 using DG.Tweening;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using UnityEngine;
 
 public class SplashscreenAnim : MonoBehaviour {

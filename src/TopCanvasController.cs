@@ -1,7 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using ELLEDEX.Functions;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using ELLEDEX;
 using UnityEngine.UI;
 using UnityEngine.Events;

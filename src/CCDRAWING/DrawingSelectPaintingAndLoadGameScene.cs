@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using DG.Tweening;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using ELLEDEX;

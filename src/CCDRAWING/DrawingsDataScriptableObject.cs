@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using ELLEDEX.Functions;
 
 namespace CCDRAWING

@@ -1,9 +1,8 @@
 using UnityEngine;
 using ELLEDEX;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using ELLEDEX.Functions;
 using JALRITO.Managers;
-using GameSettings;
 using UnityEngine.Assertions;
 
 namespace CCDRAWING

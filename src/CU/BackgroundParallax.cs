@@ -1,6 +1,5 @@
 using System;
 using CU.Manager;
-using UI;
 using UnityEngine;
 using UnityEngine.Events;
 

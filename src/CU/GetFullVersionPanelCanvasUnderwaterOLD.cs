@@ -1,8 +1,7 @@
 using CU.IAP;
 using ELLEDEX;
-using MM.Audio;
 using ELLEDEX.IAP;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using Polyglot;
 using UnityEngine;
 using UnityEngine.Events;

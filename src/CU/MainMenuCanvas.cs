@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using ELLEDEX;
 using ELLEDEX.IAP;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using DG.Tweening;
 using CU.Manager;
 using CU.Constants;

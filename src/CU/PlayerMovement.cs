@@ -1,8 +1,8 @@
 using DG.Tweening;
 using ELLEDEX;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using ELLEDEX.Functions;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using CU.Manager;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,6 +1,6 @@
 using CU.Manager;
 using ELLEDEX;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using UnityEngine;
 
 namespace CU

@@ -1,6 +1,6 @@
 using ELLEDEX;
 using ELLEDEX.Functions;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.ResourceManagement.AsyncOperations;

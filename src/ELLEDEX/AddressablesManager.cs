@@ -180,6 +180,41 @@ namespace ELLEDEX
             return null;
         }
 
+        /// <summary>
+        /// Loads an asset by key. The tracking handler (persistent or not) is added before the
+        /// caller's handler, so the asset is already listed when OnCompleted runs.
+        /// </summary>
+        public static IAsyncOperation<TObject> LoadAsset<TObject>(object key, Action<IAsyncOperation<TObject>> OnCompleted = null, bool persistent = false) where TObject : UnityEngine.Object
+        {
+            var loadOp = Addressables.LoadAsset<TObject>(key);
+            if (Instance != null)
+            {
+                if (persistent)
+                {
+                    loadOp.Completed += Instance.OnAddressablePersistentAssetLoaded;
+                }
+                else
+                {
+                    loadOp.Completed += Instance.OnAddressableAssetLoaded;
+                }
+            }
+            if (OnCompleted != null)
+            {
+                loadOp.Completed += OnCompleted;
+            }
+            return loadOp;
+        }
+
+        public static IAsyncOperation<IList<TObject>> LoadAssets<TObject>(object key, Action<IAsyncOperation<TObject>> OnItemLoaded, Action<IAsyncOperation<IList<TObject>>> OnCompleted) where TObject : UnityEngine.Object
+        {
+            var loadOp = Addressables.LoadAssets<TObject>(key, OnItemLoaded);
+            if (OnCompleted != null)
+            {
+                loadOp.Completed += OnCompleted;
+            }
+            return loadOp;
+        }
+
         public static void ReleaseInstance(GameObject key)
         {
             if (key != null && Instance != null)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using JALRITO.Managers;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using Polyglot;
 
 using UnityEngine;
@@ -96,7 +96,7 @@ namespace ELLEDEX
             
             if (tracker == null)
             {
-                tracker = GetComponentInChildren<CustomGoogleAnalyticsV4>();
+                tracker = GetComponentInChildren<CustomGoogleAnalyticsV4>() ?? gameObject.AddComponent<CustomGoogleAnalyticsV4>();
             }
 
             if(Tracker != null)
@@ -322,7 +322,7 @@ namespace ELLEDEX
         }
 
 
-        public static void LogScreenTime(string screenToLog, bool isGame)
+        public static void LogScreenTime(string screenToLog, bool isGame = false)
         {
             // Nothing is logged while loading, so loading time keeps adding to the screen that
             // follows.
@@ -554,7 +554,7 @@ namespace ELLEDEX
                 );
         }
 
-        public static void LogException(string exception, bool isFatal)
+        public static void LogException(string exception, bool isFatal = false)
         {
             if (!InEditor())
             {

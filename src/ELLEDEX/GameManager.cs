@@ -1,5 +1,5 @@
 using JALRITO.Managers;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.ResourceManagement.AsyncOperations;
@@ -41,6 +41,7 @@ public class GameManager : Singleton<GameManager>
         Singleton<UIManager>.Init(transform);
         Singleton<TouchManager>.Init(transform);
         Singleton<GAManager>.Init(transform);
+        Singleton<UnityAnalyticsManager>.Init(transform);
         Singleton<DataManager>.Init(transform);
         Singleton<IAP.IAPManager>.Init(transform);
         Singleton<MessageNotificationsManager>.Init(transform);

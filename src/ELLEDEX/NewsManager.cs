@@ -15,7 +15,6 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.ResourceProviders;
 using Polyglot;
 using ELLEDEX.Functions;
-using ELLEDEX.Serialization;
 using DG.Tweening;
 
 namespace ELLEDEX
@@ -549,7 +548,7 @@ namespace ELLEDEX
             ConsoleProDebug.LogToFilter("Instantiating UI News Elements. Count: " + count, LogFilters.Player);
             for (int i = 0; i < count; i++)
             {
-                if (NewsList[i].info.panelType == NewsPanelType.Long)
+                if (NewsList[i].info.panelType == NewsElement.NewsPanelType.longPanel)
                 {
                     //Instantiate long one
                     GameObject go = Instantiate(m_longNewsAddressableAsset, newsUI.newsParent);

@@ -19,7 +19,6 @@ using System;
 using System.Globalization;
 using System.Text;
 
-using DebugType = ELLEDEX.Debugger.DebugType;
 #endregion
 
 namespace ELLEDEX

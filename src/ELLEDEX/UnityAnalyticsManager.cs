@@ -3,7 +3,6 @@ using UnityEngine.Analytics;
 
 using System.Collections.Generic;
 
-using DebugType = ELLEDEX.Debugger.DebugType;
 
 namespace ELLEDEX
 {

@@ -1,6 +1,6 @@
 using DG.Tweening;
 using ELLEDEX.Functions;
-using MM.UIManager;
+using static ELLEDEX.UIManager;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;

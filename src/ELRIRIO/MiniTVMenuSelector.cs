@@ -1,4 +1,4 @@
-using MM.UIManager;
+using static ELLEDEX.UIManager;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using DG.Tweening;
 using DG.Tweening.Core;
 using ELLEDEX;
 using ELLEDEX.Functions;
-using MM.UIManager;
+using static ELLEDEX.UIManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;

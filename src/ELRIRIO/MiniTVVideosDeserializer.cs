@@ -1,7 +1,7 @@
 using CCTV;
 using ELLEDEX;
 using ELLEDEX.Functions;
-using MM.UIManager;
+using static ELLEDEX.UIManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using MM.Constants;
+using static ELLEDEX.Constants;
 using UnityEngine;
 
 namespace FENROREX {

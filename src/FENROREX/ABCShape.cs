@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using ELLEDEX;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using UnityEngine.Events;
 
 

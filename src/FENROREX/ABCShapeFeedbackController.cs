@@ -1,7 +1,7 @@
 using BezierCurves;
 using SortingLayer = JALRITO.Constants.SortingLayer;
 using DG.Tweening;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using UnityEngine;
 
 namespace FENROREX {

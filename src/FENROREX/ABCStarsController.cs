@@ -1,5 +1,5 @@
 using DG.Tweening;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using UnityEngine;
 
 namespace FENROREX {

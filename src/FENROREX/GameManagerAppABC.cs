@@ -1,6 +1,5 @@
 using ELLEDEX;
-using MM.Interfaces;
-using MM.Tools;
+using ELLEDEX.Interfaces;
 using UnityEngine;
 using JALRITO.Managers;
 using UnityEngine.Events;

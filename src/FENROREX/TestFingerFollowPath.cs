@@ -1,6 +1,6 @@
 using BezierCurves;
 using ELLEDEX;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using UnityEngine;
 
 namespace FENROREX

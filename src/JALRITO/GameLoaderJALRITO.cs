@@ -1,8 +1,7 @@
 using DG.Tweening;
 using ELLEDEX;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using ELLEDEX.Functions;
-using MM.Managers;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +14,7 @@ using UnityEngine.UI;
 using System.IO;
 using UnityEngine.Networking;
 using JALRITO.Managers;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 
 namespace JALRITO
 {
@@ -85,7 +84,7 @@ namespace JALRITO
             {
                 // The cancel button starts hidden and scales in only after a 15 s delay, so it
                 // appears only on slow loads.
-                cancelButton.transform.localScale = Constants.Vectors.Zero;
+                cancelButton.transform.localScale = ELLEDEX.Constants.Vectors.Zero;
 
                 cancelButton.transform.DOScale(1, 0.5f)
                     .SetEase(Ease.InOutSine)
@@ -385,9 +384,9 @@ namespace JALRITO
                 topCanvas.blocksRaycasts = true;
             }
 
-            if (GameManagerJALRITO.LocalAppCode != Constants.Apps.CarCityWorld)
+            if (GameManagerJALRITO.LocalAppCode != ELLEDEX.Constants.Apps.CarCityWorld)
             {
-                GameManagerJALRITO.SetLocalApp(Constants.Apps.CurrentAppName.CarCityWorld);
+                GameManagerJALRITO.SetLocalApp(ELLEDEX.Constants.Apps.CurrentAppName.CarCityWorld);
             }
         }
 

@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using System.Collections.Generic;
-using SoundManager = MM.SoundManager;
+using SoundManager = ELLEDEX.SoundManager;
 
 namespace JALRITO
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using DG.Tweening;
-using SoundManager = MM.SoundManager;
+using SoundManager = ELLEDEX.SoundManager;
 
 namespace JALRITO
 {

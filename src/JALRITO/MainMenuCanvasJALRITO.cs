@@ -1,7 +1,5 @@
 using UnityEngine;
-using MM.Utils;
 using DG.Tweening;
-using JALRITO.Levels;
 using UnityEngine.UI;
 using ELLEDEX;
 using UnityEngine.SceneManagement;

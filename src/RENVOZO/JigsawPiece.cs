@@ -1,7 +1,7 @@
 using RENVOZO.Managers;
 using DG.Tweening;
 using ELLEDEX;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using UnityEngine;
 
 namespace RENVOZO

@@ -1,5 +1,5 @@
 using ELLEDEX;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using UnityEngine;
 
 namespace RENVOZO

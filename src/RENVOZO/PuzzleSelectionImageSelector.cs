@@ -4,8 +4,8 @@ using UnityEngine;
 using DG.Tweening;
 using ELLEDEX;
 using ELLEDEX.IAP;
-using MM.Interfaces;
-using MM.Constants;
+using ELLEDEX.Interfaces;
+using static ELLEDEX.Constants;
 using RENVOZO.Managers;
 using UnityEngine.AddressableAssets;
 

@@ -2,9 +2,9 @@ using UnityEngine;
 using SVGImporter;
 using DG.Tweening;
 using ELLEDEX;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using ELLEDEX.IAP;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using RENVOZO.Managers;
 
 namespace RENVOZO {

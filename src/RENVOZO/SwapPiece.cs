@@ -2,8 +2,8 @@ using UnityEngine;
 using DG.Tweening;
 using RENVOZO.Managers;
 using ELLEDEX;
-using MM.Constants;
-using MM.Interfaces;
+using static ELLEDEX.Constants;
+using ELLEDEX.Interfaces;
 
 namespace RENVOZO {
   /// <summary>

@@ -10,7 +10,7 @@ namespace ELLEDEX.Functions
             return dateToCheck >= startDate && dateToCheck <= endDate;
         }
 
-        public static DateTime ToDateTime(this string date, string pattern = "dd-ELLEDEX-yyyy")
+        public static DateTime ToDateTime(this string date, string pattern = "dd-MM-yyyy")
         {
             DateTime result;
             // A parse failure is ignored and gives DateTime.MinValue. A null pattern or a pattern

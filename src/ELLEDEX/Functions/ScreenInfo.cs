@@ -114,7 +114,7 @@ namespace ELLEDEX.Functions
         {
             // The aspect ratio is mapped from the 4:3 to 16:9 range onto minValue..maxValue. At
             // 4:3 this gives minValue and at 16:9 it gives maxValue.
-            return ELLEDEX.Math.TransformValueInNewRange(ScreenInfo.GetAspectRatio(), ScreenInfo.kSmallRatioReferenceSize, ScreenInfo.kBigRatioReferenceSize, minValue, maxValue);
+            return ELLEDEX.Functions.Math.TransformValueInNewRange(ScreenInfo.GetAspectRatio(), ScreenInfo.kSmallRatioReferenceSize, ScreenInfo.kBigRatioReferenceSize, minValue, maxValue);
 
         }
 
@@ -192,7 +192,7 @@ namespace ELLEDEX.Functions
             float screenSpacePos = Camera.main.WorldToScreenPoint(vector).x;
             // The pixel x is mapped to 0..100 of the camera's pixel width. Points off-screen give
             // values below 0 or above 100.
-            float screenPosInPorcentage = ELLEDEX.Math.TransformValueInNewRange(screenSpacePos, 0, Camera.main.pixelWidth, 0, 100);
+            float screenPosInPorcentage = ELLEDEX.Functions.Math.TransformValueInNewRange(screenSpacePos, 0, Camera.main.pixelWidth, 0, 100);
             if (roundToInt)
             {
                 screenPosInPorcentage = UnityEngine.Mathf.Round(screenPosInPorcentage);
@@ -204,7 +204,7 @@ namespace ELLEDEX.Functions
         public static float GetXScreenPositionInPorcentage(this Transform transform, bool roundToInt = false)
         {
             float screenSpacePos = Camera.main.WorldToScreenPoint(transform.position).x;
-            float screenPosInPorcentage = ELLEDEX.Math.TransformValueInNewRange(screenSpacePos, 0, Camera.main.pixelWidth, 0, 100);
+            float screenPosInPorcentage = ELLEDEX.Functions.Math.TransformValueInNewRange(screenSpacePos, 0, Camera.main.pixelWidth, 0, 100);
             if (roundToInt)
             {
                 screenPosInPorcentage = UnityEngine.Mathf.Round(screenPosInPorcentage);
@@ -215,7 +215,7 @@ namespace ELLEDEX.Functions
         public static float GetXScreenPositionInPorcentage(this Vector3 vector3, bool roundToInt = false)
         {
             float screenSpacePos = Camera.main.WorldToScreenPoint(vector3).x;
-            float screenPosInPorcentage = ELLEDEX.Math.TransformValueInNewRange(screenSpacePos, 0, Camera.main.pixelWidth, 0, 100);
+            float screenPosInPorcentage = ELLEDEX.Functions.Math.TransformValueInNewRange(screenSpacePos, 0, Camera.main.pixelWidth, 0, 100);
             if (roundToInt)
             {
                 screenPosInPorcentage = UnityEngine.Mathf.Round(screenPosInPorcentage);
@@ -227,8 +227,8 @@ namespace ELLEDEX.Functions
         {
             Vector3 screenSpacePos = Camera.main.WorldToScreenPoint(transform.position);
             // Only x and y are mapped to 0..100; z is always 0 in the result.
-            Vector3 screenPosInPorcentage = new Vector3(  ELLEDEX.Math.TransformValueInNewRange(screenSpacePos.x, 0, Camera.main.pixelWidth, 0, 100),
-                                                          ELLEDEX.Math.TransformValueInNewRange(screenSpacePos.y, 0, Camera.main.pixelHeight, 0, 100),
+            Vector3 screenPosInPorcentage = new Vector3(  ELLEDEX.Functions.Math.TransformValueInNewRange(screenSpacePos.x, 0, Camera.main.pixelWidth, 0, 100),
+                                                          ELLEDEX.Functions.Math.TransformValueInNewRange(screenSpacePos.y, 0, Camera.main.pixelHeight, 0, 100),
                                                           0 );
             if (roundToInt)
             {
@@ -242,8 +242,8 @@ namespace ELLEDEX.Functions
         {
             // When inWorldSpace is false, the vector is taken as already being in screen pixels.
             Vector3 screenSpacePos = inWorldSpace ? Camera.main.WorldToScreenPoint(vector) : vector;
-            Vector3 screenPosInPorcentage = new Vector3(  ELLEDEX.Math.TransformValueInNewRange(screenSpacePos.x, 0, Camera.main.pixelWidth, 0, 100),
-                                                          ELLEDEX.Math.TransformValueInNewRange(screenSpacePos.y, 0, Camera.main.pixelHeight, 0, 100),
+            Vector3 screenPosInPorcentage = new Vector3(  ELLEDEX.Functions.Math.TransformValueInNewRange(screenSpacePos.x, 0, Camera.main.pixelWidth, 0, 100),
+                                                          ELLEDEX.Functions.Math.TransformValueInNewRange(screenSpacePos.y, 0, Camera.main.pixelHeight, 0, 100),
                                                           0 );
             if (roundToInt)
             {
@@ -255,8 +255,8 @@ namespace ELLEDEX.Functions
 
         public static Vector3 SetScreenPositionInPorcentage(float xPos, float yPos, float zWorldPos = 0f)
         {
-            Vector3 screenSpacePos = new Vector3(  ELLEDEX.Math.TransformValueInNewRange(xPos, 0, 100, 0, Camera.main.pixelWidth),
-                                                          ELLEDEX.Math.TransformValueInNewRange(yPos, 0, 100, 0, Camera.main.pixelHeight),
+            Vector3 screenSpacePos = new Vector3(  ELLEDEX.Functions.Math.TransformValueInNewRange(xPos, 0, 100, 0, Camera.main.pixelWidth),
+                                                          ELLEDEX.Functions.Math.TransformValueInNewRange(yPos, 0, 100, 0, Camera.main.pixelHeight),
                                                           0 );
             // With screen z at 0 the point lies on the camera's own plane. For an orthographic
             // camera only z differs, and the next line overwrites it.
@@ -267,8 +267,8 @@ namespace ELLEDEX.Functions
 
         public static Vector3 SetScreenPositionInPorcentage(float xPos, float yPos, Bounds bounds, BoundPosition pivot, float zWorldPos = 0f)
         {
-            Vector3 screenSpacePos = new Vector3(  ELLEDEX.Math.TransformValueInNewRange(xPos, 0, 100, 0, Camera.main.pixelWidth),
-                                                          ELLEDEX.Math.TransformValueInNewRange(yPos, 0, 100, 0, Camera.main.pixelHeight),
+            Vector3 screenSpacePos = new Vector3(  ELLEDEX.Functions.Math.TransformValueInNewRange(xPos, 0, 100, 0, Camera.main.pixelWidth),
+                                                          ELLEDEX.Functions.Math.TransformValueInNewRange(yPos, 0, 100, 0, Camera.main.pixelHeight),
                                                           0 );
             Vector3 worldPos = Camera.main.ScreenToWorldPoint(screenSpacePos);
             worldPos.z = zWorldPos;

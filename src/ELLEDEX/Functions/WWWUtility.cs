@@ -238,7 +238,7 @@ namespace ELLEDEX.Functions
         /// nonReadable true keeps the texture data off the CPU, so the texture cannot be read back
         /// or re-encoded.
         /// </summary>
-        public static IEnumerator DownloadTextureCR(string uri, UnityAction<Texture2D> onTextureDownloaded, UnityAction onFailed, bool nonReadable = true)
+        public static IEnumerator DownloadTextureCR(string uri, UnityAction<Texture2D> onTextureDownloaded, UnityAction onFailed = null, bool nonReadable = true)
         {
             using (var uwr = UnityWebRequestTexture.GetTexture(uri, nonReadable))
             {

@@ -9,7 +9,7 @@ using UnityEngine.Events;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Extension;
 using UnityEngine.Purchasing.Security;
-using UIManager;
+using static ELLEDEX.UIManager;
 using ELLEDEX.Interfaces;
 
 namespace ELLEDEX.IAP

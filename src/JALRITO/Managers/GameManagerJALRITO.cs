@@ -1,10 +1,9 @@
 using System;
 using UnityEngine;
-using MM.BannerLib;
 using UnityEngine.Events;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using ELLEDEX.Functions;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using UnityEngine.Purchasing;
 
 namespace JALRITO.Managers
@@ -25,11 +24,10 @@ namespace JALRITO.Managers
         private static string m_localAp;
 
         /// <summary>
-        /// The getter always returns Apps.AppBundlesCode, so the value stored by SetLocalApp is
-        /// never read back through this property.
+        /// The app set by SetLocalApp; Apps.AppBundlesCode until one is set.
         /// </summary>
         public static string LocalAppCode {
-            get { return ELLEDEX.Constants.Apps.AppBundlesCode; }
+            get { return string.IsNullOrEmpty(m_localAp) ? ELLEDEX.Constants.Apps.AppBundlesCode : m_localAp; }
             private set { m_localAp = value; }
         }
 

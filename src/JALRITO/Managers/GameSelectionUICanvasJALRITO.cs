@@ -1,7 +1,6 @@
 using DG.Tweening;
 using ELLEDEX;
-using MM.Constants;
-using MM.Managers;
+using static ELLEDEX.Constants;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -76,9 +75,9 @@ namespace JALRITO.Managers
                 Singleton<GameSelectionUICanvasJALRITO>.Init(null);
 
             GameManagerJALRITO.SetLocalAppGameManager(null);
-            GameManagerJALRITO.SetLocalApp(Constants.Apps.CurrentAppName.CarCityWorld);
+            GameManagerJALRITO.SetLocalApp(ELLEDEX.Constants.Apps.CurrentAppName.CarCityWorld);
 
-			ELLEDEX.UnityAnalyticsManager.tracker.Event_AppStart(Constants.Apps.GetAppCodeAsString(Constants.Apps.CurrentAppName.CarCityWorld));
+			ELLEDEX.UnityAnalyticsManager.tracker.Event_AppStart(ELLEDEX.Constants.Apps.GetAppCodeAsString(ELLEDEX.Constants.Apps.CurrentAppName.CarCityWorld));
 
             // Start always rebuilds the list from the loaded prefabs, so any data serialized in
             // the scene is discarded.
@@ -246,7 +245,7 @@ namespace JALRITO.Managers
                 Singleton<GameSelectionUICanvasJALRITO>.Instance == this)
             {
                 if(UnityAnalyticsManager.tracker != null)
-                    UnityAnalyticsManager.tracker.Event_AppQuit(ELLEDEX.Constants.Apps.GetAppCodeAsString(Constants.Apps.CurrentAppName.CarCityWorld), "none");
+                    UnityAnalyticsManager.tracker.Event_AppQuit(ELLEDEX.Constants.Apps.GetAppCodeAsString(ELLEDEX.Constants.Apps.CurrentAppName.CarCityWorld), "none");
             }
         }
 

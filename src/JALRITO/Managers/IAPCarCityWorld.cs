@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ELLEDEX;
 using ELLEDEX.IAP;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;

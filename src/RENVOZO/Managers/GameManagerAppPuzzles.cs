@@ -1,15 +1,13 @@
-using MM.AdsManager;
-using MM.Constants;
+using static ELLEDEX.Constants;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Analytics;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using ELLEDEX;
-using Athena;
 using Events = UnityEngine.Events;
 using static ELLEDEX.Constants.Apps;
 using RENVOZO.Managers;
-using MM.Interfaces;
+using ELLEDEX.Interfaces;
 using JALRITO.Managers;
 
 namespace RENVOZO.Managers
