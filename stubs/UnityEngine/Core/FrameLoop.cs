@@ -47,10 +47,11 @@ namespace UnityEngine
             return condition();
         }
 
-        /// <summary>Destroys every object and clears the engine's state (clock, scenes, input, assets, stored prefs).</summary>
+        /// <summary>Destroys every object and clears the engine's state (clock, scenes, input, assets, stored prefs, frame hooks).</summary>
         public static void Reset()
         {
             Engine.Reset();
+            Engine.s_FrameHooks.Clear();
             Time.Reset();
             Input.Reset();
             SceneManagement.SceneManager.Reset();

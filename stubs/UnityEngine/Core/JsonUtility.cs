@@ -65,6 +65,12 @@ namespace UnityEngine
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 JsonObjectContract c = base.CreateObjectContract(objectType);
+                if (c.DefaultCreator == null && !objectType.IsAbstract && !objectType.IsInterface)
+                {
+                    // like Unity, a class without a parameterless constructor is made without running one
+                    c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                    c.DefaultCreatorNonPublic = false;
+                }
                 if (typeof(ScriptableObject).IsAssignableFrom(objectType))
                 {
                     c.DefaultCreator = () => ScriptableObject.CreateInstance(objectType);
