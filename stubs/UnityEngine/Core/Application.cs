@@ -159,6 +159,11 @@ namespace UnityEngine
         public static bool autorotateToLandscapeLeft { get; set; } = true;
         public static bool autorotateToLandscapeRight { get; set; } = true;
 
+        public static Resolution currentResolution
+        {
+            get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
+        }
+
         public static Rect safeArea
         {
             get { return new Rect(0f, 0f, width, height); }

@@ -167,11 +167,23 @@ namespace UnityEngine
                     return so;
                 }
             }
+            if ((ext == ".wav" || ext == ".ogg" || ext == ".mp3") && type.IsAssignableFrom(typeof(AudioClip)))
+            {
+                return AudioClip.FromFile(file);
+            }
             if (type.IsAssignableFrom(typeof(TextAsset)))
             {
                 return new TextAsset(File.ReadAllBytes(file));
             }
             return null;
+        }
+
+        /// <summary>Every object of the type the engine holds: scene objects (inactive too) and the assets registered or loaded.</summary>
+        internal static Object[] AllObjects(Type type)
+        {
+            IEnumerable<Object> assets = s_Registered.Values.Concat(s_Loaded.Values).Where(a => a);
+            IEnumerable<Object> prefabParts = assets.OfType<GameObject>().SelectMany(g => g.GetComponentsInChildren(typeof(Component), true).Cast<Object>().Concat(new Object[] { g }));
+            return Engine.FindObjects(type, true).Concat(assets).Concat(prefabParts).Where(type.IsInstanceOfType).Distinct().ToArray();
         }
 
         internal static Type FindType(string name)
@@ -228,6 +240,11 @@ namespace UnityEngine
                 }
                 return blank;
             }
+            if (type == typeof(AudioClip))
+            {
+                // a missing sound is a silent clip of a nominal second
+                return AudioClip.Create(address, 44100, 1, 44100, false);
+            }
             return null;
         }
     }
@@ -278,6 +295,16 @@ namespace UnityEngine
             r.m_Asset = EngineAssets.LoadResource(path, type);
             r.Complete();
             return r;
+        }
+
+        public static Object[] FindObjectsOfTypeAll(Type type)
+        {
+            return EngineAssets.AllObjects(type);
+        }
+
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return EngineAssets.AllObjects(typeof(T)).Cast<T>().ToArray();
         }
 
         public static void UnloadAsset(Object assetToUnload)

@@ -56,6 +56,8 @@ namespace UnityEngine
             SceneManagement.SceneManager.Reset();
             EngineAssets.Reset();
             PlayerPrefs.Reset();
+            Physics2D.ResetSettings();
+            AudioListener.Reset();
             Exceptions.Clear();
             Debug.Lines.Clear();
         }
