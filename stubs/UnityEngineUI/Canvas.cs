@@ -38,7 +38,7 @@ namespace UnityEngine
 
         static Canvas()
         {
-            FrameLoop.AddFrameHook(ForceUpdateCanvases);
+            Engine.s_EngineHooks.Add(ForceUpdateCanvases);
         }
 
         /// <summary>Lays out the root canvases (the loop does it every frame, as Unity does before drawing).</summary>

@@ -18,6 +18,8 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo> s_MethodCache = new Dictionary<string, MethodInfo>();
         internal static bool ComposingAsset;
         internal static readonly List<Action> s_FrameHooks = new List<Action>();
+        /// <summary>The engine's own per-frame steps (layout, physics); FrameLoop.Reset keeps them.</summary>
+        internal static readonly List<Action> s_EngineHooks = new List<Action>();
 
         class InvokeEntry
         {
@@ -412,6 +414,10 @@ namespace UnityEngine
             Time.Advance();
             Input.BeginFrame();
             foreach (Action hook in s_FrameHooks.ToArray())
+            {
+                hook();
+            }
+            foreach (Action hook in s_EngineHooks.ToArray())
             {
                 hook();
             }

@@ -566,7 +566,7 @@ namespace UnityEngine
             if (!s_Hooked)
             {
                 s_Hooked = true;
-                FrameLoop.AddFrameHook(Step);
+                Engine.s_EngineHooks.Add(Step);
             }
         }
 

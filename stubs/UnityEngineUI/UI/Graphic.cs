@@ -16,6 +16,8 @@ namespace UnityEngine.UI
             set { m_Color = value; }
         }
 
+        public virtual Material material { get; set; }
+
         public virtual bool raycastTarget
         {
             get { return m_RaycastTarget; }
