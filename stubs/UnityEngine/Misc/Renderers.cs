@@ -245,6 +245,7 @@ namespace UnityEngine
 
     public partial class LineRenderer : Renderer
     {
+        public AnimationCurve widthCurve { get; set; } = new AnimationCurve();
         Vector3[] m_Positions = new Vector3[2];
         Gradient m_ColorGradient = new Gradient();
         float m_StartWidth = 1f;
