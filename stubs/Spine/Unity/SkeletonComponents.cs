@@ -7,6 +7,7 @@ using UnityEngine.UI;
 
 namespace Spine.Unity
 {
+    [RequireComponent(typeof(MeshRenderer))]
     public class SkeletonRenderer : MonoBehaviour
     {
         public SkeletonDataAsset skeletonDataAsset;

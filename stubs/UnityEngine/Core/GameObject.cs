@@ -140,7 +140,7 @@ namespace UnityEngine
                 RequireComponent req = (RequireComponent)attr;
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                 {
-                    if (t != null && GetComponent(t) == null)
+                    if (t != null && !t.IsAbstract && !t.IsInterface && GetComponent(t) == null)
                     {
                         AddComponent(t);
                     }
