@@ -10,7 +10,7 @@ public class VerificationPanelTools
 		return Singleton<UIManager>.Instance.ParentsVerificator.CanvasGroup;
 	}
     
-    public void OpenCalculator(UnityAction onGoodReponseAction, UnityAction onBadAnswerAction)
+    public void OpenCalculator(UnityAction onGoodReponseAction, UnityAction onBadAnswerAction = null)
 	{
 		// The verification panel is shown first and its callbacks are replaced afterwards, so each
 		// call overwrites any callbacks left by an earlier caller.
