@@ -49,11 +49,7 @@ namespace Start
             EngineAssets.RegisterAddressable("Drawings_GameManager",
                 EngineAssets.Prefab("Drawings_GameManager", go => go.AddComponent<GameManagerAppDrawing>()));
 
-            SceneManager.RegisterScene(Program.kManagersScene, scene =>
-            {
-                new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-                new GameObject("GameManager").AddComponent<GameManager>();
-            });
+            SceneManager.RegisterScene(Program.kManagersScene, scene => ManagersScene.Compose());
 
             SceneManager.RegisterScene(ScenesManager.kSplashScene, scene =>
             {

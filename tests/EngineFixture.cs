@@ -32,3 +32,17 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>
+    /// Runs a test's coroutine on the frame loop.
+    /// </summary>
+    public class CoroutineHost : MonoBehaviour
+    {
+        public static Coroutine Run(System.Collections.IEnumerator routine)
+        {
+            return new GameObject("CoroutineHost").AddComponent<CoroutineHost>().StartCoroutine(routine);
+        }
+    }
+}

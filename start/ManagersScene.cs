@@ -1,0 +1,189 @@
+using System;
+using ELLEDEX;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Start
+{
+    /// <summary>
+    /// The managers' scene as the Unity project holds it: the camera, the GameManager and the
+    /// shared overlays UIManager finds there (the popup panel, the parents' calculator and the
+    /// parents' menu with its news panel), composed with the game's own classes.
+    /// </summary>
+    public static class ManagersScene
+    {
+        public static GameObject Compose()
+        {
+            GameObject camera = new GameObject("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+
+            ComposePopupPanel();
+            ComposeCalculator();
+            ComposeForParents();
+
+            GameObject gameManager = new GameObject("GameManager");
+            gameManager.AddComponent<GameManager>();
+            return gameManager;
+        }
+
+        public static T Child<T>(Transform parent, string name) where T : Component
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform));
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            return typeof(T) == typeof(RectTransform) ? go.GetComponent<T>() : go.AddComponent<T>();
+        }
+
+        static RectTransform Rect(Transform parent, string name)
+        {
+            return Child<RectTransform>(parent, name);
+        }
+
+        static Button ButtonWithText(Transform parent, string name)
+        {
+            Button button = Child<Button>(parent, name);
+            Child<Text>(button.transform, "Text");
+            return button;
+        }
+
+        static GameObject Overlay(string name)
+        {
+            // composed inactive, so Awake runs once the serialized fields are set, as in a scene
+            GameObject root = new GameObject(name, typeof(RectTransform));
+            root.SetActive(false);
+            root.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
+            root.AddComponent<CanvasGroup>();
+            return root;
+        }
+
+        public static PopupPanel ComposePopupPanel()
+        {
+            GameObject root = Overlay("PopupCanvas");
+            PopupPanel popup = root.AddComponent<PopupPanel>();
+            Transform t = root.transform;
+            popup.canvasGroup = root.GetComponent<CanvasGroup>();
+            popup.parentCanvas = Rect(t, "Parent");
+            popup.positionCanvas = Rect(popup.parentCanvas, "Position");
+            Transform p = popup.positionCanvas;
+            popup.background = Child<RawImage>(t, "Background");
+            popup.backCoolStuff = Rect(p, "BackCoolStuff").gameObject;
+            popup.frontCoolStuff = Rect(p, "FrontCoolStuff").gameObject;
+            popup.waitingMango = Child<Image>(t, "WaitingMango");
+            popup.baseWhiteBackgroundImage = Child<Image>(p, "WhiteBackground");
+            popup.zoomingPanels = new RectTransform[0];
+            popup.cancelButtons = new[] { ButtonWithText(p, "CloseButton") };
+
+            popup.titleInfo = new PopupPanel.TitleInfo();
+            popup.titleInfo.text = Child<Text>(p, "Title");
+            popup.titleInfo.topOrange = Rect(p, "TopOrange");
+            popup.titleInfo.bottomWhite = Rect(p, "BottomWhite");
+            popup.titleInfo.animationsParent = Rect(p, "TitleAnimations");
+            popup.titleInfo.birdAnimation = Child<PopupBaseAnimation>(popup.titleInfo.animationsParent, "Bird");
+            popup.titleInfo.taupeAnimation = Child<PopupBaseAnimation>(popup.titleInfo.animationsParent, "Taupe");
+
+            PopupPanel.ImagePlusTextPanel image = new PopupPanel.ImagePlusTextPanel();
+            image.panel = Rect(p, "ImagePlusText").gameObject;
+            Transform ip = image.panel.transform;
+            image.animationsParent = Rect(ip, "Animations");
+            image.carlHappyImage = Child<Image>(image.animationsParent, "CarlHappy");
+            image.lapinAnimation = Child<PopupBaseAnimation>(image.animationsParent, "Lapin");
+            image.carlSadAnimation = Child<PopupBaseAnimation>(image.animationsParent, "CarlSad");
+            image.wifiAnimation = Child<PopupBaseAnimation>(image.animationsParent, "Wifi");
+            image.text = Child<Text>(ip, "Text");
+            image.longButton = ButtonWithText(ip, "LongButton");
+            image.shortButton = ButtonWithText(ip, "ShortButton");
+            popup.imagePlusTextPanel = image;
+
+            PopupPanel.YesNoPanel yesNo = new PopupPanel.YesNoPanel();
+            yesNo.panel = Rect(p, "YesNo").gameObject;
+            yesNo.text = Child<Text>(yesNo.panel.transform, "Text");
+            yesNo.acceptButton = ButtonWithText(yesNo.panel.transform, "Accept");
+            yesNo.cancelButton = ButtonWithText(yesNo.panel.transform, "Cancel");
+            popup.yesNoPanel = yesNo;
+
+            PopupPanel.RateUsPanel rate = new PopupPanel.RateUsPanel();
+            rate.panel = Rect(p, "RateUs").gameObject;
+            Transform rp = rate.panel.transform;
+            rate.goodFeedbackButton = ButtonWithText(rp, "Good");
+            rate.goodFeedbackTitle = Child<Text>(rp, "GoodTitle");
+            rate.goodFeedbackBody = Child<Text>(rp, "GoodBody");
+            rate.badFeedbackButton = ButtonWithText(rp, "Bad");
+            rate.badFeedbackTitle = Child<Text>(rp, "BadTitle");
+            rate.badFeedbackBody = Child<Text>(rp, "BadBody");
+            rate.laterButton = ButtonWithText(rp, "Later");
+            popup.rateUsPanel = rate;
+
+            PopupPanel.MessageNotificationPanel message = new PopupPanel.MessageNotificationPanel();
+            message.panel = Rect(p, "MessageNotification").gameObject;
+            Transform mp = message.panel.transform;
+            message.imagePanel = Rect(mp, "ImagePanel").gameObject;
+            message.rawImage = Child<RawImage>(message.imagePanel.transform, "RawImage");
+            message.extraOrangeTopPanel = Rect(mp, "ExtraOrangeTop").gameObject;
+            message.extraPaddingForButtonsBackground = Rect(mp, "ExtraPadding").gameObject;
+            message.topButtonsParent = Rect(mp, "TopButtons");
+            message.topButtonPrefab = ButtonWithText(mp, "TopButtonPrefab");
+            message.topButtonPrefab.gameObject.SetActive(false);
+            message.pageButtonsParent = Rect(mp, "PageButtons");
+            message.closeButton = ButtonWithText(mp, "Close");
+            message.closeButtonText = message.closeButton.GetComponentInChildren<Text>();
+            message.checkButton = ButtonWithText(mp, "Check");
+            message.checkButtonText = message.checkButton.GetComponentInChildren<Text>();
+            popup.messageNotificationPanel = message;
+            root.SetActive(true);
+            return popup;
+        }
+
+        public static CalculatorVerificationV2 ComposeCalculator()
+        {
+            GameObject root = Overlay("ParentsCalculator");
+            CalculatorVerificationV2 calculator = root.AddComponent<CalculatorVerificationV2>();
+            RectTransform main = Rect(root.transform, "MainPanel");
+            calculator.closeButtons = new[] { ButtonWithText(main, "Close") };
+            calculator.questionText = Child<Text>(main, "Question");
+            calculator.answerText = Child<Text>(main, "Answer");
+            calculator.numberButtons = new Button[10];
+            for (int i = 0; i < 10; i++)
+            {
+                calculator.numberButtons[i] = ButtonWithText(main, "Key" + i);
+            }
+            calculator.deleteButton = ButtonWithText(main, "Delete");
+            calculator.okButton = ButtonWithText(main, "Ok");
+            root.SetActive(true);
+            return calculator;
+        }
+
+        static ForParentsMultimenu.Submenu Submenu(Transform parent, string name)
+        {
+            ForParentsMultimenu.Submenu submenu = new ForParentsMultimenu.Submenu();
+            submenu.menu = Rect(parent, name + "Menu");
+            submenu.button = ButtonWithText(parent, name + "Tab");
+            submenu.titleText = Child<Text>(submenu.button.transform, "Title");
+            submenu.titleSelectedImage = Child<Image>(submenu.button.transform, "Selected");
+            submenu.menu.gameObject.SetActive(false);
+            return submenu;
+        }
+
+        public static ForParentsMultimenu ComposeForParents()
+        {
+            GameObject root = Overlay("ForParentsCanvas");
+            ForParentsMultimenu forParents = root.AddComponent<ForParentsMultimenu>();
+            forParents.canvasGroup = root.GetComponent<CanvasGroup>();
+            forParents.getFullVersionButtons = new[] { ButtonWithText(root.transform, "GetFullVersion") };
+            forParents.newsMenu = Submenu(root.transform, "News");
+            forParents.aboutMenu = Submenu(root.transform, "About");
+            forParents.settingsMenu = Submenu(root.transform, "Settings");
+
+            NewsUIController news = Child<NewsUIController>(forParents.newsMenu.menu, "NewsPanel");
+            news.scroller = Child<ScrollRect>(news.transform, "Scroll");
+            news.newsParent = Rect(news.scroller.transform, "Content");
+            news.scroller.content = (RectTransform)news.newsParent;
+            news.noNewsParent = Rect(news.transform, "NoNews").gameObject;
+            news.waitingMango = Child<Image>(news.transform, "WaitingMango");
+            root.SetActive(true);
+            return forParents;
+        }
+    }
+}
