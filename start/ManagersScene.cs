@@ -72,6 +72,7 @@ namespace Start
             popup.backCoolStuff = Rect(p, "BackCoolStuff").gameObject;
             popup.frontCoolStuff = Rect(p, "FrontCoolStuff").gameObject;
             popup.waitingMango = Child<Image>(t, "WaitingMango");
+            popup.waitingMango.gameObject.AddComponent<CanvasGroup>();
             popup.baseWhiteBackgroundImage = Child<Image>(p, "WhiteBackground");
             popup.zoomingPanels = new RectTransform[0];
             popup.cancelButtons = new[] { ButtonWithText(p, "CloseButton") };
@@ -182,6 +183,7 @@ namespace Start
             news.scroller.content = (RectTransform)news.newsParent;
             news.noNewsParent = Rect(news.transform, "NoNews").gameObject;
             news.waitingMango = Child<Image>(news.transform, "WaitingMango");
+            news.waitingMango.gameObject.AddComponent<CanvasGroup>();
             root.SetActive(true);
             return forParents;
         }

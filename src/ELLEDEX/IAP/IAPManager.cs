@@ -892,7 +892,7 @@ namespace ELLEDEX.IAP
             var Cultures = CultureInfo.GetCultures(CultureTypes.SpecificCultures);
             foreach (System.Globalization.CultureInfo ci in Cultures)
             {
-                var rg = new System.Globalization.RegionInfo(ci.LCID);
+                var rg = new System.Globalization.RegionInfo(ci.Name);
                 if (rg.ISOCurrencySymbol == isoCode)
                 {
                     return ci;

@@ -334,6 +334,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializedDefaults.Fill(so);
             so.name = "";
             Engine.CallMessage(so, "Awake");
             Engine.CallMessage(so, "OnEnable");

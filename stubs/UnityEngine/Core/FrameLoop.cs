@@ -59,6 +59,7 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Physics2D.ResetSettings();
             AudioListener.Reset();
+            UnityEngine.Purchasing.StandInStore.Reset();
             Exceptions.Clear();
             Debug.Lines.Clear();
         }

@@ -133,6 +133,7 @@ namespace UnityEngine
                 return m_Transform;
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            SerializedDefaults.Fill(c);
             c.m_GameObject = this;
             m_Components.Add(c);
             foreach (object attr in componentType.GetCustomAttributes(typeof(RequireComponent), true))

@@ -1,0 +1,193 @@
+using System.Collections.Generic;
+using System.Linq;
+using ELLEDEX;
+using ELLEDEX.IAP;
+using JALRITO;
+using JALRITO.Managers;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class PurchaseTests : EngineTest
+    {
+        class Listener : IIapOnProductBoughtListener
+        {
+            public List<string> Calls;
+            public string Name;
+            public int Priority;
+            public int OnProductBoughtPriority() { return Priority; }
+            public bool CallOnProductBought(string productId) { return productId == "jalrito_sub_monthly2"; }
+            public void OnProductBought(string productId) { Calls.Add(Name); }
+        }
+
+        static string PopupTitle
+        {
+            get { return UIManager.PopupTools.PopupPanel.titleInfo.text.text; }
+        }
+
+        static void Boot()
+        {
+            Start.Boot.ComposeAssetsAndScenes();
+            SceneManager.LoadScene(Start.Program.kManagersScene);
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, 3000));
+        }
+
+        /// <summary>Boots the app, then starts the hub's purchase handler, which initialises the store.</summary>
+        static void BootWithSubscriptionStore()
+        {
+            Boot();
+            IAPCarCityWorld.IsSubscribed = false;
+            Singleton<IAPCarCityWorld>.Init();
+            Assert.True(IAPManager.PurchaserIsInitialized());
+            FrameLoop.RunSeconds(4f);
+        }
+
+        [Fact]
+        public void RefusedPurchaseLeavesTheUserUnpaid()
+        {
+            BootWithSubscriptionStore();
+            Assert.Equal(TypeOfUser.FREE, IAPManager.GetTypeOfUser());
+            GameObject premiumOnly = new GameObject("PremiumOnly");
+            premiumOnly.AddComponent<SetActiveDependingOnUserType>();
+            FrameLoop.RunFrames(2);
+            Assert.False(premiumOnly.activeSelf);
+
+            IAPCarCityWorld.Instance.BuySubscribeMonthly();
+            FrameLoop.RunSeconds(2f);
+
+            Assert.False(IAPCarCityWorld.IsSubscribed);
+            Assert.Equal(0, PlayerPrefs.GetInt("jalrito_sub_monthly2", 0));
+            Assert.Contains("IAP-ERRORTITLE", PopupTitle);
+        }
+
+        [Fact]
+        public void PurchaseLetThroughUnlocksAndCallsListenersInPriorityOrder()
+        {
+            BootWithSubscriptionStore();
+            List<string> calls = new List<string>();
+            IAPManager.AddOnProductBoughtListener(new Listener { Calls = calls, Name = "late", Priority = 5 });
+            IAPManager.AddOnProductBoughtListener(new Listener { Calls = calls, Name = "early", Priority = 1 });
+
+            StandInStore.AllowNextPurchase("jalrito_sub_monthly2");
+            IAPCarCityWorld.Instance.BuySubscribeMonthly();
+            FrameLoop.RunSeconds(2f);
+
+            Assert.True(IAPCarCityWorld.IsSubscribed);
+            Assert.Equal(TypeOfUser.FULL, IAPManager.GetTypeOfUser());
+            Assert.Equal(1, PlayerPrefs.GetInt("jalrito_sub_monthly2", 0));
+            Assert.Equal(new[] { "early", "late" }, calls);
+            Assert.Contains("LIKE-2TITLE", PopupTitle);
+        }
+
+        [Fact]
+        public void RestoreWithNothingToRestoreSaysSo()
+        {
+            BootWithSubscriptionStore();
+            IAPManager.Instance.RestorePurchases();
+            FrameLoop.RunSeconds(3f);
+
+            Assert.False(IAPCarCityWorld.IsSubscribed);
+            Assert.Contains("IAP-ERRORTITLE", PopupTitle);
+        }
+
+        [Fact]
+        public void PaywallPurchaseWaitsForTheParentsGate()
+        {
+            BootWithSubscriptionStore();
+            GameObject root = new GameObject("SubscribePanel", typeof(RectTransform));
+            root.SetActive(false);
+            root.AddComponent<Canvas>();
+            root.AddComponent<CanvasGroup>();
+            SubscribePanelJALRITO paywall = root.AddComponent<SubscribePanelJALRITO>();
+            new GameObject("Content", typeof(RectTransform)).transform.SetParent(root.transform, false);
+            Button monthly = Start.ManagersScene.Child<Button>(root.transform, "Monthly");
+            paywall.monthlyButtons = new[] { monthly };
+            root.SetActive(true);
+            FrameLoop.RunFrames(2);
+
+            StandInStore.AllowNextPurchase("jalrito_sub_monthly2");
+            monthly.onClick.Invoke();
+            FrameLoop.RunFrames(2);
+            CalculatorVerificationV2 gate = UIManager.Instance.ParentsVerificator;
+            Assert.True(gate.gameObject.activeSelf);
+            Assert.False(IAPCarCityWorld.IsSubscribed);
+
+            string[] factors = gate.Question.Split(" x ");
+            foreach (char digit in (int.Parse(factors[0]) * int.Parse(factors[1])).ToString())
+            {
+                gate.numberButtons[digit - '0'].onClick.Invoke();
+            }
+            gate.okButton.onClick.Invoke();
+            FrameLoop.RunSeconds(2f);
+
+            Assert.True(IAPCarCityWorld.IsSubscribed);
+        }
+
+        [Fact]
+        public void ShopPanelListsTheCatalogueProducts()
+        {
+            Boot();
+            IAPGameProductsListScriptableObject catalogue = ScriptableObject.CreateInstance<IAPGameProductsListScriptableObject>();
+            catalogue.fullGame = Product("drawings_full");
+            catalogue.categories = new[]
+            {
+                new IAPGameProductsListScriptableObject.Category { categoryId = "packs", products = new List<IAPProductDataScriptableObject> { Product("pack_a"), Product("pack_b") } }
+            };
+
+            GameObject root = new GameObject("GetFullVersion", typeof(RectTransform));
+            root.SetActive(false);
+            root.AddComponent<Canvas>();
+            CanvasGroup group = root.AddComponent<CanvasGroup>();
+            GetFullVersionCanvasWithCarCityWorld shop = root.AddComponent<GetFullVersionCanvasWithCarCityWorld>();
+            shop.IAPCatalogue = catalogue;
+            shop.categoriesParent = Start.ManagersScene.Child<RectTransform>(root.transform, "Categories");
+            shop.productsParent = Start.ManagersScene.Child<RectTransform>(root.transform, "Products");
+            shop.productsScroller = Start.ManagersScene.Child<ScrollRect>(root.transform, "Scroll");
+            shop.fadeCanvasGroup = Start.ManagersScene.Child<CanvasGroup>(root.transform, "Fade");
+            shop.jalritoImage = Start.ManagersScene.Child<Image>(root.transform, "JALRITO");
+            shop.pages = new[] { new GetFullVersionCanvasWithCarCityWorld.JALRITOPage { selectedGroups = new CanvasGroup[0] } };
+            shop.getFullVersionButton = ShopButton(root.transform);
+            shop.productElementPrefab = ShopButton(null);
+            shop.categorySelectorButtonPrefab = EngineAssets.Prefab("Category", go =>
+            {
+                IAPCategorySelector selector = go.AddComponent<IAPCategorySelector>();
+                selector.button = go.AddComponent<Button>();
+                selector.text = Start.ManagersScene.Child<Text>(go.transform, "Text");
+                selector.separator = new GameObject("Separator");
+                selector.separator.transform.SetParent(go.transform);
+            }).GetComponent<IAPCategorySelector>();
+            root.SetActive(true);
+            FrameLoop.RunFrames(2);
+
+            shop.Open();
+            FrameLoop.RunSeconds(2f);
+
+            Assert.Equal(new[] { "pack_a", "pack_b" }, shop.productsParent.GetComponentsInChildren<IAPButtonBehaviour>().Select(b => b.Product.storeProductId));
+            Assert.Equal("drawings_full", shop.getFullVersionButton.Product.storeProductId);
+            Assert.Equal("$0.99", shop.productsParent.GetComponentsInChildren<IAPButtonBehaviour>()[0].priceText.text);
+        }
+
+        static IAPProductDataScriptableObject Product(string id)
+        {
+            IAPProductDataScriptableObject product = ScriptableObject.CreateInstance<IAPProductDataScriptableObject>();
+            product.storeProductId = id;
+            return product;
+        }
+
+        static IAPButtonBehaviour ShopButton(Transform parent)
+        {
+            GameObject go = parent == null ? EngineAssets.Prefab("Product", null) : new GameObject("FullVersion");
+            if (parent != null)
+            {
+                go.transform.SetParent(parent);
+            }
+            IAPButtonBehaviour button = go.AddComponent<IAPButtonBehaviour>();
+            button.priceText = Start.ManagersScene.Child<Text>(go.transform, "Price");
+            return button;
+        }
+    }
+}
