@@ -65,6 +65,16 @@ namespace CCDRAWING
             {
                 return;
             }
+            // The list is shown first: each thumbnail starts loading its SVG when initialized,
+            // which needs an active object.
+            if (categoriesMenu != null)
+            {
+                categoriesMenu.SetActive(false);
+            }
+            if (drawingsMenu != null)
+            {
+                drawingsMenu.SetActive(true);
+            }
             for (int i = drawingsParent.childCount - 1; i >= 0; i--)
             {
                 Destroy(drawingsParent.GetChild(i).gameObject);
@@ -73,14 +83,6 @@ namespace CCDRAWING
             {
                 DrawingSelectPaintingAndLoadGameScene drawing = Instantiate(drawingPrefab, drawingsParent);
                 drawing.Initialize(category.drawings[i]);
-            }
-            if (categoriesMenu != null)
-            {
-                categoriesMenu.SetActive(false);
-            }
-            if (drawingsMenu != null)
-            {
-                drawingsMenu.SetActive(true);
             }
         }
 

@@ -84,11 +84,11 @@ namespace CCDRAWING
             DrawingBrushSelector brush = DrawingController.Instance.selectedBrush;
             if(brush != null)
             {
-                // The condition is true whenever the brush is not a Pattern or not an Eraser, so
-                // in practice every non-null brush enters this block.
+                // Only a stamp, pattern or eraser brush takes an option; any other brush (the
+                // pencil) is left as it is.
                 if (brush.brushType == DrawingBrushSelector.BrushType.Tampon ||
-                    brush.brushType != DrawingBrushSelector.BrushType.Pattern ||
-                    brush.brushType != DrawingBrushSelector.BrushType.Eraser)
+                    brush.brushType == DrawingBrushSelector.BrushType.Pattern ||
+                    brush.brushType == DrawingBrushSelector.BrushType.Eraser)
                 {
                     if (brush.brushType == DrawingBrushSelector.BrushType.Pattern || brush.brushType == DrawingBrushSelector.BrushType.Tampon)
                     {
