@@ -412,7 +412,7 @@ namespace ELRIRIO
 		}
 
 		//returns false if index is out of range regarding selected array
-		public bool UpdateVideoSelectorLocalizedFilePath(int index, string localPath, bool isFromSaved)
+		public bool UpdateVideoSelectorLocalizedFilePath(int index, string localPath, bool isFromSaved = false)
 		{
 			if (index < 0)
 			{
@@ -520,7 +520,7 @@ namespace ELRIRIO
 			m_iOrgWidth = Screen.width;
 			m_iOrgHeight = Screen.height;
 
-			float ratio = Functions.ScreenInfo.GetAspectRatio();
+			float ratio = ELLEDEX.Functions.ScreenInfo.GetAspectRatio();
 
 			var parentRectTransform = transform.root.GetComponent<RectTransform>();
 			var screenRectTransform = m_screenGameObject.GetComponent<RectTransform>();

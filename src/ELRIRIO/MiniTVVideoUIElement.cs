@@ -105,7 +105,7 @@ namespace ELRIRIO {
 		UnityAction<float> onDownload;
 		float m_lastVideoDownloadProgress;
 		float m_lastThumbnailDownloadProgress;
-		Tween m_downloadingIconAnimation;
+		DG.Tweening.Tween m_downloadingIconAnimation;
 		bool m_userHasInternet;
 		static DOGetter<float> sm;
 
@@ -443,6 +443,7 @@ namespace ELRIRIO {
 				}, () =>
 				{
 					Debug.LogError("Failed to download thumbnail !!!");
+					SetThumbnailDownloaded(string.Empty, null);
 				}, false);
 
 				DataManager.Instance.AddActiveCoroutine(fileDownload);

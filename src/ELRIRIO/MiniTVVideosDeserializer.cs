@@ -291,6 +291,7 @@ namespace ELRIRIO {
                         // every match.
                         videoVersionId = -1;
                         code = string.Empty;
+                        channelFound = false;
                     }
                 } else {
                     // With no catalogue, 4 distinct channels are needed. Fewer than 4 usable
@@ -308,6 +309,7 @@ namespace ELRIRIO {
                 }
                 // JSON
                 File.WriteAllText(filePath, JsonUtility.ToJson(container));
+                PlayerPrefs.SetString("CC_MiniAppVideo_Last_Content_Update", DateTime.Now.ToString());
             } else {
                 // If the file is missing, an empty container is returned, and the caller then
                 // shows no videos or music.
@@ -488,6 +490,7 @@ namespace ELRIRIO {
                     // Disabled songs are skipped without increasing the index used by
                     // OnSongDonwloaded.
                     if (!m_musicData.songs[i].enabled) continue;
+                    m_currentDownloadingSongIndex = i;
                     string filename = m_musicData.songs[i].code;
 
                     ConsoleProDebug.LogToFilter("Add language versions", "NotImplemented");
@@ -507,13 +510,12 @@ namespace ELRIRIO {
                     DataManager.Instance.AddActiveCoroutine(fileDownload);
                     yield return fileDownload;
                     currentDownloadProgress = 0.0f;
-                    ++m_currentDownloadingSongIndex;
                 }
             }
         }
 
         private void OnSongDownloadFailed() {
-            MiniTVManager.MenusController.onDataDownloaded();
+            Debug.LogError("Song could not be downloaded");
         }
 
         private void OnSongDonwloaded(string localPath, UnityWebRequest www) {

@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using ELLEDEX;
+using ELLEDEX.IAP;
+using ELRIRIO;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Tests.MiniTV
+{
+    /// <summary>
+    /// The video API and its CDN, served from this machine: path -> file; every request's path is kept.
+    /// </summary>
+    public sealed class LocalServer : IDisposable
+    {
+        readonly HttpListener m_listener = new HttpListener();
+        public readonly ConcurrentDictionary<string, byte[]> Files = new ConcurrentDictionary<string, byte[]>();
+        public readonly ConcurrentQueue<string> Hits = new ConcurrentQueue<string>();
+        public readonly string Url;
+
+        public LocalServer()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = "http://" + IPAddress.Loopback + ":" + port + "/";
+            m_listener.Prefixes.Add(Url);
+            m_listener.Start();
+            Task.Run(Serve);
+        }
+
+        public int Count(string end)
+        {
+            return Hits.Count(h => h.EndsWith(end));
+        }
+
+        async Task Serve()
+        {
+            while (m_listener.IsListening)
+            {
+                HttpListenerContext c;
+                try
+                {
+                    c = await m_listener.GetContextAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                Hits.Enqueue(c.Request.Url.AbsolutePath);
+                byte[] body;
+                c.Response.StatusCode = Files.TryGetValue(c.Request.Url.AbsolutePath, out body) ? 200 : 404;
+                body = body ?? new byte[0];
+                c.Response.ContentLength64 = body.Length;
+                c.Response.OutputStream.Write(body, 0, body.Length);
+                c.Response.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+            m_listener.Close();
+        }
+    }
+
+    /// <summary>
+    /// The managers' scene (the shared managers, the popup panel, the parents' gate, the get-full-version
+    /// panel) and the mini TV scene, composed as their scenes and prefabs hold them.
+    /// </summary>
+    public static class MiniTVScene
+    {
+        public const int kTiles = 4;
+
+        public static T Add<T>(Transform parent, string name) where T : Component
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        static Button ButtonWithText(Transform parent, string name)
+        {
+            Button b = Add<Button>(parent, name);
+            Add<Text>(b.transform, "Text");
+            return b;
+        }
+
+        /// <summary>Returns the get-full-version panel.</summary>
+        public static CanvasTools ComposeManagers()
+        {
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            ComposePopupPanel();
+
+            GameObject calculator = new GameObject("Calculator", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup));
+            calculator.SetActive(false);
+            calculator.AddComponent<CalculatorVerificationV2>().closeButtons = new Button[0];
+            calculator.SetActive(true);
+
+            Singleton<AddressablesManager>.Init();
+            Singleton<ScenesManager>.Init();
+            Singleton<SoundManager>.Init();
+            Singleton<UIManager>.Init();
+            Singleton<DataManager>.Init();
+            Singleton<IAPManager>.Init();
+
+            CanvasTools fullVersion = new GameObject("GetFullVersion", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup)).AddComponent<CanvasTools>();
+            UIManager.Instance.SetGetFullVersionCanvas(fullVersion);
+            return fullVersion;
+        }
+
+        static void ComposePopupPanel()
+        {
+            GameObject root = new GameObject("PopupPanel", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup));
+            root.SetActive(false);
+            PopupPanel p = root.AddComponent<PopupPanel>();
+            Transform t = root.transform;
+            p.canvasGroup = root.GetComponent<CanvasGroup>();
+            p.background = Add<RawImage>(t, "Background");
+            p.parentCanvas = Add<RectTransform>(t, "Parent");
+            p.positionCanvas = Add<RectTransform>(p.parentCanvas, "Position");
+            p.cancelButtons = new[] { Add<Button>(p.positionCanvas, "Close") };
+            p.backCoolStuff = Add<RectTransform>(t, "BackStars").gameObject;
+            p.frontCoolStuff = Add<RectTransform>(t, "FrontStars").gameObject;
+            p.waitingMango = Add<Image>(t, "WaitingMango");
+            p.waitingMango.gameObject.AddComponent<CanvasGroup>();
+            p.zoomingPanels = new RectTransform[0];
+            p.baseWhiteBackgroundImage = Add<Image>(p.positionCanvas, "White");
+
+            Transform title = Add<RectTransform>(p.positionCanvas, "Title");
+            p.titleInfo = new PopupPanel.TitleInfo
+            {
+                text = Add<Text>(title, "Text"),
+                topOrange = Add<RectTransform>(title, "Orange"),
+                bottomWhite = Add<RectTransform>(title, "White"),
+                animationsParent = Add<RectTransform>(title, "Animations"),
+            };
+            p.titleInfo.birdAnimation = Add<PopupBaseAnimation>(p.titleInfo.animationsParent, "Bird");
+            p.titleInfo.taupeAnimation = Add<PopupBaseAnimation>(p.titleInfo.animationsParent, "Taupe");
+
+            RectTransform panel = Add<RectTransform>(p.positionCanvas, "ImagePlusText");
+            RectTransform animations = Add<RectTransform>(panel, "Animations");
+            p.imagePlusTextPanel = new PopupPanel.ImagePlusTextPanel
+            {
+                panel = panel.gameObject,
+                animationsParent = animations,
+                carlHappyImage = Add<Image>(animations, "HappyCarl"),
+                lapinAnimation = Add<PopupBaseAnimation>(animations, "Lapin"),
+                carlSadAnimation = Add<PopupBaseAnimation>(animations, "SadCarl"),
+                wifiAnimation = Add<PopupBaseAnimation>(animations, "NoWifi"),
+                text = Add<Text>(panel, "Text"),
+                longButton = ButtonWithText(panel, "Long"),
+                shortButton = ButtonWithText(panel, "Short"),
+            };
+            p.yesNoPanel = new PopupPanel.YesNoPanel { panel = Add<RectTransform>(p.positionCanvas, "YesNo").gameObject };
+            p.rateUsPanel = new PopupPanel.RateUsPanel { panel = Add<RectTransform>(p.positionCanvas, "RateUs").gameObject };
+            RectTransform message = Add<RectTransform>(p.positionCanvas, "Message");
+            p.messageNotificationPanel = new PopupPanel.MessageNotificationPanel
+            {
+                panel = message.gameObject,
+                extraOrangeTopPanel = Add<RectTransform>(message, "Orange").gameObject,
+                extraPaddingForButtonsBackground = Add<RectTransform>(message, "Padding").gameObject,
+                topButtonsParent = Add<RectTransform>(message, "TopButtons"),
+                rawImage = Add<RawImage>(message, "Image"),
+            };
+            root.SetActive(true);
+        }
+
+        /// <summary>The mini TV scene: manager, deserializer, menus with their tiles, player and music tab.</summary>
+        public static MiniTVManager ComposeMiniTV()
+        {
+            GameObject root = new GameObject("MiniTV", typeof(RectTransform), typeof(Canvas));
+            root.SetActive(false);
+            ((RectTransform)root.transform).sizeDelta = new Vector2(2048, 1536);
+            MiniTVManager manager = root.AddComponent<MiniTVManager>();
+            root.AddComponent<GameManagerMiniAppVideo>();
+            Transform t = root.transform;
+            Add<MiniTVVideosDeserializer>(t, "Deserializer");
+
+            MiniTVMainMenuController menus = Add<MiniTVMainMenuController>(t, "Menus");
+            MiniTVVideoController player = menus.gameObject.AddComponent<MiniTVVideoController>();
+            menus.videosMenu = Add<RectTransform>(t, "Videos");
+            menus.videosMenuContentParent = Add<RectTransform>(menus.videosMenu, "Content").gameObject;
+            for (int i = 0; i < kTiles; i++)
+            {
+                MiniTVVideoUIElement tile = Add<MiniTVVideoUIElement>(menus.videosMenuContentParent.transform, "Tile " + i);
+                tile.thumbnail = tile.gameObject.AddComponent<RawImage>();
+                tile.playButton = tile.gameObject.AddComponent<Button>();
+                tile.saveButton = Add<Button>(tile.transform, "Save");
+                tile.defaultThumbnail = new Texture2D(4, 4);
+            }
+            menus.musicMenu = Add<RectTransform>(t, "Music");
+            menus.downloadedMenu = Add<RectTransform>(t, "Downloaded");
+            ScrollRect scroll = Add<ScrollRect>(menus.downloadedMenu, "Scroller");
+            scroll.content = Add<RectTransform>(scroll.transform, "Content");
+            UIScrollLooper looper = scroll.gameObject.AddComponent<UIScrollLooper>();
+            looper.scrollRect = scroll;
+            looper.gridLayout = scroll.content.gameObject.AddComponent<BasicGridLayout>();
+            menus.savedVideosScroller = looper;
+            menus.downloadedMenuContentParent = scroll.content.gameObject;
+            menus.downloadedBackgroundGameObject = Add<RectTransform>(t, "DownloadedBackground").gameObject;
+            menus.notesBackgroundGameObject = Add<RectTransform>(t, "NotesBackground").gameObject;
+
+            menus.playerMenu = Add<RectTransform>(t, "Player");
+            RawImage screen = Add<RawImage>(menus.playerMenu, "Screen");
+            player.mediaPlayerScreen = screen.gameObject;
+            screen.gameObject.AddComponent<Button>();
+            player.closeButton = Add<Button>(menus.playerMenu, "Close");
+            player.hideBlocks = new[] { Add<RectTransform>(menus.playerMenu, "Top").gameObject, Add<RectTransform>(menus.playerMenu, "Bottom").gameObject };
+            Add<MediaPlayerCtrl>(t, "MediaPlayer").m_TargetMaterial = new[] { screen.gameObject };
+
+            MiniTVMenuSelector tabs = Add<MiniTVMenuSelector>(t, "Tabs");
+            tabs.videosButton = Add<Button>(tabs.transform, "Videos");
+            tabs.musicButton = Add<Button>(tabs.transform, "Music");
+            tabs.downloadedButton = Add<Button>(tabs.transform, "Downloaded");
+
+            MiniAppVideoMusicController music = Add<MiniAppVideoMusicController>(t, "MusicController");
+            music.songsParent = Add<RectTransform>(menus.musicMenu, "Songs");
+            music.songButtonPrefab = EngineAssets.Prefab("Song", go =>
+            {
+                go.AddComponent<Button>();
+                Add<Text>(go.transform, "Title");
+            }).GetComponent<Button>();
+
+            root.SetActive(true);
+            return manager;
+        }
+    }
+}

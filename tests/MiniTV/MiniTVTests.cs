@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CCTV;
+using ELLEDEX;
+using ELRIRIO;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+
+namespace Tests.MiniTV
+{
+    public class MiniTVTests : EngineTest
+    {
+        static readonly string[] kChannels = { "CARS", "TRUCKS", "PLANES", "TRAINS" };
+
+        readonly LocalServer m_server = new LocalServer();
+        CanvasTools m_fullVersion;
+        MiniTVManager m_tv;
+
+        public MiniTVTests()
+        {
+            Environment.SetEnvironmentVariable(UnityWebRequest.RedirectVariable, m_server.Url);
+            m_server.Files["/api/v2/apps/1.json"] = Manifest();
+            for (int c = 0; c < kChannels.Length; c++)
+            {
+                for (int e = 1; e <= 2; e++)
+                {
+                    m_server.Files["/thumbs/" + kChannels[c] + e + ".png"] = new Texture2D(2, 2).EncodeToPNG();
+                }
+            }
+            m_server.Files["/music/song_b.mp3"] = Wav(10);
+        }
+
+        public override void Dispose()
+        {
+            Application.IsOffline = false;
+            Environment.SetEnvironmentVariable(UnityWebRequest.RedirectVariable, null);
+            m_server.Dispose();
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// Channel c (id c+1) has episodes 1 and 2: video id 10(c+1)+e, English version id 100(c+1)+e,
+        /// labelled CODE_S01E0e. Song "song_a" is disabled, "song_b" is not.
+        /// </summary>
+        static byte[] Manifest()
+        {
+            var channels = kChannels.Select((code, c) => new
+            {
+                title = code, code, id = c + 1, titles = new object[0], enabled = true, metadata = new string[0],
+                videos = new[] { 1, 2 }.Select(e => new
+                {
+                    id = 10 * (c + 1) + e, channel_id = c + 1, channel_code = code, code = code + e, licence = code, season = "1", episode_number = e.ToString(),
+                    thumbnail_url = "https://videos.example/thumbs/" + code + e + ".png",
+                    video_versions = new[] { new { id = 100 * (c + 1) + e, language_code = "ENG", hls_index_url = Stream(code, e), scale_episode_label = code + "_S01E0" + e, full_file_url = "https://videos.example/files/" + code + e + ".mp4" } }
+                })
+            });
+            var musics = new[] { "song_a", "song_b" }.Select((code, i) => new
+            {
+                id = i + 1, code, enabled = i == 1,
+                music_versions = new[] { new { language_code = "ENG", id = i + 1, original_public_url = "https://videos.example/music/" + code + ".mp3" } }
+            });
+            return System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(new { app = new { id = 1, name = "carcity", channels, musics, puzzles = new object[0], ab_tests = new object[0] } });
+        }
+
+        static string Stream(string code, int episode)
+        {
+            return "https://videos.example/hls/" + code + episode + ".m3u8";
+        }
+
+        /// <summary>A WAV header announcing the given seconds of 8 kHz mono sound.</summary>
+        static byte[] Wav(int seconds)
+        {
+            MemoryStream m = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(m);
+            int data = 8000 * 2 * seconds;
+            w.Write("RIFF".ToCharArray()); w.Write(36 + data); w.Write("WAVEfmt ".ToCharArray()); w.Write(16);
+            w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+            w.Write("data".ToCharArray()); w.Write(data);
+            return m.ToArray();
+        }
+
+        string DataFile(string name)
+        {
+            return Path.Combine(PersistentPath, "Data", name);
+        }
+
+        MiniTVVideoUIElement[] Tiles
+        {
+            get { return MiniTVManager.MenusController.videosMenu.GetComponentsInChildren<MiniTVVideoUIElement>(); }
+        }
+
+        /// <summary>Starts the app's managers and the mini TV; true once the tiles have their thumbnails and the loader is gone.</summary>
+        bool StartTV(int maxFrames = 1200)
+        {
+            m_fullVersion = MiniTVScene.ComposeManagers();
+            m_tv = MiniTVScene.ComposeMiniTV();
+            return Loaded(maxFrames);
+        }
+
+        bool Loaded(int maxFrames)
+        {
+            return FrameLoop.RunUntil(() => Tiles.All(t => t.thumbnail.texture != null) && !UIManager.PopupTools.WaitingMangoOnScreen, maxFrames);
+        }
+
+        /// <summary>Video ids of this week's catalogue (the shipped CCTV/VideoSelection file).</summary>
+        static int[] ThisWeeksVideoIds()
+        {
+            VideoData[] week = JsonUtility.FromJson<VideoSelectionJSONContainer>(Resources.Load<TextAsset>(VideoSelectionScriptableObject.cctvFileName).text).container.GetCurrentVideosSelection();
+            return week.Select(v => 10 * (Array.IndexOf(kChannels, v.scaleEpisodeLabel.Split('_')[0]) + 1) + (v.scaleEpisodeLabel.Last() - '0')).ToArray();
+        }
+
+        [Fact]
+        public void TheCatalogueServedLocallyFillsTheTilesAndWritesTheDailySelection()
+        {
+            Assert.True(StartTV());
+
+            RandomDataContainer current = JsonUtility.FromJson<RandomDataContainer>(File.ReadAllText(DataFile("current.json")));
+            Assert.Equal(ThisWeeksVideoIds(), current.info.videoData.Select(v => v.videoId).ToArray());
+            Assert.Equal(current.info.videoData.Select(v => v.videoId), Tiles.Select(t => t.Id));
+            Assert.All(Tiles, t => Assert.Equal(2, t.thumbnail.texture.width));
+            Assert.True(File.Exists(DataFile("remote.json")));
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ASecondStartTheSameDayReusesTheSelectionAndTheNextDayFetchesAgain()
+        {
+            Assert.True(StartTV());
+            string selection = File.ReadAllText(DataFile("current.json"));
+            int[] ids = Tiles.Select(t => t.Id).ToArray();
+
+            FrameLoop.Reset();
+            m_server.Files.TryRemove("/api/v2/apps/1.json", out _);
+            Assert.True(StartTV());
+            Assert.Equal(1, m_server.Count("/1.json"));
+            Assert.Equal(selection, File.ReadAllText(DataFile("current.json")));
+            Assert.Equal(ids, Tiles.Select(t => t.Id));
+
+            PlayerPrefs.SetString("CC_MiniAppVideo_Last_Content_Update", DateTime.Now.AddDays(-1).ToString());
+            FrameLoop.Reset();
+            Assert.True(StartTV());
+            Assert.Equal(2, m_server.Count("/1.json"));
+        }
+
+        [Fact]
+        public void AnUnpaidUsersSaveOpensTheGetFullVersionPanelAndDownloadsNothing()
+        {
+            Assert.True(StartTV());
+            Singleton<JALRITO.Managers.IAPCarCityWorld>.Init();
+            FrameLoop.RunFrames(5);
+            Assert.False(GameManagerMiniAppVideo.IsPremiumUser());
+
+            MiniTVManager.Instance.GetComponentInChildren<MiniTVMenuSelector>().downloadedButton.onClick.Invoke();
+            FrameLoop.RunSeconds(1);
+            Assert.True(m_fullVersion.gameObject.activeSelf && m_fullVersion.canvasGroup.alpha > 0.9f);
+            Assert.Equal(MiniTVMenus.Videos, MiniTVMainMenuController.Instance.currentMenu);
+
+            m_fullVersion.Close(true);
+            Tiles[0].saveButton.onClick.Invoke();
+            FrameLoop.RunSeconds(2);
+            Assert.True(m_fullVersion.gameObject.activeSelf);
+            Assert.Equal(0, m_server.Count(".mp4"));
+            Assert.False(Directory.GetFiles(DataFile("CCTV"), "*.mp4").Any());
+            Assert.False(File.Exists(DataFile("saved.json")));
+        }
+
+        [Fact]
+        public void PlayingATileLoadsItsStreamIntoThePlayerAndMovesToTheNextClipOnEnd()
+        {
+            Assert.True(StartTV());
+            MediaPlayerCtrl player = MiniTVManager.VideoMediaPlayer;
+            string[] streams = MiniTVManager.VideoController.GetRemoteVideos().Select(v => v.GetLocalizedHlsIndexUrl()).ToArray();
+
+            Tiles[0].playButton.onClick.Invoke();
+            Assert.True(FrameLoop.RunUntil(() => player.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING, 300));
+            Assert.Equal(streams[0], player.m_strFileName);
+            Assert.True(MiniTVManager.MenusController.playerMenu.gameObject.activeSelf);
+
+            Assert.True(FrameLoop.RunUntil(() => player.m_strFileName == streams[1], (int)((MediaPlayerCtrl.kNominalDurationSeconds + 1.5f) * 60)));
+            Assert.True(FrameLoop.RunUntil(() => player.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING, 60));
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void OfflineWithoutCacheShowsTheNoInternetPopupAndRetriesWhenOnline()
+        {
+            Application.IsOffline = true;
+            Assert.False(StartTV(300));
+            Assert.True(UIManager.PopupTools.IsNoInternetPanelOpen());
+            PopupPanel popup = UIManager.Instance.PopupPanel;
+            Assert.True(popup.imagePlusTextPanel.panel.activeInHierarchy && popup.imagePlusTextPanel.wifiAnimation.gameObject.activeSelf);
+            Assert.False(File.Exists(DataFile("current.json")));
+
+            Application.IsOffline = false;
+            Assert.True(Loaded(600));
+            Assert.True(File.Exists(DataFile("current.json")));
+        }
+
+        [Fact]
+        public void TheMusicTabListsTheEnabledSongsPlaysOneAndStopsOnTabChange()
+        {
+            Assert.True(StartTV());
+            MiniAppVideoMusicController music = MiniTVManager.MusicSelector;
+            Assert.True(FrameLoop.RunUntil(() => music.songsParent.childCount == 1, 300));
+            UnityEngine.UI.Button song = music.songsParent.GetChild(0).GetComponent<UnityEngine.UI.Button>();
+            Assert.Equal("song_b", song.GetComponentInChildren<UnityEngine.UI.Text>().text);
+
+            MiniTVMenuSelector tabs = MiniTVManager.Instance.GetComponentInChildren<MiniTVMenuSelector>();
+            tabs.musicButton.onClick.Invoke();
+            song.onClick.Invoke();
+            Assert.True(FrameLoop.RunUntil(() => music.audioSource.isPlaying, 60));
+            Assert.Equal(1, music.SelectedSong);
+
+            FrameLoop.RunSeconds(2);
+            tabs.videosButton.onClick.Invoke();
+            Assert.False(music.audioSource.isPlaying);
+            Assert.Equal(-1, music.SelectedSong);
+            Assert.Equal(MiniTVMenus.Videos, MiniTVMainMenuController.Instance.currentMenu);
+        }
+
+        [Fact]
+        public void AThumbnailThatFailsStillLetsTheLoaderCloseWithTheDefaultPicture()
+        {
+            int[] ids = ThisWeeksVideoIds();
+            string code = kChannels[ids[2] / 10 - 1];
+            m_server.Files.TryRemove("/thumbs/" + code + (ids[2] % 10) + ".png", out _);
+
+            Assert.True(StartTV());
+            Assert.Same(Tiles[2].defaultThumbnail, Tiles[2].thumbnail.texture);
+            Assert.Equal(2, Tiles[1].thumbnail.texture.width);
+        }
+
+        [Fact]
+        public void ACatalogueEpisodeOfAMissingChannelIsReplacedByAnotherChannelsVideo()
+        {
+            EngineAssets.RegisterResource(VideoSelectionScriptableObject.cctvFileName, new TextAsset(
+                "{\"container\":{\"weeks\":[{\"videos\":[{\"scaleEpisodeLabel\":\"CARS_S01E02\"},{\"scaleEpisodeLabel\":\"BOATS_S01E01\"},{\"scaleEpisodeLabel\":\"PLANES_S01E01\"},{\"scaleEpisodeLabel\":\"TRAINS_S01E01\"}]}]}}"));
+
+            Assert.True(StartTV());
+            int[] ids = Tiles.Select(t => t.Id).ToArray();
+            Assert.Equal(12, ids[0]);
+            Assert.Equal(new[] { 31, 41 }, ids.Skip(2));
+            Assert.Contains(ids[1], new[] { 21, 22, 31, 32, 41, 42 });
+        }
+    }
+}
