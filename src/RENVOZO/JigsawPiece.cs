@@ -108,6 +108,7 @@ namespace RENVOZO
             pos.z = 10f;
 
             transform.DOLocalMove(pos, 0.5f).SetEase(Ease.InOutSine);
+            transform.DOScale(Vectors.One, 0.2f).SetEase(Ease.InOutSine);
             // Placed pieces no longer accept touch, so they are never picked again.
             allowTouch = false;
 

@@ -63,7 +63,7 @@ namespace RENVOZO
         private void LoadMainGame()
         {
             Managers.GameManagerAppPuzzles.Instance.CurrentGameMode = gameMode;
-            Managers.ScenesManager.Instance.FadeAndLoadSceneAddressable("Puzzles_Game");
+            ScenesManager.Instance.FadeAndLoadSceneAddressable("Puzzles_Game");
             ELLEDEX.SoundManager.PlaySound(onClickSound, false);
         }
     }

@@ -177,7 +177,7 @@ namespace RENVOZO.Managers
             }
             else
             {
-                UnityEngine.Debug.LogError("Could not retrieve DrawingsData addressable!");
+                UnityEngine.Debug.LogError("Could not retrieve PuzzlesData addressable!");
             }
 
             // Notifies listeners whether or not the load succeeded, so they must not assume

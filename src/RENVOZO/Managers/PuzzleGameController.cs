@@ -148,7 +148,7 @@ namespace RENVOZO.Managers
 
             // Assumes an exclusive upper bound, giving 0 or 1; the branches for 2 and 3 would then
             // not run.
-            int randomAnim = DataManager.GetRandomRange(0, 2);
+            int randomAnim = DataManager.GetRandomRange(0, 4);
 
             if (randomAnim == 0)
             {
@@ -218,7 +218,7 @@ namespace RENVOZO.Managers
             // Gives the effects two seconds before the scene fade back to the selection menu.
             yield return new WaitForSeconds(2f);
 
-            ScenesManager.Instance.FadeAndLoadScene("Puzzles_Selection_Menu");
+            ScenesManager.Instance.FadeAndLoadSceneAddressable("Puzzles_Selection_Menu");
         }
 
         private void InstantiatePuzzleAndStartGameOnFinished()
@@ -467,6 +467,7 @@ namespace RENVOZO.Managers
             {
                 m_piecesOutsideDeck[0].transform.position = lastTakenPosition;
                 m_piecesOutsideDeck[0].deckPosition = lastTakenPosition;
+                m_piecesOutsideDeck[0].gameObject.SetActive(true);
                 m_piecesOutsideDeck[0].SetSmall();
                 m_piecesOutsideDeck.RemoveAt(0);
             }

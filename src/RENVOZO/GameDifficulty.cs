@@ -1,0 +1,9 @@
+namespace RENVOZO
+{
+    public enum GameDifficulty
+    {
+        Easy,
+        Medium,
+        Hard
+    }
+}
