@@ -148,7 +148,7 @@ namespace RENVOZO.Managers
 
             // Assumes an exclusive upper bound, giving 0 or 1; the branches for 2 and 3 would then
             // not run.
-            int randomAnim = DataManager.GetRandomRange(0, 4);
+            int randomAnim = DataManager.GetRandomRange(0, 2);
 
             if (randomAnim == 0)
             {
@@ -218,7 +218,7 @@ namespace RENVOZO.Managers
             // Gives the effects two seconds before the scene fade back to the selection menu.
             yield return new WaitForSeconds(2f);
 
-            ScenesManager.Instance.FadeAndLoadSceneAddressable("Puzzles_Selection_Menu");
+            ScenesManager.Instance.FadeAndLoadScene("Puzzles_Selection_Menu");
         }
 
         private void InstantiatePuzzleAndStartGameOnFinished()
@@ -280,7 +280,7 @@ namespace RENVOZO.Managers
             {
                 // On load failure the player is sent back to the selection menu instead of staying
                 // in an empty scene.
-                ScenesManager.Instance.FadeAndLoadSceneAddressable("Puzzles_Selection_Menu");
+                ScenesManager.Instance.FadeAndLoadScene("Puzzles_Selection_Menu");
                 
                 Debug.LogError("game could not be initialized because addressable was not found!");
             }
