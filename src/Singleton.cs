@@ -27,10 +27,15 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
             return;
         }
 
+        // Managers started through Init outlive scene loads.
         T existing = FindObjectOfType<T>();
         if (existing != null)
         {
             m_instance = existing;
+            if (existing.transform.parent == null)
+            {
+                DontDestroyOnLoad(existing.gameObject);
+            }
             return;
         }
 
@@ -38,6 +43,10 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
         if (parent != null)
         {
             singletonObject.transform.SetParent(parent, false);
+        }
+        else
+        {
+            DontDestroyOnLoad(singletonObject);
         }
         singletonObject.AddComponent<T>();
     }
@@ -52,7 +61,9 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
 
         m_instance = (T)this;
 
-        if (transform.parent == null)
+        // The apps' game managers outlive scene loads too; a singleton that belongs to one scene
+        // goes with it.
+        if (transform.parent == null && this is ELLEDEX.Interfaces.IGameManagerApp)
         {
             DontDestroyOnLoad(gameObject);
         }

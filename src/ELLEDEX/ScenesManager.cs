@@ -39,13 +39,15 @@ namespace ELLEDEX
         public bool IsLoadingScene { get; private set; }
         public bool IsFading { get; private set; }
 
+        private Scene m_managersScene;
         private CanvasGroup m_fadeGroup;
         private UnityAction m_onSplashScreenFinished;
         private Coroutine m_fadeCoroutine;
 
         protected override void OnAwake()
         {
-            LoadedFromManagerScene = SceneManager.GetActiveScene().name.EndsWith(kManagersSceneSuffix);
+            m_managersScene = SceneManager.GetActiveScene();
+            LoadedFromManagerScene = m_managersScene.name.EndsWith(kManagersSceneSuffix);
 
             GameObject fadeObject = new GameObject("FadeCanvas", typeof(RectTransform));
             fadeObject.transform.SetParent(transform, false);
@@ -124,7 +126,7 @@ namespace ELLEDEX
         }
 
         /// <summary>
-        /// Fades to black, unloads the scenes shown (destroyPrevScene), releases the loaded
+        /// Fades to black, unloads the scenes shown but the managers' one (destroyPrevScene), releases the loaded
         /// addressable assets that are not persistent (releaseLoadedAssets), loads the scene and
         /// fades back in unless the new scene does it itself (fadeOutWhenLoaded false).
         /// A call while a scene is loading is ignored.
@@ -158,7 +160,11 @@ namespace ELLEDEX
                 List<Scene> shown = new List<Scene>();
                 for (int i = 0; i < SceneManager.sceneCount; i++)
                 {
-                    shown.Add(SceneManager.GetSceneAt(i));
+                    // the managers' scene holds the shared overlays and stays
+                    if (SceneManager.GetSceneAt(i) != m_managersScene)
+                    {
+                        shown.Add(SceneManager.GetSceneAt(i));
+                    }
                 }
                 for (int i = 0; i < shown.Count; i++)
                 {

@@ -425,7 +425,8 @@ namespace UnityEngine
             foreach (Behaviour b in snapshot)
             {
                 MonoBehaviour mb = b as MonoBehaviour;
-                if (mb != null && !b.m_Started && b.m_Awoken && b.isActiveAndEnabled)
+                // an object destroyed before its first frame (say in Awake) never starts
+                if (mb != null && !b.m_Started && b.m_Awoken && b.isActiveAndEnabled && !b.m_DestroyQueued && !b.gameObject.m_DestroyQueued)
                 {
                     b.m_Started = true;
                     CallStartOrMessage(mb, "Start");
