@@ -233,7 +233,7 @@ namespace JALRITO
             // Content not yet downloaded waits for an online check first, and the preload starts
             // only when that check calls back.
             if(!isDownloaded)
-                StartCoroutine(WWWUtility.GetIfIsOnline(true, PreloadDependenciesAndOpenScene, null));
+                StartCoroutine(WWWUtility.GetIfIsOnline(true, PreloadDependenciesAndOpenScene, CancelLoadingAndCloseCanvas));
             else
                 PreloadDependenciesAndOpenScene();
         }
