@@ -2,54 +2,62 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Places this object's active children on a grid of cells: along the scroll axis from startPadding
-/// on, `lines` cells across it, or centred on this object when centerLayout is set.
+/// Lays the active children of its RectTransform in one row (or one column going down), one
+/// cellSize plus spacing apart: the first centred half a cell after startPadding, or, with
+/// centerLayout, the whole row centred on this object. The RectTransform is sized to span them.
 /// </summary>
+[RequireComponent(typeof(RectTransform))]
 public class BasicGridLayout : MonoBehaviour
 {
-	public Vector2 cellSize = new Vector2(100f, 100f);
-	public Vector2 spacing = Vector2.zero;
-	public bool horizontal = true;
-	[Tooltip("Number of cells across the scroll axis")]
-	public int lines = 1;
-	public float startPadding;
-	public bool centerLayout;
+    public bool horizontal = true;
+    public Vector2 cellSize = new Vector2(200f, 200f);
+    public float spacing = 0f;
+    public float startPadding = 0f;
+    public bool centerLayout = false;
+    public bool placeOnStart = true;
 
-	public void PlaceChildElements()
-	{
-		List<RectTransform> children = new List<RectTransform>();
-		for (int i = 0; i < transform.childCount; i++)
-		{
-			RectTransform child = transform.GetChild(i) as RectTransform;
-			if (child != null && child.gameObject.activeSelf)
-			{
-				children.Add(child);
-			}
-		}
+    void Start()
+    {
+        if (placeOnStart)
+        {
+            PlaceChildElements();
+        }
+    }
 
-		int perLine = Mathf.Max(1, lines);
-		int steps = (children.Count + perLine - 1) / perLine;
-		Vector2 step = cellSize + spacing;
-		// With centerLayout the grid's middle sits on this object's pivot; otherwise it starts at
-		// startPadding from it.
-		float along = centerLayout ? -(steps * (horizontal ? step.x : step.y) - (horizontal ? spacing.x : spacing.y)) / 2f : startPadding;
-		float across = -(perLine * (horizontal ? step.y : step.x) - (horizontal ? spacing.y : spacing.x)) / 2f;
+    public void PlaceChildElements()
+    {
+        List<RectTransform> children = new List<RectTransform>();
+        foreach (Transform child in transform)
+        {
+            RectTransform rectChild = child as RectTransform;
+            if (rectChild != null && child.gameObject.activeSelf)
+            {
+                children.Add(rectChild);
+            }
+        }
 
-		for (int i = 0; i < children.Count; i++)
-		{
-			int a = i / perLine;
-			int b = i % perLine;
-			Vector2 position = horizontal
-				? new Vector2(along + a * step.x + cellSize.x / 2f, -(across + b * step.y + cellSize.y / 2f))
-				: new Vector2(across + b * step.x + cellSize.x / 2f, -(along + a * step.y + cellSize.y / 2f));
-			children[i].sizeDelta = cellSize;
-			children[i].anchoredPosition = position;
-		}
-	}
+        float step = (horizontal ? cellSize.x : cellSize.y) + spacing;
+        float span = children.Count * step;
+        float first = centerLayout ? (step - span) / 2f : startPadding + step / 2f;
 
-	public void ResizeAndPlaceChildElements(Vector2 size)
-	{
-		((RectTransform)transform).sizeDelta = size;
-		PlaceChildElements();
-	}
+        for (int i = 0; i < children.Count; i++)
+        {
+            float position = first + i * step;
+            children[i].sizeDelta = cellSize;
+            children[i].anchoredPosition = horizontal ? new Vector2(position, 0f) : new Vector2(0f, -position);
+        }
+
+        RectTransform rectTransform = (RectTransform)transform;
+        float length = centerLayout ? span : span + startPadding;
+        rectTransform.sizeDelta = horizontal ? new Vector2(length, rectTransform.sizeDelta.y) : new Vector2(rectTransform.sizeDelta.x, length);
+    }
+
+    /// <summary>
+    /// Places the children, then gives the RectTransform the size asked for.
+    /// </summary>
+    public void ResizeAndPlaceChildElements(Vector2 size)
+    {
+        PlaceChildElements();
+        ((RectTransform)transform).sizeDelta = size;
+    }
 }
