@@ -14,14 +14,16 @@ using Polyglot;
 public class LocalizedTextMeshProCC : MonoBehaviour, ILocalize
 {
     private TextMeshProUGUI mTextMeshProUGUI;
+    private string mSourceText;
 
     public void OnLocalize()
     {
         if (!mTextMeshProUGUI)
         {
             mTextMeshProUGUI = GetComponent<TextMeshProUGUI>();
+            mSourceText = mTextMeshProUGUI.text;
         }
-        mTextMeshProUGUI.SetText(process(mTextMeshProUGUI.text));
+        mTextMeshProUGUI.SetText(process(mSourceText));
     }
 
     void Start()
@@ -34,7 +36,7 @@ public class LocalizedTextMeshProCC : MonoBehaviour, ILocalize
         var resultString = new StringBuilder(text);
 
         var sb = new StringBuilder();
-        foreach (Match match in Regex.Matches(text, @"\[.*\]"))
+        foreach (Match match in Regex.Matches(text, @"\[.*?\]"))
         {
             sb.Append(match.ToString()).Replace("[", string.Empty).Replace("]", string.Empty);
             resultString.Replace(match.ToString(), Localization.Get(sb.ToString()));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ELLEDEX;
 using ELLEDEX.IAP;
 using ELLEDEX.Interfaces;
+using Firebase.Analytics;
 using Polyglot;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using CR;
+using CR.Managers;
+using ELLEDEX;
+using ELLEDEX.Interfaces;
+using JALRITO.Managers;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Roadworks
+{
+    public class RoadworksTests : EngineTest
+    {
+        private CultureInfo m_culture = CultureInfo.CurrentCulture;
+        private HttpListener m_server;
+        private readonly ConcurrentQueue<string> m_requests = new ConcurrentQueue<string>();
+
+        public override void Dispose()
+        {
+            CultureInfo.CurrentCulture = m_culture;
+            GameManagerJALRITO.SetLocalApp((string)null);
+            Environment.SetEnvironmentVariable("UNITY_WEB_REDIRECT", null);
+            if (m_server != null)
+            {
+                m_server.Close();
+            }
+            base.Dispose();
+        }
+
+        // The managers' scene: camera, the shared panels UIManager finds, and the GameManager.
+        private static void ComposeManagersScene()
+        {
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            Panel<CalculatorVerificationV2>("ParentsVerification", c => c.closeButtons = new Button[0]);
+            Panel<ForParentsMultimenu>("ForParents", f =>
+            {
+                f.getFullVersionButtons = new Button[0];
+                f.newsMenu = Submenu(f.transform);
+                f.aboutMenu = Submenu(f.transform);
+                f.settingsMenu = Submenu(f.transform);
+            });
+            Panel<PopupPanel>("PopupPanel", p => p.cancelButtons = new Button[0]);
+            new GameObject("GameManager").AddComponent<GameManager>();
+        }
+
+        private static T Panel<T>(string name, Action<T> setup) where T : Component
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform));
+            go.SetActive(false);
+            go.AddComponent<Canvas>();
+            go.AddComponent<CanvasGroup>();
+            T panel = go.AddComponent<T>();
+            setup(panel);
+            go.SetActive(true);
+            return panel;
+        }
+
+        private static ForParentsMultimenu.Submenu Submenu(Transform parent)
+        {
+            GameObject go = new GameObject("Menu", typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            return new ForParentsMultimenu.Submenu
+            {
+                menu = (RectTransform)go.transform,
+                button = go.AddComponent<Button>(),
+                titleText = go.AddComponent<Text>(),
+                titleSelectedImage = go.AddComponent<Image>()
+            };
+        }
+
+        // The Roadworks app manager prefab, started as GameManager starts an app.
+        private static GameManagerCR BootRoadworks(Action onInitialized)
+        {
+            ComposeManagersScene();
+            FrameLoop.RunFrames(2);
+            GameObject prefab = EngineAssets.Prefab("Roadworks_GameManager", go => go.AddComponent<GameManagerCR>());
+            IGameManagerApp app = UnityEngine.Object.Instantiate(prefab).GetComponent<IGameManagerApp>();
+            app.AddOnGameInitializedListener(() => onInitialized());
+            app.InitializeGame();
+            if (app.AutoInitializeGame())
+            {
+                app.OnGameInitializedAction();
+            }
+            FrameLoop.RunFrames(5);
+            return (GameManagerCR)app;
+        }
+
+        [Fact]
+        public void Boot_CreatesManagersAndBlocksSceneWhileParentsPanelsShow()
+        {
+            int initialized = 0;
+            GameManagerCR cr = BootRoadworks(() => initialized++);
+
+            Assert.Equal(1, initialized);
+            Assert.Equal("Roadworks", GameManagerJALRITO.LocalAppCode);
+            Assert.Equal(cr.transform, GaManagerRoadworks.Instance.transform.parent);
+            Assert.Equal(cr.transform, TouchManagerCR.Instance.transform.parent);
+            Assert.Equal(cr.transform, BlockingCanvasRoadworksManager.Instance.transform.parent);
+            Assert.Equal(cr.transform, DataRoadworks.Instance.transform.parent);
+            Assert.True(UIManager.Instance.allowSceneColliders);
+
+            UIManager.ParentsVerificationTools.OpenCalculator(() => { }, null);
+            FrameLoop.RunFrames(5);
+            Assert.False(UIManager.Instance.allowSceneColliders);
+            UIManager.Instance.ParentsVerificator.Cancel();
+            FrameLoop.RunFrames(5);
+            Assert.True(UIManager.Instance.allowSceneColliders);
+
+            UIManager.ForParentsTools.Open();
+            FrameLoop.RunFrames(5);
+            Assert.False(UIManager.Instance.allowSceneColliders);
+        }
+
+        [Fact]
+        public void AnalyticsTimers_RoadLevelPausesDuringMinigame()
+        {
+            BootRoadworks(() => { });
+            Debug.Lines.Clear();
+
+            GaManagerRoadworks.StartRoadLevel("road_level_1", LogEventCallback.Finished);
+            FrameLoop.RunSeconds(3f);
+            GaManagerRoadworks.StartMinigameLevel("minigame_dig");
+            FrameLoop.RunSeconds(2f);
+            GaManagerRoadworks.EndMinigameLevel(LogEventCallback.Return);
+            FrameLoop.RunSeconds(1f);
+            GaManagerRoadworks.EndRoadLevel(LogEventCallback.Finished);
+
+            Assert.Contains("[Firebase] event minigame_dig {Time=2, Ended=Return}", Debug.Lines);
+            Assert.Contains("[Firebase] event road_level_1 {Time=4, Ended=0}", Debug.Lines);
+        }
+
+        // Serves the time server's and the online check's answers from 127.0.0.1.
+        private void Serve(string timeAnswer)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            m_server = new HttpListener();
+            m_server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            m_server.Start();
+            new Thread(() =>
+            {
+                while (m_server.IsListening)
+                {
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = m_server.GetContext();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    m_requests.Enqueue(context.Request.Url.PathAndQuery);
+                    bool time = context.Request.Url.AbsolutePath == "/actualtime.cgi";
+                    byte[] body = Encoding.UTF8.GetBytes(time ? timeAnswer : "ok");
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+            Environment.SetEnvironmentVariable("UNITY_WEB_REDIRECT", "http://127.0.0.1:" + port);
+        }
+
+        private static GetCurrentSystemInfo StartSystemInfo(Action callback)
+        {
+            Singleton<GetCurrentSystemInfo>.Init();
+            GetCurrentSystemInfo info = GetCurrentSystemInfo.Instance;
+            info.InitCallback = callback;
+            Assert.True(FrameLoop.RunUntil(() => info.Initialized, 600));
+            FrameLoop.RunFrames(30);
+            return info;
+        }
+
+        [Fact]
+        public void SystemInfo_ReadsServedTimeAndOnlineState()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+            Serve("<timestamp time=\"1500000000000000\" delay=\"1\"/>");
+            int callbacks = 0;
+
+            GetCurrentSystemInfo info = StartSystemInfo(() => callbacks++);
+
+            DateTime served = DateTimeOffset.FromUnixTimeMilliseconds(1500000000000).UtcDateTime.ToLocalTime();
+            Assert.Equal(served, info.remoteDateTime);
+            Assert.Equal(served.Day + "/" + served.Month + "/2017", info.remoteDateString);
+            Assert.Equal("FR", info.localRegion);
+            Assert.Contains("/apps/internet_check.txt", m_requests);
+            Assert.True(GetCurrentSystemInfo.IsOnline());
+            Assert.Equal(1, callbacks);
+        }
+
+        [Fact]
+        public void SystemInfo_UnreachableServers_OfflineWithDeviceDate()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+            int callbacks = 0;
+
+            GetCurrentSystemInfo info = StartSystemInfo(() => callbacks++);
+
+            Assert.False(GetCurrentSystemInfo.IsOnline());
+            Assert.Equal(DateTime.Now.Date, info.remoteDateTime.Date);
+            Assert.Equal(1, callbacks);
+        }
+
+        [Fact]
+        public void SystemInfo_InChina_DoesNotAskTheTimeServer()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("zh-CN");
+            Serve("<timestamp time=\"1500000000000000\" delay=\"1\"/>");
+
+            GetCurrentSystemInfo info = StartSystemInfo(null);
+
+            Assert.Equal("CN", info.localRegion);
+            Assert.Equal(DateTime.Now.Date, info.remoteDateTime.Date);
+            Assert.DoesNotContain("/actualtime.cgi?lzbc=siqm9b", m_requests);
+        }
+
+        [Fact]
+        public void Balloons_FloatOffOneByOneOnlyWhenACarEnters()
+        {
+            GameObject trigger = new GameObject("Balloons");
+            trigger.AddComponent<BoxCollider2D>().isTrigger = true;
+            BalloonsTrigger balloons = trigger.AddComponent<BalloonsTrigger>();
+            balloons.timeToMove = 1f;
+            balloons.tweenSpeed = 0.3f;
+            balloons.targetXSumMinMaxPos = new Vector2(1f, 2f);
+            balloons.targetYMinMaxPos = new Vector2(8f, 10f);
+            for (int i = 0; i < 2; i++)
+            {
+                new GameObject("Balloon" + i).transform.SetParent(trigger.transform, false);
+            }
+
+            GameObject crate = Body("Crate", -3f);
+            crate.GetComponent<Rigidbody2D>().velocity = new Vector2(6f, 0f);
+            FrameLoop.RunSeconds(2f);
+            Assert.True(crate.transform.position.x > 3f);
+            Assert.All(Enumerable.Range(0, 2), i => Assert.Equal(0f, trigger.transform.GetChild(i).position.y));
+
+            GameObject car = Body("Car", -3f);
+            car.AddComponent<WheelJointCarMovement>().motorSpeed = 6f;
+            FrameLoop.RunSeconds(2f);
+            Vector3 first = trigger.transform.GetChild(0).position;
+            Assert.InRange(first.y, 8f, 10f);
+            Assert.InRange(first.x, 1f, 2f);
+            Assert.Equal(0f, trigger.transform.GetChild(1).position.y);
+
+            FrameLoop.RunSeconds(1f);
+            Assert.InRange(trigger.transform.GetChild(1).position.y, 8f, 10f);
+        }
+
+        private static GameObject Body(string name, float x)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.position = new Vector3(x, 0f, 0f);
+            go.AddComponent<Rigidbody2D>().gravityScale = 0f;
+            go.AddComponent<BoxCollider2D>();
+            return go;
+        }
+    }
+}
