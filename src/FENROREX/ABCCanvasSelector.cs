@@ -137,8 +137,8 @@ namespace FENROREX
 
             lettersButton.transform.SetAsLastSibling();
             // Coming last among its siblings draws the selected button on top of the other one.
-            lettersButton.transform.localScale = Constants.Vectors.One * selectedTargetScale;
-            numbersButton.transform.localScale = Constants.Vectors.One;
+            lettersButton.transform.localScale = ELLEDEX.Constants.Vectors.One * selectedTargetScale;
+            numbersButton.transform.localScale = ELLEDEX.Constants.Vectors.One;
             // Both buttons stay disabled until OnLettersAreOnScreen, so a second switch cannot
             // start in the middle of a transition.
             lettersButton.interactable = false;
@@ -257,8 +257,8 @@ namespace FENROREX
             m_tweening = true;
 
             numbersButton.transform.SetAsLastSibling();
-            lettersButton.transform.localScale = Constants.Vectors.One;
-            numbersButton.transform.localScale = Constants.Vectors.One * selectedTargetScale;
+            lettersButton.transform.localScale = ELLEDEX.Constants.Vectors.One;
+            numbersButton.transform.localScale = ELLEDEX.Constants.Vectors.One * selectedTargetScale;
             lettersButton.interactable = false;
             numbersButton.interactable = false;
 

@@ -243,7 +243,7 @@ namespace FENROREX
 
 							// Grows to "value" times unit scale and back, half the time each way.
 							// SetLoops(-1) when looping replaces the two yoyo loops.
-							tweener = trans.DOScale( Constants.Vectors.One * value, time / 2 ).SetLoops( 2, LoopType.Yoyo ).SetEase( Ease.InOutBack ).OnComplete( SetNotPlayingAnimation );
+							tweener = trans.DOScale( ELLEDEX.Constants.Vectors.One * value, time / 2 ).SetLoops( 2, LoopType.Yoyo ).SetEase( Ease.InOutBack ).OnComplete( SetNotPlayingAnimation );
 
 							if ( loop )
 							{
@@ -282,7 +282,7 @@ namespace FENROREX
 
 							// Particles are optional. The scale pulse still runs without them, and
 							// a fixed shake runs alongside it.
-							tweener = trans.DOScale( Constants.Vectors.One * value, time / 2 ).SetLoops( 2, LoopType.Yoyo ).SetEase( Ease.InOutBack ).OnComplete( SetNotPlayingAnimation );
+							tweener = trans.DOScale( ELLEDEX.Constants.Vectors.One * value, time / 2 ).SetLoops( 2, LoopType.Yoyo ).SetEase( Ease.InOutBack ).OnComplete( SetNotPlayingAnimation );
 
 							trans.DOShakeRotation( time, 15, 8, 60, true );
 							break;

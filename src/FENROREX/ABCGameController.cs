@@ -138,7 +138,7 @@ namespace FENROREX
 			{
 				environmentSettings = operation.Result.GetComponent<ABCEnvironmentSettings>();
 				environmentSettings.gameObject.SetActive( true );
-				environmentSettings.transform.position = Constants.Vectors.Zero;
+				environmentSettings.transform.position = ELLEDEX.Constants.Vectors.Zero;
 				environmentSettings.transform.SetParent( transform );
 
 				m_currentCharacter = environmentSettings.character;
@@ -217,7 +217,7 @@ namespace FENROREX
 				{
 					// The local position is zeroed before parenting. SetParent keeps the world
 					// position by default, so the final local position depends on the parent.
-					m_abcShape.transform.localPosition = Constants.Vectors.Zero;
+					m_abcShape.transform.localPosition = ELLEDEX.Constants.Vectors.Zero;
 					m_abcShape.transform.SetParent( transform );
 					m_abcShape.gameObject.SetActive( true );
 

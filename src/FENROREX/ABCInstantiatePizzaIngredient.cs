@@ -28,7 +28,7 @@ namespace FENROREX
 		{
 			spriteRend = GetComponentInChildren<SpriteRenderer>();
 
-			var rndRotation = Constants.Vectors.Zero;
+			var rndRotation = ELLEDEX.Constants.Vectors.Zero;
 			rndRotation.z = DataManager.GetRandomRange( 0, 360 );
 			transform.eulerAngles = rndRotation;
 
@@ -43,7 +43,7 @@ namespace FENROREX
 				// The sprite starts startDistance along the root's random facing and flies in. The
 				// fade takes a third of the time, for example 0.17 s of 0.5 s.
 				spriteRend.transform.localPosition = transform.right * startDistance;
-				spriteRend.color = Constants.Colors.Invisible;
+				spriteRend.color = ELLEDEX.Constants.Colors.Invisible;
 
 				spriteRend.DOFade( 1, startTweenTime / 3 ).SetEase( Ease.InOutSine );
 				spriteRend.transform.DOLocalMove( randomPos, startTweenTime ).SetEase( Ease.InOutSine );
@@ -51,7 +51,7 @@ namespace FENROREX
 			}
 			else
 			{
-				spriteRend.transform.position = randomPos;
+				spriteRend.transform.localPosition = randomPos;
 			}
 		}
 

@@ -88,7 +88,7 @@ namespace FENROREX
             currentConnectorIndex = 0;
             shapeFinished = false;
             numberOfPathPoints = 0;
-            m_lastInstantiationPoint = Constants.Vectors.Zero;
+            m_lastInstantiationPoint = ELLEDEX.Constants.Vectors.Zero;
 
             m_lastInstance = null;
             m_followParticles = null;
@@ -680,7 +680,7 @@ namespace FENROREX
             m_lastInstance.transform.eulerAngles = new Vector3(0, 0, DataManager.GetRandomRange(0, 360));
             // Scale picks a whole percent between the min and max, e.g. 0.8 to 1.2 picks from 80
             // to 120 and divides by 100.
-            m_lastInstance.transform.localScale = Constants.Vectors.One * (DataManager.GetRandomRange((int)(100 * shapeMaxMinScale.x), (int)(100 * shapeMaxMinScale.y)) / 100f);
+            m_lastInstance.transform.localScale = ELLEDEX.Constants.Vectors.One * (DataManager.GetRandomRange((int)(100 * shapeMaxMinScale.x), (int)(100 * shapeMaxMinScale.y)) / 100f);
             m_lastInstance.transform.SetParent(currentConnector.instantiationParent);
 
             m_lastInstantiationPoint = worldPos;

@@ -266,6 +266,7 @@ namespace FENROREX {
             public void StartFeedback()
         {
             playingFeedback = true;        
+            m_lastPlayingFeedback = false;
         }
 
         /// <summary>
