@@ -209,6 +209,7 @@ public class PopupPanelTools
 
     public void OpenNotificationMessagePanel(MessageNotificationElement element)
     {
+        PopupPanel.gameObject.SetActive(true);
         CloseMainPanel();
 
         PopupPanel.SetMessageNotificationPanel(element);

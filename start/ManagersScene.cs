@@ -133,6 +133,8 @@ namespace Start
             message.checkButton = ButtonWithText(mp, "Check");
             message.checkButtonText = message.checkButton.GetComponentInChildren<Text>();
             popup.messageNotificationPanel = message;
+            // the message's close button closes the popup like the other cancel buttons
+            popup.cancelButtons = new[] { popup.cancelButtons[0], message.closeButton };
             root.SetActive(true);
             return popup;
         }

@@ -259,6 +259,7 @@ namespace ELLEDEX
                     // Errors are only logged; a failed write means the message can be shown again
                     // on the next run.
                     System.IO.File.WriteAllText(path, idsText, System.Text.Encoding.ASCII);
+                    m_readIds = idsText.Split(',');
                     Log("file saved in path: " + path);
                 }
                 catch (System.Exception e)

@@ -313,12 +313,13 @@ namespace ELLEDEX
                     // A local container points at a file path that must be turned into a loadable
                     // URL first; a remote link is already a full URL.
                     string fullPath = isLocal ? WWWUtility.GetLocalFilePath(m_localizationFileLink) : m_localizationFileLink;
-                    // The localization download runs on its own and can finish after OnJsonRead
-                    // has already built the panel, so thumbnail keys looked up there may still
-                    // hold the previous translations.
+                    // The list is read once the texts are imported, so the panel's rows and the
+                    // thumbnail keys get the new translations.
                     WWWUtility.DownloadTextAsync(fullPath, (result) =>
                     {
                         LocalizationImporter.ImportTextFile(result, LocalizationAssetFormat.TSV);
+                        Checked = true;
+                        OnJsonRead();
                         //Save
                         if (!isLocal)
                         {
@@ -330,7 +331,8 @@ namespace ELLEDEX
                         {
                             ConsoleProDebug.LogToFilter("Localization file saved in: " + localLocalizationUrl, LogFilters.Player);
                         }
-                    });
+                    }, () => { Checked = true; OnJsonRead(); });
+                    return;
                 }
             }
             else
