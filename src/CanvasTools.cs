@@ -58,6 +58,18 @@ public class CanvasTools : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// Draws the panel above the scene's canvases, as UIManager does for the shared overlays.
+    /// </summary>
+    protected void SetSortingOrder()
+    {
+        Canvas canvas = GetComponent<Canvas>();
+        if (canvas != null)
+        {
+            canvas.sortingOrder = 10;
+        }
+    }
+
     protected bool UIManagerInstance()
     {
         return Singleton<UIManager>.Instance != null;

@@ -126,7 +126,7 @@ namespace CU
             this.play = play;
         }
 
-        public void PauseParallaxXTime(float time)
+        public void PauseParallaxXTime(float time = 0.1f)
         {
             PlayParallax(false);
             pausedTimeToWait = time;

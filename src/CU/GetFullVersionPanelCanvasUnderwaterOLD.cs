@@ -1,4 +1,5 @@
 using CU.IAP;
+using CU.Manager;
 using ELLEDEX;
 using ELLEDEX.IAP;
 using ELLEDEX.Interfaces;

@@ -407,6 +407,7 @@ namespace CU
             TouchManager.RemoveTouchListener(this);
             SoundManager.StopLoopSound(m_SMMotorSound, true);
             ScenesManager.OnSceneLoaded -= OnSceneLoaded;
+            ScenesManager.OnBeforeSceneUnloaded -= OnBeforeSceneUnloaded;
         }
 
         #region API
@@ -613,7 +614,7 @@ namespace CU
         void OnTopScreenEnteredCallback()
         {
             if (Manager.PlayerControllerUnderwater.Animation && Manager.PlayerControllerUnderwater.Animation.TopWave)
-                Manager.PlayerControllerUnderwater.Animation.TopWave.ShowWave();
+                Manager.PlayerControllerUnderwater.Animation.TopWave.ShowWave(true);
         }
         void OnTopScreenExitCallback()
         {

@@ -5,6 +5,7 @@ using Spine;
 using Spine.Unity;
 using UnityEngine.Events;
 using CU.Manager;
+using ELLEDEX;
 
 namespace CU
 {
@@ -426,7 +427,7 @@ namespace CU
             }
 
             //set triggers
-            tmpGO = CreateOrGetGOAndPlaceAsChild("triggers", skeletonAnimation.transform);
+            tmpGO = CreateOrGetGOAndPlaceAsChild("triggers", thisSkeletonAnimation.transform);
 
             CircleCollider2D cc2d = null;
             if (isActive)
@@ -681,7 +682,7 @@ namespace CU
 
             if (onThisSecondaryAnimationStarted != null)
             {
-                (onThisSecondaryAnimationStarted)(transform.position);
+                onThisSecondaryAnimationStarted(transform.position);
             }
 
             if (instantiateObject)

@@ -1,9 +1,11 @@
+using CU;
 using ELLEDEX;
 using ELLEDEX.Functions;
 using ELLEDEX.Interfaces;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.ResourceManagement.AsyncOperations;
+using Manager = CU.Manager;
 
 namespace DORVEVO
 {
@@ -249,7 +251,7 @@ namespace DORVEVO
                 tutorialFinger.color = m_tutorialColor;
 
                 // trail
-                m_trailColor.a = Mathf.Min(m_tutorialColor.a, Functions.Math.NormalizeRange(Vector2.Distance(tutorialFinger.transform.position, targetPosition), 0.5f, 5f, true));
+                m_trailColor.a = Mathf.Min(m_tutorialColor.a, ELLEDEX.Functions.Math.NormalizeRange(Vector2.Distance(tutorialFinger.transform.position, targetPosition), 0.5f, 5f, true));
                 tutorialTrail.startColor = m_trailColor;
             }
         }

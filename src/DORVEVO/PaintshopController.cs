@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using DORVEVO.Manager;
+using CU;
+using CU.Manager;
 using ELLEDEX;
 
 // PaintshopController: Main controller of the PAINTSHOP.cs. 

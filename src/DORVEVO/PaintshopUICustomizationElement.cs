@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DORVEVO.Manager;
+using CU;
+using CU.Manager;
 using ELLEDEX;
 using DG.Tweening;
 

@@ -311,11 +311,12 @@ namespace ELLEDEX
             m_source.Play();
         }
 
-        public void SetTargetValues(float volume, float pitch, float fadeStep)
+        public SMLoopSound SetTargetValues(float volume, float pitch, float fadeStep)
         {
             m_targetVolume = volume;
             m_targetPitch = pitch;
             m_fadeStep = fadeStep;
+            return this;
         }
 
         public void SetTargetVolume(float volume)

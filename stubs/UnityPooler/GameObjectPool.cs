@@ -38,7 +38,7 @@ namespace UnityPooler
             {
                 GameObject copy = NewCopy(prefab);
                 Store(copy);
-                pool.Push(copy);
+                PushOnce(pool, copy);
             }
         }
 
@@ -83,7 +83,16 @@ namespace UnityPooler
                 return;
             }
             Store(obj);
-            pool.Push(obj);
+            PushOnce(pool, obj);
+        }
+
+        /// <summary>A copy's OnDisable may release it again while it is being stored; it is kept once.</summary>
+        static void PushOnce(Stack<GameObject> pool, GameObject copy)
+        {
+            if (!pool.Contains(copy))
+            {
+                pool.Push(copy);
+            }
         }
 
         static Stack<GameObject> PoolOf(GameObject prefab)

@@ -1,3 +1,4 @@
+using DORVEVO;
 using UnityEngine;
 using UnityEngine.Events;
 
