@@ -249,15 +249,17 @@ public class PopupPanel : MonoBehaviour
 
         if (useLongButton)
         {
+            imagePlusTextPanel.longButton.onClick.RemoveAllListeners();
             imagePlusTextPanel.longButton.onClick.AddListener(onButtonClicked);
             imagePlusTextPanel.shortButton.onClick.RemoveAllListeners();
-            imagePlusTextPanel.longButton.GetComponentInChildren<Text>().text = LocalizedText(buttonTextID);
+            imagePlusTextPanel.longButton.GetComponentInChildren<Text>(true).text = LocalizedText(buttonTextID);
         }
         else
         {
+            imagePlusTextPanel.shortButton.onClick.RemoveAllListeners();
             imagePlusTextPanel.shortButton.onClick.AddListener(onButtonClicked);
             imagePlusTextPanel.longButton.onClick.RemoveAllListeners();
-            imagePlusTextPanel.shortButton.GetComponentInChildren<Text>().text = LocalizedText(buttonTextID);
+            imagePlusTextPanel.shortButton.GetComponentInChildren<Text>(true).text = LocalizedText(buttonTextID);
         }
 
         // Only one of the two buttons is ever visible.
@@ -391,7 +393,7 @@ public class PopupPanel : MonoBehaviour
 
                 if (!string.IsNullOrEmpty(pages[i].topButtonLocKey))
                 {
-                    Text buttonText = lastButton.GetComponentInChildren<Text>();
+                    Text buttonText = lastButton.GetComponentInChildren<Text>(true);
                     if (buttonText)
                         buttonText.text = Polyglot.Localization.Get(pages[i].topButtonLocKey);
                 }
@@ -417,7 +419,7 @@ public class PopupPanel : MonoBehaviour
 
             if (!string.IsNullOrEmpty(pages[0].topButtonLocKey))
             {
-                Text buttonText = messageNotificationPanel.topButtonPrefab.GetComponentInChildren<Text>();
+                Text buttonText = messageNotificationPanel.topButtonPrefab.GetComponentInChildren<Text>(true);
                 if (buttonText)
                     buttonText.text = Polyglot.Localization.Get(pages[0].topButtonLocKey);
             }

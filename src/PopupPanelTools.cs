@@ -83,6 +83,7 @@ public class PopupPanelTools
     {
         panelOpened = true;
 
+        PopupPanel.gameObject.SetActive(true);
         PopupPanel.background.gameObject.SetActive(true);
         PopupPanel.parentCanvas.gameObject.SetActive(true);
         PopupPanel.positionCanvas.gameObject.SetActive(true);

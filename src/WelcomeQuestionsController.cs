@@ -70,7 +70,7 @@ public class WelcomeQuestionsController : MonoBehaviour {
         // Returning users see their saved answers; a negative saved age is left unset.
         if(DataManager.UserInfo.Answered)
         {
-            selectedData = DataManager.UserInfo;
+            selectedData = UserData.FromPlayerPrefs();
             if (selectedData.Gender != UserData.Genre.none)
             {
                 SetGender(selectedData.Gender, true);

@@ -8,7 +8,7 @@ namespace Start
     /// <summary>
     /// The managers' scene as the Unity project holds it: the camera, the GameManager and the
     /// shared overlays UIManager finds there (the popup panel, the parents' calculator and the
-    /// parents' menu with its news panel), composed with the game's own classes.
+    /// parents' menu with its news panel and settings page), composed with the game's own classes.
     /// </summary>
     public static class ManagersScene
     {
@@ -72,6 +72,7 @@ namespace Start
             popup.backCoolStuff = Rect(p, "BackCoolStuff").gameObject;
             popup.frontCoolStuff = Rect(p, "FrontCoolStuff").gameObject;
             popup.waitingMango = Child<Image>(t, "WaitingMango");
+            popup.waitingMango.gameObject.AddComponent<CanvasGroup>();
             popup.baseWhiteBackgroundImage = Child<Image>(p, "WhiteBackground");
             popup.zoomingPanels = new RectTransform[0];
             popup.cancelButtons = new[] { ButtonWithText(p, "CloseButton") };
@@ -81,7 +82,7 @@ namespace Start
             popup.titleInfo.topOrange = Rect(p, "TopOrange");
             popup.titleInfo.bottomWhite = Rect(p, "BottomWhite");
             popup.titleInfo.animationsParent = Rect(p, "TitleAnimations");
-            popup.titleInfo.birdAnimation = Child<PopupBaseAnimation>(popup.titleInfo.animationsParent, "Bird");
+            popup.titleInfo.birdAnimation = ComposeBird(popup.titleInfo.animationsParent);
             popup.titleInfo.taupeAnimation = Child<PopupBaseAnimation>(popup.titleInfo.animationsParent, "Taupe");
 
             PopupPanel.ImagePlusTextPanel image = new PopupPanel.ImagePlusTextPanel();
@@ -124,7 +125,10 @@ namespace Start
             message.extraOrangeTopPanel = Rect(mp, "ExtraOrangeTop").gameObject;
             message.extraPaddingForButtonsBackground = Rect(mp, "ExtraPadding").gameObject;
             message.topButtonsParent = Rect(mp, "TopButtons");
-            message.topButtonPrefab = ButtonWithText(mp, "TopButtonPrefab");
+            // a page tab: its first child is the selected mark, then its label
+            message.topButtonPrefab = Child<Button>(message.topButtonsParent, "TopButtonPrefab");
+            Child<Image>(message.topButtonPrefab.transform, "Checked");
+            Child<Text>(message.topButtonPrefab.transform, "Text");
             message.topButtonPrefab.gameObject.SetActive(false);
             message.pageButtonsParent = Rect(mp, "PageButtons");
             message.closeButton = ButtonWithText(mp, "Close");
@@ -134,6 +138,20 @@ namespace Start
             popup.messageNotificationPanel = message;
             root.SetActive(true);
             return popup;
+        }
+
+        static BirdPopupAnimation ComposeBird(Transform parent)
+        {
+            BirdPopupAnimation bird = Child<BirdPopupAnimation>(parent, "Bird");
+            bird.targetPosition = Rect(bird.transform, "Target");
+            bird.birdParent = Rect(bird.transform, "BirdParent");
+            bird.birdButton = Child<Button>(bird.birdParent, "BirdButton");
+            bird.birdBody = Rect(bird.birdParent, "Body");
+            bird.leftWing = Rect(bird.birdBody, "LeftWing");
+            bird.rightWing = Rect(bird.birdBody, "RightWing");
+            bird.talkingBox = Rect(bird.birdParent, "TalkingBox");
+            bird.heart = Rect(bird.talkingBox, "Heart");
+            return bird;
         }
 
         public static CalculatorVerificationV2 ComposeCalculator()
@@ -175,6 +193,9 @@ namespace Start
             forParents.newsMenu = Submenu(root.transform, "News");
             forParents.aboutMenu = Submenu(root.transform, "About");
             forParents.settingsMenu = Submenu(root.transform, "Settings");
+            ForParentsSettingsController settings = Child<ForParentsSettingsController>(forParents.settingsMenu.menu, "SettingsPage");
+            settings.openOnBoardingButton = ButtonWithText(settings.transform, "OpenOnBoarding");
+            settings.openStartSurveyButton = ButtonWithText(settings.transform, "OpenStartSurvey");
 
             NewsUIController news = Child<NewsUIController>(forParents.newsMenu.menu, "NewsPanel");
             news.scroller = Child<ScrollRect>(news.transform, "Scroll");

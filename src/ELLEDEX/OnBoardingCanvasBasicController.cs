@@ -31,9 +31,6 @@ namespace ELLEDEX
 
         void Start()
         {
-            // Starting below zero makes the first page stay up longer: with 4.5 and 3.0 the first
-            // switch comes after 7.5 seconds.
-            m_time -= startExtraTime;
        
             if(closeButtons != null)
             {
@@ -71,6 +68,10 @@ namespace ELLEDEX
             }
 
             SelectOnBoardingPage(pages[0]);
+
+            // Starting below zero makes the first page stay up longer: with 4.5 and 3.0 the first
+            // switch comes after 7.5 seconds.
+            m_time -= startExtraTime;
 
             // Only page 0 fades in; the rest start hidden with their text in the unselected
             // colour.

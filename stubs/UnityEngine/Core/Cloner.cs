@@ -237,6 +237,14 @@ namespace UnityEngine
             }
             if (t.IsValueType)
             {
+                // a struct's references into the hierarchy point into the clone (value is a fresh box)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (!f.IsInitOnly && typeof(Object).IsAssignableFrom(f.FieldType))
+                    {
+                        f.SetValue(value, CopyValue(f.GetValue(value), f.FieldType, map, depth + 1));
+                    }
+                }
                 return value;
             }
             if (t.GetCustomAttributes(typeof(SerializableAttribute), false).Length > 0 && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
