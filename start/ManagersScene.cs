@@ -132,9 +132,9 @@ namespace Start
             message.topButtonPrefab.gameObject.SetActive(false);
             message.pageButtonsParent = Rect(mp, "PageButtons");
             message.closeButton = ButtonWithText(mp, "Close");
-            message.closeButtonText = message.closeButton.GetComponentInChildren<Text>();
+            message.closeButtonText = message.closeButton.GetComponentInChildren<Text>(true);
             message.checkButton = ButtonWithText(mp, "Check");
-            message.checkButtonText = message.checkButton.GetComponentInChildren<Text>();
+            message.checkButtonText = message.checkButton.GetComponentInChildren<Text>(true);
             popup.messageNotificationPanel = message;
             // the message's close button closes the popup like the other cancel buttons
             popup.cancelButtons = new[] { popup.cancelButtons[0], message.closeButton };

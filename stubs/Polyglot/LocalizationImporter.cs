@@ -17,6 +17,11 @@ namespace Polyglot
     {
         static readonly Dictionary<string, List<string>> s_LanguageStrings = new Dictionary<string, List<string>>();
 
+        internal static void Reset()
+        {
+            s_LanguageStrings.Clear();
+        }
+
         public static void ImportTextFile(string text, LocalizationAssetFormat format)
         {
             if (string.IsNullOrEmpty(text))

@@ -60,6 +60,8 @@ namespace UnityEngine
             Physics2D.ResetSettings();
             AudioListener.Reset();
             UnityEngine.Purchasing.StandInStore.Reset();
+            Polyglot.LocalizationImporter.Reset();
+            Application.OpenedUrls.Clear();
             Exceptions.Clear();
             Debug.Lines.Clear();
         }

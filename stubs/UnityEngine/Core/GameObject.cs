@@ -244,6 +244,14 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             List<Component> result = new List<Component>();
+            for (Transform p = m_Transform.parent; p != null && !includeInactive; p = p.parent)
+            {
+                // an inactive parent hides everything below it
+                if (!p.gameObject.m_ActiveSelf)
+                {
+                    return result.ToArray();
+                }
+            }
             CollectInChildren(type, includeInactive, result);
             return result.ToArray();
         }
