@@ -29,6 +29,15 @@ namespace ELLEDEX
         private ITouchDraggable m_dragged;
         private Vector3 m_dragOffset;
 
+        /// <summary>
+        /// The listeners whose objects still exist (a destroyed one that never removed itself is dropped).
+        /// </summary>
+        private static ITouchLong[] LiveListeners()
+        {
+            m_longListeners.RemoveAll(l => l is Object && !(Object)l);
+            return m_longListeners.ToArray();
+        }
+
         public static void AddTouchListener(ITouchLong listener)
         {
             if (!m_longListeners.Contains(listener))
@@ -51,7 +60,7 @@ namespace ELLEDEX
             {
                 m_longTouchEnded = true;
                 Vector3 world = ScreenToWorld(m_lastScreenPos);
-                foreach (ITouchLong listener in m_longListeners.ToArray())
+                foreach (ITouchLong listener in LiveListeners())
                 {
                     listener.OnTouchEnded(world, m_screenVelocity.x, m_screenVelocity.y);
                 }
@@ -161,7 +170,7 @@ namespace ELLEDEX
                 }
             }
 
-            foreach (ITouchLong listener in m_longListeners.ToArray())
+            foreach (ITouchLong listener in LiveListeners())
             {
                 listener.OnTouchBegan(world);
             }
@@ -194,7 +203,7 @@ namespace ELLEDEX
 
             if (!m_longTouchEnded)
             {
-                foreach (ITouchLong listener in m_longListeners.ToArray())
+                foreach (ITouchLong listener in LiveListeners())
                 {
                     listener.OnTouchUpdated(world);
                 }
@@ -227,7 +236,7 @@ namespace ELLEDEX
             if (!m_longTouchEnded)
             {
                 m_longTouchEnded = true;
-                foreach (ITouchLong listener in m_longListeners.ToArray())
+                foreach (ITouchLong listener in LiveListeners())
                 {
                     listener.OnTouchEnded(world, m_screenVelocity.x, m_screenVelocity.y);
                 }
