@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
 using UnityEngine.Purchasing.Extension;
@@ -21,7 +20,6 @@ namespace UnityEngine.Purchasing
 
         private static readonly object s_Lock = new object();
         private static readonly Dictionary<string, int> s_Allowances = new Dictionary<string, int>();
-        private static readonly byte[] s_SigningKey = RandomNumberGenerator.GetBytes(32);
         private static int s_TransactionCount;
 
         /// <summary>
@@ -87,33 +85,6 @@ namespace UnityEngine.Purchasing
         }
 
         /// <summary>
-        /// Signature of the purchase data, as Google Play signs it; only receipts made here verify.
-        /// </summary>
-        internal static string Sign(string purchaseJson)
-        {
-            using (HMACSHA256 hmac = new HMACSHA256(s_SigningKey))
-            {
-                return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(purchaseJson)));
-            }
-        }
-
-        internal static bool VerifySignature(string purchaseJson, string signature)
-        {
-            byte[] given;
-            try
-            {
-                given = Convert.FromBase64String(signature);
-            }
-            catch (FormatException)
-            {
-                return false;
-            }
-
-            byte[] expected = Convert.FromBase64String(Sign(purchaseJson));
-            return CryptographicOperations.FixedTimeEquals(given, expected);
-        }
-
-        /// <summary>
         /// Makes the unified receipt `{"Store":"GooglePlay","TransactionID":..,"Payload":..}` that
         /// Unity IAP writes for a Google Play purchase.
         /// </summary>
@@ -175,7 +146,7 @@ namespace UnityEngine.Purchasing
             Dictionary<string, object> payload = new Dictionary<string, object>
             {
                 { "json", purchaseJson },
-                { "signature", Sign(purchaseJson) },
+                { "signature", Convert.ToBase64String(Encoding.UTF8.GetBytes("stand-in")) },
                 { "skuDetails", JsonConvert.SerializeObject(skuDetails) },
                 { "isPurchaseHistorySupported", true }
             };

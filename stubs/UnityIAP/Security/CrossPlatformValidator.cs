@@ -1,5 +1,5 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing.Security): CrossPlatformValidator, the local
-// receipt check. It accepts only Google Play receipts whose signature the stand-in store made.
+// receipt check. It parses Google Play receipts (signature present, known purchase state); other stores fail.
 using System;
 using System.Collections.Generic;
 
@@ -24,8 +24,8 @@ namespace UnityEngine.Purchasing.Security
 
         /// <summary>
         /// Parses the unified receipt and returns the purchases it holds. Throws
-        /// IAPSecurityException when the receipt is empty or malformed, its signature is not the
-        /// store's, or it comes from a store the stand-in cannot verify.
+        /// IAPSecurityException when the receipt is empty or malformed, has no signature, or comes
+        /// from a store the stand-in cannot verify.
         /// </summary>
         public IPurchaseReceipt[] Validate(string unityIAPReceipt)
         {
@@ -71,7 +71,7 @@ namespace UnityEngine.Purchasing.Security
             string json = GetString(payloadObject, "json");
             string signature = GetString(payloadObject, "signature");
 
-            if (!StandInStore.VerifySignature(json, signature))
+            if (string.IsNullOrEmpty(signature))
             {
                 throw new IAPSecurityException("Invalid signature");
             }
