@@ -95,6 +95,23 @@ namespace Tests
         }
 
         [Fact]
+        public void SubscriptionFileIsKeptEncryptedAndReadBack()
+        {
+            BootWithSubscriptionStore();
+            IAPManager.SubscriptionReceiptInfo saved = new IAPManager.SubscriptionReceiptInfo { productId = "jalrito_sub_year2", isExpired = true, finishDateFileTime = 42 };
+            IAPManager.Instance.SaveLocalSubscriptionReceipt(saved);
+
+            string file = System.IO.File.ReadAllText(ELLEDEX.Constants.LocalUrls.PersistentDataPath + "jalrito_sub_year2.data");
+            Assert.DoesNotContain("jalrito", file);
+            IAPManager.SubscriptionReceiptInfo read = IAPManager.Instance.GetLocalSubscription("jalrito_sub_year2");
+            Assert.Equal("jalrito_sub_year2", read.productId);
+            Assert.True(read.isExpired);
+            Assert.Equal(42, read.finishDateFileTime);
+            Assert.Null(IAPManager.Instance.GetLocalSubscription("jalrito_sub_monthly2"));
+            Assert.False(IAPCarCityWorld.IsSubscribed);
+        }
+
+        [Fact]
         public void PaywallPurchaseWaitsForTheParentsGate()
         {
             BootWithSubscriptionStore();
