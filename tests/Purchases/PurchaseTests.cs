@@ -72,11 +72,17 @@ namespace Tests
             IAPManager.AddOnProductBoughtListener(new Listener { Calls = calls, Name = "late", Priority = 5 });
             IAPManager.AddOnProductBoughtListener(new Listener { Calls = calls, Name = "early", Priority = 1 });
 
+            DebugIAPCarCityWorldCanvas overlay = new GameObject("DebugIAP").AddComponent<DebugIAPCarCityWorldCanvas>();
+            overlay.text = Start.ManagersScene.Child<Text>(overlay.transform, "State");
+            overlay.logsText = Start.ManagersScene.Child<Text>(overlay.transform, "Logs");
+
             StandInStore.AllowNextPurchase("jalrito_sub_monthly2");
             IAPCarCityWorld.Instance.BuySubscribeMonthly();
             FrameLoop.RunSeconds(2f);
 
             Assert.True(IAPCarCityWorld.IsSubscribed);
+            Assert.Contains("Product bought: jalrito_sub_monthly2", overlay.logsText.text);
+            Assert.StartsWith("IsSubscribed: True", overlay.text.text);
             Assert.Equal(TypeOfUser.FULL, IAPManager.GetTypeOfUser());
             Assert.Equal(1, PlayerPrefs.GetInt("jalrito_sub_monthly2", 0));
             Assert.Equal(new[] { "early", "late" }, calls);
