@@ -202,6 +202,17 @@ namespace Tests.MiniTV
             looper.gridLayout = scroll.content.gameObject.AddComponent<BasicGridLayout>();
             menus.savedVideosScroller = looper;
             menus.downloadedMenuContentParent = scroll.content.gameObject;
+            menus.savedVideoPrefab = EngineAssets.Prefab("SavedVideo", go =>
+            {
+                MiniTVVideoUIElement tile = go.AddComponent<MiniTVVideoUIElement>();
+                tile.thumbnail = go.AddComponent<RawImage>();
+                tile.playButton = go.AddComponent<Button>();
+                tile.defaultThumbnail = new Texture2D(4, 4);
+                tile.deleteButton = Add<Button>(go.transform, "Delete");
+                Add<Image>(tile.deleteButton.transform, "Icon");
+            }).GetComponent<MiniTVVideoUIElement>();
+            menus.rightDownloadButton = Add<Button>(t, "DeleteSaved");
+            Add<Image>(menus.rightDownloadButton.transform, "Icon");
             menus.downloadedBackgroundGameObject = Add<RectTransform>(t, "DownloadedBackground").gameObject;
             menus.notesBackgroundGameObject = Add<RectTransform>(t, "NotesBackground").gameObject;
 

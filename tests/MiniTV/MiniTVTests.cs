@@ -6,7 +6,9 @@ using CCTV;
 using ELLEDEX;
 using ELRIRIO;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.Networking;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.MiniTV
@@ -165,6 +167,51 @@ namespace Tests.MiniTV
             Assert.Equal(0, m_server.Count(".mp4"));
             Assert.False(Directory.GetFiles(DataFile("CCTV"), "*.mp4").Any());
             Assert.False(File.Exists(DataFile("saved.json")));
+        }
+
+        [Fact]
+        public void APremiumUsersSaveDownloadsTheVideoAndDeleteRemovesIt()
+        {
+            m_server.Files["/"] = new byte[] { 1 };
+            foreach (string code in kChannels)
+            {
+                m_server.Files["/files/" + code + "1.mp4"] = new byte[] { 1, 2, 3 };
+                m_server.Files["/files/" + code + "2.mp4"] = new byte[] { 1, 2, 3 };
+            }
+            Assert.True(StartTV());
+
+            // the app's shop with its full game, bought through the store (the test lets this one purchase through)
+            IAPProductDataScriptableObject full = ScriptableObject.CreateInstance<IAPProductDataScriptableObject>();
+            full.storeProductId = "minitv_full";
+            IAPGameProductsListScriptableObject catalogue = ScriptableObject.CreateInstance<IAPGameProductsListScriptableObject>();
+            catalogue.fullGame = full;
+            GameObject shopObject = new GameObject("Standalone_IAP_UI", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup));
+            shopObject.SetActive(false);
+            GetFullVersionCanvasWithCarCityWorld shop = shopObject.AddComponent<GetFullVersionCanvasWithCarCityWorld>();
+            shop.IAPCatalogue = catalogue;
+            shop.getFullVersionButton = MiniTVScene.Add<IAPButtonBehaviour>(shopObject.transform, "FullVersion");
+            shopObject.SetActive(true);
+            FrameLoop.RunSeconds(4f);
+            Assert.False(GameManagerMiniAppVideo.IsPremiumUser());
+            StandInStore.AllowNextPurchase("minitv_full");
+            full.BuyProduct();
+            FrameLoop.RunSeconds(1f);
+            Assert.True(GameManagerMiniAppVideo.IsPremiumUser());
+
+            MiniTVVideoUIElement tile = Tiles[0];
+            tile.saveButton.onClick.Invoke();
+            Assert.True(FrameLoop.RunUntil(() => File.Exists(DataFile("saved.json")), 600));
+            Assert.Single(Directory.GetFiles(DataFile("CCTV"), "*.mp4"));
+            Assert.Equal(1, MiniTVManager.VideoController.GetSavedVideosCount());
+
+            // delete mode, mark the saved episode, confirm
+            Button trash = MiniTVManager.MenusController.rightDownloadButton;
+            trash.onClick.Invoke();
+            MiniTVManager.MenusController.downloadedMenuContentParent.GetComponentInChildren<MiniTVVideoUIElement>(true).deleteButton.onClick.Invoke();
+            trash.onClick.Invoke();
+            FrameLoop.RunFrames(5);
+            Assert.Empty(Directory.GetFiles(DataFile("CCTV"), "*.mp4"));
+            Assert.Equal(0, MiniTVManager.VideoController.GetSavedVideosCount());
         }
 
         [Fact]
