@@ -1,9 +1,5 @@
 using System;
-using System.Collections.Concurrent;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using ELLEDEX;
 using ELLEDEX.IAP;
 using ELRIRIO;
@@ -12,62 +8,6 @@ using UnityEngine.UI;
 
 namespace Tests.MiniTV
 {
-    /// <summary>
-    /// The video API and its CDN, served from this machine: path -> file; every request's path is kept.
-    /// </summary>
-    public sealed class LocalServer : IDisposable
-    {
-        readonly HttpListener m_listener = new HttpListener();
-        public readonly ConcurrentDictionary<string, byte[]> Files = new ConcurrentDictionary<string, byte[]>();
-        public readonly ConcurrentQueue<string> Hits = new ConcurrentQueue<string>();
-        public readonly string Url;
-
-        public LocalServer()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = "http://" + IPAddress.Loopback + ":" + port + "/";
-            m_listener.Prefixes.Add(Url);
-            m_listener.Start();
-            Task.Run(Serve);
-        }
-
-        public int Count(string end)
-        {
-            return Hits.Count(h => h.EndsWith(end));
-        }
-
-        async Task Serve()
-        {
-            while (m_listener.IsListening)
-            {
-                HttpListenerContext c;
-                try
-                {
-                    c = await m_listener.GetContextAsync();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                Hits.Enqueue(c.Request.Url.AbsolutePath);
-                byte[] body;
-                c.Response.StatusCode = Files.TryGetValue(c.Request.Url.AbsolutePath, out body) ? 200 : 404;
-                body = body ?? new byte[0];
-                c.Response.ContentLength64 = body.Length;
-                c.Response.OutputStream.Write(body, 0, body.Length);
-                c.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            m_listener.Close();
-        }
-    }
-
     /// <summary>
     /// The managers' scene (the shared managers, the popup panel, the parents' gate, the get-full-version
     /// panel) and the mini TV scene, composed as their scenes and prefabs hold them.

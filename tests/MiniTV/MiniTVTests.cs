@@ -23,7 +23,6 @@ namespace Tests.MiniTV
 
         public MiniTVTests()
         {
-            Environment.SetEnvironmentVariable(UnityWebRequest.RedirectVariable, m_server.Url);
             m_server.Files["/api/v2/apps/1.json"] = Manifest();
             for (int c = 0; c < kChannels.Length; c++)
             {
@@ -38,7 +37,6 @@ namespace Tests.MiniTV
         public override void Dispose()
         {
             Application.IsOffline = false;
-            Environment.SetEnvironmentVariable(UnityWebRequest.RedirectVariable, null);
             m_server.Dispose();
             base.Dispose();
         }

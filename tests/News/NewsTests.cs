@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
-using System.Threading;
 using ELLEDEX;
 using Polyglot;
 using UnityEngine;
@@ -20,62 +18,6 @@ namespace Tests
         const string kCdn = "/car-city-world-bundles-v2/";
         const string kLongAddress = "Prefabs/UI/News/LongNews";
         const string kTwoAddress = "Prefabs/UI/News/TwoNews";
-
-        /// <summary>The CDN of the news and popups: serves the files it is given from 127.0.0.1, where the web requests are pointed.</summary>
-        sealed class Cdn : IDisposable
-        {
-            readonly HttpListener m_Listener = new HttpListener();
-            public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
-
-            public Cdn()
-            {
-                int port;
-                using (var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0))
-                {
-                    probe.Start();
-                    port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                }
-                string prefix = "http://127.0.0.1:" + port + "/";
-                m_Listener.Prefixes.Add(prefix);
-                m_Listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
-                Environment.SetEnvironmentVariable(UnityWebRequest.RedirectVariable, prefix);
-            }
-
-            public void Add(string path, string text)
-            {
-                Files[kCdn + path] = Encoding.UTF8.GetBytes(text);
-            }
-
-            void Serve()
-            {
-                while (m_Listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = m_Listener.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    byte[] body;
-                    context.Response.StatusCode = Files.TryGetValue(context.Request.Url.AbsolutePath, out body) ? 200 : 404;
-                    if (body != null)
-                    {
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                    }
-                    context.Response.Close();
-                }
-            }
-
-            public void Dispose()
-            {
-                Environment.SetEnvironmentVariable(UnityWebRequest.RedirectVariable, null);
-                m_Listener.Close();
-            }
-        }
 
         public override void Dispose()
         {
@@ -158,12 +100,12 @@ namespace Tests
         [Fact]
         public void DownloadedNewsFillThePanelInTheSelectedLanguageAndMarkTheBadge()
         {
-            using (Cdn cdn = new Cdn())
+            using (LocalServer cdn = new LocalServer())
             {
                 string englishOnly = "{\"checkLanguages\":true,\"languages\":[0]}";
-                cdn.Add("news_v2.json", "{\"localizationFileLink\":\"https://cdn.gamestudio.example" + kCdn + "news_localization.tsv\",\"NewsList\":[" +
+                cdn.Files[kCdn + "news_v2.json"] = Encoding.UTF8.GetBytes("{\"localizationFileLink\":\"https://cdn.gamestudio.example" + kCdn + "news_localization.tsv\",\"NewsList\":[" +
                     Item(1, 0, "null") + "," + Item(2, 1, kInRange) + "," + Item(3, 1, kExpired) + "," + Item(4, 1, englishOnly) + "," + Item(5, 1, "null") + "]}");
-                cdn.Add("news_localization.tsv", Tsv("", 1, 2, 3, 4, 5));
+                cdn.Files[kCdn + "news_localization.tsv"] = Encoding.UTF8.GetBytes(Tsv("", 1, 2, 3, 4, 5));
                 cdn.Files[kCdn + "News-Thumbnails/vignette_2.png"] = new Texture2D(4, 2).EncodeToPNG();
 
                 // the parents open the news tab while the list is still on its way
@@ -213,10 +155,10 @@ namespace Tests
         [Fact]
         public void NotificationIsShownOnceAndNotAgainAfterItIsRead()
         {
-            using (Cdn cdn = new Cdn())
+            using (LocalServer cdn = new LocalServer())
             {
                 string page = "{\"imageUrl\":\"p{0}.png\",\"localizedImageUrls\":[{\"language\":1,\"localizedThumbnail\":\"p{0}_fr.png\"}],\"pageType\":0}";
-                cdn.Add("popups.json", "{\"Elements\":[" + string.Join(",", new[] { 5, 6, 7 }.Select(id =>
+                cdn.Files[kCdn + "popups.json"] = Encoding.UTF8.GetBytes("{\"Elements\":[" + string.Join(",", new[] { 5, 6, 7 }.Select(id =>
                     "{\"code\":\"pop" + id + "\",\"uniqueId\":" + id + ",\"checker\":" + (id == 6 ? kExpired : kInRange) + ",\"pages\":[" + page.Replace("{0}", id.ToString()) + "]}")) + "]}");
                 cdn.Files[kCdn + "Popup-Thumbnails/p5_fr.png"] = new Texture2D(4, 2).EncodeToPNG();
                 cdn.Files[kCdn + "Popup-Thumbnails/p7_fr.png"] = new Texture2D(8, 2).EncodeToPNG();

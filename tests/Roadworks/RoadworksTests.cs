@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Concurrent;
 using System.Globalization;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using CR;
 using CR.Managers;
 using ELLEDEX;
@@ -20,17 +16,15 @@ namespace Tests.Roadworks
     public class RoadworksTests : EngineTest
     {
         private CultureInfo m_culture = CultureInfo.CurrentCulture;
-        private HttpListener m_server;
-        private readonly ConcurrentQueue<string> m_requests = new ConcurrentQueue<string>();
+        private LocalServer m_server;
 
         public override void Dispose()
         {
             CultureInfo.CurrentCulture = m_culture;
             GameManagerJALRITO.SetLocalApp((string)null);
-            Environment.SetEnvironmentVariable("UNITY_WEB_REDIRECT", null);
             if (m_server != null)
             {
-                m_server.Close();
+                m_server.Dispose();
             }
             base.Dispose();
         }
@@ -140,34 +134,9 @@ namespace Tests.Roadworks
         // Serves the time server's and the online check's answers from 127.0.0.1.
         private void Serve(string timeAnswer)
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            m_server = new HttpListener();
-            m_server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            m_server.Start();
-            new Thread(() =>
-            {
-                while (m_server.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = m_server.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    m_requests.Enqueue(context.Request.Url.PathAndQuery);
-                    bool time = context.Request.Url.AbsolutePath == "/actualtime.cgi";
-                    byte[] body = Encoding.UTF8.GetBytes(time ? timeAnswer : "ok");
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
-            Environment.SetEnvironmentVariable("UNITY_WEB_REDIRECT", "http://127.0.0.1:" + port);
+            m_server = new LocalServer();
+            m_server.Files["/actualtime.cgi"] = Encoding.UTF8.GetBytes(timeAnswer);
+            m_server.Files["/apps/internet_check.txt"] = Encoding.UTF8.GetBytes("ok");
         }
 
         private static GetCurrentSystemInfo StartSystemInfo(Action callback)
@@ -193,7 +162,7 @@ namespace Tests.Roadworks
             Assert.Equal(served, info.remoteDateTime);
             Assert.Equal(served.Day + "/" + served.Month + "/2017", info.remoteDateString);
             Assert.Equal("FR", info.localRegion);
-            Assert.Contains("/apps/internet_check.txt", m_requests);
+            Assert.Contains("/apps/internet_check.txt", m_server.Hits);
             Assert.True(GetCurrentSystemInfo.IsOnline());
             Assert.Equal(1, callbacks);
         }
@@ -221,7 +190,7 @@ namespace Tests.Roadworks
 
             Assert.Equal("CN", info.localRegion);
             Assert.Equal(DateTime.Now.Date, info.remoteDateTime.Date);
-            Assert.DoesNotContain("/actualtime.cgi?lzbc=siqm9b", m_requests);
+            Assert.DoesNotContain("/actualtime.cgi?lzbc=siqm9b", m_server.Hits);
         }
 
         [Fact]
