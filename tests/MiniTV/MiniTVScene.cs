@@ -23,23 +23,12 @@ namespace Tests.MiniTV
             return go.GetComponent<T>() ?? go.AddComponent<T>();
         }
 
-        static Button ButtonWithText(Transform parent, string name)
-        {
-            Button b = Add<Button>(parent, name);
-            Add<Text>(b.transform, "Text");
-            return b;
-        }
-
         /// <summary>Returns the get-full-version panel.</summary>
         public static CanvasTools ComposeManagers()
         {
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-            ComposePopupPanel();
-
-            GameObject calculator = new GameObject("Calculator", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup));
-            calculator.SetActive(false);
-            calculator.AddComponent<CalculatorVerificationV2>().closeButtons = new Button[0];
-            calculator.SetActive(true);
+            Start.ManagersScene.ComposePopupPanel();
+            Start.ManagersScene.ComposeCalculator();
 
             Singleton<AddressablesManager>.Init();
             Singleton<ScenesManager>.Init();
@@ -51,63 +40,6 @@ namespace Tests.MiniTV
             CanvasTools fullVersion = new GameObject("GetFullVersion", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup)).AddComponent<CanvasTools>();
             UIManager.Instance.SetGetFullVersionCanvas(fullVersion);
             return fullVersion;
-        }
-
-        static void ComposePopupPanel()
-        {
-            GameObject root = new GameObject("PopupPanel", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup));
-            root.SetActive(false);
-            PopupPanel p = root.AddComponent<PopupPanel>();
-            Transform t = root.transform;
-            p.canvasGroup = root.GetComponent<CanvasGroup>();
-            p.background = Add<RawImage>(t, "Background");
-            p.parentCanvas = Add<RectTransform>(t, "Parent");
-            p.positionCanvas = Add<RectTransform>(p.parentCanvas, "Position");
-            p.cancelButtons = new[] { Add<Button>(p.positionCanvas, "Close") };
-            p.backCoolStuff = Add<RectTransform>(t, "BackStars").gameObject;
-            p.frontCoolStuff = Add<RectTransform>(t, "FrontStars").gameObject;
-            p.waitingMango = Add<Image>(t, "WaitingMango");
-            p.waitingMango.gameObject.AddComponent<CanvasGroup>();
-            p.zoomingPanels = new RectTransform[0];
-            p.baseWhiteBackgroundImage = Add<Image>(p.positionCanvas, "White");
-
-            Transform title = Add<RectTransform>(p.positionCanvas, "Title");
-            p.titleInfo = new PopupPanel.TitleInfo
-            {
-                text = Add<Text>(title, "Text"),
-                topOrange = Add<RectTransform>(title, "Orange"),
-                bottomWhite = Add<RectTransform>(title, "White"),
-                animationsParent = Add<RectTransform>(title, "Animations"),
-            };
-            p.titleInfo.birdAnimation = Add<PopupBaseAnimation>(p.titleInfo.animationsParent, "Bird");
-            p.titleInfo.taupeAnimation = Add<PopupBaseAnimation>(p.titleInfo.animationsParent, "Taupe");
-
-            RectTransform panel = Add<RectTransform>(p.positionCanvas, "ImagePlusText");
-            RectTransform animations = Add<RectTransform>(panel, "Animations");
-            p.imagePlusTextPanel = new PopupPanel.ImagePlusTextPanel
-            {
-                panel = panel.gameObject,
-                animationsParent = animations,
-                carlHappyImage = Add<Image>(animations, "HappyCarl"),
-                lapinAnimation = Add<PopupBaseAnimation>(animations, "Lapin"),
-                carlSadAnimation = Add<PopupBaseAnimation>(animations, "SadCarl"),
-                wifiAnimation = Add<PopupBaseAnimation>(animations, "NoWifi"),
-                text = Add<Text>(panel, "Text"),
-                longButton = ButtonWithText(panel, "Long"),
-                shortButton = ButtonWithText(panel, "Short"),
-            };
-            p.yesNoPanel = new PopupPanel.YesNoPanel { panel = Add<RectTransform>(p.positionCanvas, "YesNo").gameObject };
-            p.rateUsPanel = new PopupPanel.RateUsPanel { panel = Add<RectTransform>(p.positionCanvas, "RateUs").gameObject };
-            RectTransform message = Add<RectTransform>(p.positionCanvas, "Message");
-            p.messageNotificationPanel = new PopupPanel.MessageNotificationPanel
-            {
-                panel = message.gameObject,
-                extraOrangeTopPanel = Add<RectTransform>(message, "Orange").gameObject,
-                extraPaddingForButtonsBackground = Add<RectTransform>(message, "Padding").gameObject,
-                topButtonsParent = Add<RectTransform>(message, "TopButtons"),
-                rawImage = Add<RawImage>(message, "Image"),
-            };
-            root.SetActive(true);
         }
 
         /// <summary>The mini TV scene: manager, deserializer, menus with their tiles, player and music tab.</summary>

@@ -29,51 +29,10 @@ namespace Tests.Roadworks
             base.Dispose();
         }
 
-        // The managers' scene: camera, the shared panels UIManager finds, and the GameManager.
-        private static void ComposeManagersScene()
-        {
-            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-            Panel<CalculatorVerificationV2>("ParentsVerification", c => c.closeButtons = new Button[0]);
-            Panel<ForParentsMultimenu>("ForParents", f =>
-            {
-                f.getFullVersionButtons = new Button[0];
-                f.newsMenu = Submenu(f.transform);
-                f.aboutMenu = Submenu(f.transform);
-                f.settingsMenu = Submenu(f.transform);
-            });
-            Panel<PopupPanel>("PopupPanel", p => p.cancelButtons = new Button[0]);
-            new GameObject("GameManager").AddComponent<GameManager>();
-        }
-
-        private static T Panel<T>(string name, Action<T> setup) where T : Component
-        {
-            GameObject go = new GameObject(name, typeof(RectTransform));
-            go.SetActive(false);
-            go.AddComponent<Canvas>();
-            go.AddComponent<CanvasGroup>();
-            T panel = go.AddComponent<T>();
-            setup(panel);
-            go.SetActive(true);
-            return panel;
-        }
-
-        private static ForParentsMultimenu.Submenu Submenu(Transform parent)
-        {
-            GameObject go = new GameObject("Menu", typeof(RectTransform));
-            go.transform.SetParent(parent, false);
-            return new ForParentsMultimenu.Submenu
-            {
-                menu = (RectTransform)go.transform,
-                button = go.AddComponent<Button>(),
-                titleText = go.AddComponent<Text>(),
-                titleSelectedImage = go.AddComponent<Image>()
-            };
-        }
-
         // The Roadworks app manager prefab, started as GameManager starts an app.
         private static GameManagerCR BootRoadworks(Action onInitialized)
         {
-            ComposeManagersScene();
+            Start.ManagersScene.Compose();
             FrameLoop.RunFrames(2);
             GameObject prefab = EngineAssets.Prefab("Roadworks_GameManager", go => go.AddComponent<GameManagerCR>());
             IGameManagerApp app = UnityEngine.Object.Instantiate(prefab).GetComponent<IGameManagerApp>();
