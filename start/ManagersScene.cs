@@ -6,9 +6,10 @@ using UnityEngine.UI;
 namespace Start
 {
     /// <summary>
-    /// The managers' scene as the Unity project holds it: the camera, the GameManager and the
-    /// shared overlays UIManager finds there (the popup panel, the parents' calculator and the
-    /// parents' menu with its news panel and settings page), composed with the game's own classes.
+    /// The managers' scene as the Unity project holds it: the camera, the GameManager, the
+    /// analytics manager with its tracker and the shared overlays UIManager finds there (the
+    /// popup panel, the parents' calculator and the parents' menu with its news panel and
+    /// settings page), composed with the game's own classes.
     /// </summary>
     public static class ManagersScene
     {
@@ -21,10 +22,19 @@ namespace Start
             ComposePopupPanel();
             ComposeCalculator();
             ComposeForParents();
+            ComposeAnalytics();
 
             GameObject gameManager = new GameObject("GameManager");
             gameManager.AddComponent<GameManager>();
             return gameManager;
+        }
+
+        /// <summary>The analytics manager with its tracker child, which GAManager finds on Awake.</summary>
+        public static GAManager ComposeAnalytics()
+        {
+            GameObject analytics = new GameObject("GAManager");
+            new GameObject("Tracker").AddComponent<CustomGoogleAnalyticsV4>().transform.SetParent(analytics.transform, false);
+            return analytics.AddComponent<GAManager>();
         }
 
         public static T Child<T>(Transform parent, string name) where T : Component

@@ -38,12 +38,12 @@ namespace CCDRAWING {
 
         public void TakeSnapshotAndSaveToPath(string pathName, int superSize = 1)
         {
-            if (!Directory.Exists(Constants.Data.ScreenshotDataPath))
+            if (!File.Exists(Constants.Data.ScreenshotDataPath))
             {
-                var result = ELLEDEX.Functions.WWWUtility.CreateOrGetLocalDataPath(Constants.Data.ScreenshotDataPath, true);
+                var result = ELLEDEX.Functions.WWWUtility.CreateOrGetLocalDataPath("Data", true);
             }
 
-            if (!Directory.Exists(Constants.Data.ScreenshotDataPath))
+            if (!File.Exists(Constants.Data.ScreenshotDataPath))
             {
                 var result = ELLEDEX.Functions.WWWUtility.CreateOrGetLocalDataPath("Data/" + Constants.Data.ScreenshotFolderName, true);
             }
@@ -51,7 +51,7 @@ namespace CCDRAWING {
             var path = Constants.Data.ScreenshotDataPath + pathName;
             // superSize multiplies the capture resolution. The file is written at the end of the
             // frame, not when this call returns.
-            ScreenCapture.CaptureScreenshot(Application.isEditor ? path : Constants.Data.ScreenshotFolderName + "/" + pathName, superSize);
+            ScreenCapture.CaptureScreenshot(path, superSize);
             Debug.Log("screenshot taken. Path: " + path);
         }
 
@@ -79,7 +79,7 @@ namespace CCDRAWING {
             }
             
             Debug.Log("path: " + path);
-            StartCoroutine(ELLEDEX.Functions.WWWUtility.RequestLocalFile(path, false, (resultPath, www) => {
+            StartCoroutine(ELLEDEX.Functions.WWWUtility.RequestLocalFile(path, !Application.isEditor, (resultPath, www) => {
 
                 Debug.Log("found screenshot");
 

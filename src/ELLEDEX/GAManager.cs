@@ -96,7 +96,7 @@ namespace ELLEDEX
             
             if (tracker == null)
             {
-                tracker = GetComponentInChildren<CustomGoogleAnalyticsV4>() ?? gameObject.AddComponent<CustomGoogleAnalyticsV4>();
+                tracker = GetComponentInChildren<CustomGoogleAnalyticsV4>();
             }
 
             if(Tracker != null)

@@ -14,11 +14,6 @@ namespace UnityEngine.AddressableAssets
         {
         }
 
-        public AssetReference(string guid)
-        {
-            m_AssetGUID = guid;
-        }
-
         public virtual object RuntimeKey
         {
             get { return m_AssetGUID; }
@@ -26,19 +21,6 @@ namespace UnityEngine.AddressableAssets
 
         /// <summary>The asset loaded through this reference (null until LoadAsset completes).</summary>
         public Object Asset { get; private set; }
-
-        public IAsyncOperation<TObject> LoadAsset<TObject>() where TObject : Object
-        {
-            IAsyncOperation<TObject> op = Addressables.LoadAsset<TObject>(this);
-            op.Completed += o =>
-            {
-                if (o.Status == AsyncOperationStatus.Succeeded)
-                {
-                    Asset = o.Result;
-                }
-            };
-            return op;
-        }
 
         public IAsyncOperation<GameObject> Instantiate(Transform parent = null, bool instantiateInWorldSpace = false)
         {

@@ -15,10 +15,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     public interface IAsyncOperation : IEnumerator
     {
         AsyncOperationStatus Status { get; }
-        bool IsDone { get; }
         float PercentComplete { get; }
-        Exception OperationException { get; }
-        object Result { get; }
         event Action<IAsyncOperation> Completed;
         void Release();
     }
@@ -69,11 +66,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
 
         public AsyncOperationStatus Status { get { return m_Status; } }
-        public bool IsDone { get { return m_IsDone; } }
         public float PercentComplete { get { return m_IsDone ? 1f : 0f; } }
-        public Exception OperationException { get { return m_Exception; } }
         public TObject Result { get { return m_Result; } }
-        object IAsyncOperation.Result { get { return m_Result; } }
 
         public event Action<IAsyncOperation<TObject>> Completed
         {

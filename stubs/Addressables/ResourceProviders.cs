@@ -19,15 +19,6 @@ namespace UnityEngine.ResourceManagement.ResourceProviders
             m_Rotation = Quaternion.identity;
         }
 
-        public InstantiationParameters(Vector3 position, Quaternion rotation, Transform parent)
-        {
-            m_Parent = parent;
-            m_InstantiateInWorldPosition = false;
-            m_SetPositionRotation = true;
-            m_Position = position;
-            m_Rotation = rotation;
-        }
-
         public TObject Instantiate<TObject>(TObject source) where TObject : Object
         {
             if (m_SetPositionRotation)

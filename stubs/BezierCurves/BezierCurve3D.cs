@@ -10,26 +10,6 @@ namespace BezierCurves
         [SerializeField] private int sampling = 25;
         [SerializeField] private List<BezierPoint3D> keyPoints = new List<BezierPoint3D>();
 
-        public List<BezierPoint3D> KeyPoints
-        {
-            get { return keyPoints; }
-        }
-
-        public int KeyPointsCount
-        {
-            get { return keyPoints.Count; }
-        }
-
-        /// <summary>Adds a key point as a new child at the end of the curve.</summary>
-        public BezierPoint3D AddKeyPoint()
-        {
-            GameObject go = new GameObject("Point " + keyPoints.Count);
-            go.transform.SetParent(transform, false);
-            BezierPoint3D point = go.AddComponent<BezierPoint3D>();
-            keyPoints.Add(point);
-            return point;
-        }
-
         /// <summary>The point at curve time t (0..1); with fewer than two key points, the one point or the curve's position.</summary>
         public Vector3 GetPoint(float time)
         {

@@ -16,22 +16,10 @@ namespace BezierCurves
         [SerializeField] private Vector3 leftHandleLocalPosition = new Vector3(-0.5f, 0f, 0f);
         [SerializeField] private Vector3 rightHandleLocalPosition = new Vector3(0.5f, 0f, 0f);
 
-        public HandleType HandleStyle
-        {
-            get { return handleType; }
-            set { handleType = value; }
-        }
-
         public Vector3 Position
         {
             get { return transform.position; }
             set { transform.position = value; }
-        }
-
-        public Vector3 LocalPosition
-        {
-            get { return transform.localPosition; }
-            set { transform.localPosition = value; }
         }
 
         public Vector3 LeftHandleLocalPosition

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AnimationCurve and Keyframe: sorted keys with tangents, evaluated as cubic Hermite segments.
+// Stand-in for Unity's AnimationCurve and Keyframe: keys with tangents, kept sorted by time (nothing evaluates them here).
 using System;
 using System.Collections.Generic;
 
@@ -12,10 +12,6 @@ namespace UnityEngine
         [SerializeField] float m_InTangent;
         [SerializeField] float m_OutTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f)
-        {
-        }
-
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             m_Time = time;
@@ -26,8 +22,6 @@ namespace UnityEngine
 
         public float time { get { return m_Time; } set { m_Time = value; } }
         public float value { get { return m_Value; } set { m_Value = value; } }
-        public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
-        public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
     }
 
     [Serializable]
@@ -49,11 +43,6 @@ namespace UnityEngine
                 m_Keys = new List<Keyframe>(value ?? new Keyframe[0]);
                 m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
             }
-        }
-
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
         }
 
         public int AddKey(Keyframe key)
@@ -79,33 +68,6 @@ namespace UnityEngine
                 return index;
             }
             return at;
-        }
-
-        /// <summary>Value at the given time: clamped to the first/last key outside their range.</summary>
-        public float Evaluate(float time)
-        {
-            if (m_Keys.Count == 0)
-            {
-                return 0f;
-            }
-            if (time <= m_Keys[0].time)
-            {
-                return m_Keys[0].value;
-            }
-            Keyframe last = m_Keys[m_Keys.Count - 1];
-            if (time >= last.time)
-            {
-                return last.value;
-            }
-            int i = m_Keys.FindIndex(k => k.time > time) - 1;
-            Keyframe a = m_Keys[i];
-            Keyframe b = m_Keys[i + 1];
-            float dt = b.time - a.time;
-            float t = (time - a.time) / dt;
-            float t2 = t * t;
-            float t3 = t2 * t;
-            return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * dt * a.outTangent
-                + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
         }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)

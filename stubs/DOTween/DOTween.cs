@@ -8,7 +8,6 @@ using UnityEngine;
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public delegate void TweenCallback<in T>(T value);
 
     public enum LoopType
     {
@@ -174,24 +173,6 @@ namespace DG.Tweening
         public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
         {
             return Matching(targetOrId).Exists(t => !alsoCheckIfIsPlaying || t.IsPlaying());
-        }
-    }
-
-    public static class DOVirtual
-    {
-        public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
-        {
-            return DOTween.Sequence().AppendInterval(delay).OnStepComplete(callback).SetUpdate(ignoreTimeScale);
-        }
-
-        public static Tweener Float(float from, float to, float duration, TweenCallback<float> onVirtualUpdate)
-        {
-            float value = from;
-            return DOTween.To(() => value, x =>
-            {
-                value = x;
-                onVirtualUpdate(x);
-            }, to, duration);
         }
     }
 

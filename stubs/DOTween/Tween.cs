@@ -266,12 +266,6 @@ namespace DG.Tweening
             m_CompletedLoops = 0;
         }
 
-        public void Restart(bool includeDelay = true)
-        {
-            Rewind(includeDelay);
-            m_Playing = active;
-        }
-
         internal void SetPlaying(bool playing)
         {
             if (!active || playing == m_Playing)
@@ -290,11 +284,6 @@ namespace DG.Tweening
             {
                 m_Playing = false;
             }
-        }
-
-        public bool IsActive()
-        {
-            return active;
         }
 
         public bool IsComplete()
@@ -357,15 +346,6 @@ namespace DG.Tweening
             return this;
         }
 
-        void Shift(float by)
-        {
-            foreach (Item it in m_Items)
-            {
-                it.position += by;
-            }
-            m_Duration += by;
-        }
-
         public Sequence Append(Tween t)
         {
             return DoInsert(m_Duration, t);
@@ -379,35 +359,6 @@ namespace DG.Tweening
         public Sequence Insert(float atPosition, Tween t)
         {
             return DoInsert(atPosition, t);
-        }
-
-        public Sequence AppendInterval(float interval)
-        {
-            m_LastInsert = m_Duration;
-            m_Duration += interval;
-            return this;
-        }
-
-        public Sequence PrependInterval(float interval)
-        {
-            Shift(interval);
-            return this;
-        }
-
-        public Sequence AppendCallback(TweenCallback callback)
-        {
-            return InsertCallback(m_Duration, callback);
-        }
-
-        public Sequence InsertCallback(float atPosition, TweenCallback callback)
-        {
-            if (callback != null && !m_PlayedOnce)
-            {
-                m_Items.Add(new Item { position = atPosition, callback = callback });
-                m_LastInsert = atPosition;
-                m_Duration = Mathf.Max(m_Duration, atPosition);
-            }
-            return this;
         }
 
         internal override void Startup()

@@ -9,12 +9,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetId<T>(this T t, object id) where T : Tween
-        {
-            t.m_Id = id;
-            return t;
-        }
-
         public static T SetTarget<T>(this T t, object target) where T : Tween
         {
             t.m_Target = target;
@@ -53,38 +47,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
-        {
-            t.m_Relative = isRelative;
-            return t;
-        }
-
-        /// <summary>True: the tween runs on unscaled time (ignores Time.timeScale).</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            t.m_Independent = isIndependentUpdate;
-            return t;
-        }
-
-        public static T SetAs<T>(this T t, TweenParams tweenParams) where T : Tween
-        {
-            t.SetLoops(tweenParams.m_Loops, tweenParams.m_LoopType);
-            return t.SetEase(tweenParams.m_Ease, tweenParams.m_Overshoot, tweenParams.m_Period);
-        }
-
-        /// <summary>Plays the tween from the given end value to the current one; jumps to that value at once.</summary>
-        public static T From<T>(this T t, bool isRelative = false) where T : Tweener
-        {
-            t.m_IsFrom = true;
-            t.m_Relative |= isRelative;
-            if (!t.m_StartupDone)
-            {
-                t.DoStartup();
-                t.Render(0, 0f);
-            }
-            return t;
-        }
-
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
         {
             t.m_OnStart = action;
@@ -97,27 +59,9 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.m_OnUpdate = action;
-            return t;
-        }
-
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.m_OnStepComplete = action;
-            return t;
-        }
-
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             t.m_OnComplete = action;
-            return t;
-        }
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.m_OnKill = action;
             return t;
         }
     }

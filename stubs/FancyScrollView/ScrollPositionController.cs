@@ -67,11 +67,6 @@ namespace UnityEngine.UI.Extensions
         float m_AutoScrollStartTime;
         float m_AutoScrollDuration;
 
-        public float CurrentPosition
-        {
-            get { return m_CurrentPosition; }
-        }
-
         RectTransform ViewRect
         {
             get { return viewport != null ? viewport : transform as RectTransform; }
@@ -96,15 +91,6 @@ namespace UnityEngine.UI.Extensions
             {
                 UpdatePosition(m_AutoScrollTo);
             }
-        }
-
-        public void JumpTo(int index)
-        {
-            m_AutoScrolling = false;
-            m_Dragging = false;
-            m_Velocity = 0f;
-            OnItemSelected.Invoke(LoopIndex(index));
-            UpdatePosition(index);
         }
 
         int LoopIndex(int index)

@@ -1,5 +1,5 @@
 // Stand-in for the Google Analytics v4 Unity plug-in: TransactionHitBuilder, the fluent builder of
-// an e-commerce transaction hit. It only holds the values; the project's CustomGoogleAnalyticsV4
+// an e-commerce transaction hit. It only holds the values; the GoogleAnalyticsV4 stand-in
 // reads them back with the getters.
 public class TransactionHitBuilder
 {
@@ -24,11 +24,6 @@ public class TransactionHitBuilder
         return this;
     }
 
-    public string GetAffiliation()
-    {
-        return m_Affiliation;
-    }
-
     public TransactionHitBuilder SetAffiliation(string affiliation)
     {
         if (affiliation != null)
@@ -49,20 +44,10 @@ public class TransactionHitBuilder
         return this;
     }
 
-    public double GetTax()
-    {
-        return m_Tax;
-    }
-
     public TransactionHitBuilder SetTax(double tax)
     {
         m_Tax = tax;
         return this;
-    }
-
-    public double GetShipping()
-    {
-        return m_Shipping;
     }
 
     public TransactionHitBuilder SetShipping(double shipping)

@@ -1,7 +1,8 @@
 // Stand-in for Easy Movie Texture's MediaPlayerCtrl: a video device with no picture. Load(url) becomes READY on the
 // next frame (OnReady, then Play when m_bAutoPlay); PLAYING runs on the loop's clock for a nominal duration, firing
 // OnVideoFirstFrameReady once and then OnEnd (state END) unless m_bLoop. A missing local file or an empty name fails
-// on that frame with OnVideoError (state ERROR).
+// on that frame with OnVideoError (state ERROR), and so does a remote one that the web stand-in cannot reach (offline, or
+// no UNITY_WEB_REDIRECT).
 using System.IO;
 using UnityEngine;
 
@@ -180,7 +181,7 @@ public class MediaPlayerCtrl : MonoBehaviour
         return m_CurrentState;
     }
 
-    /// <summary>A remote stream is taken as reachable; a local path (file://, absolute, or else under StreamingAssets) must exist.</summary>
+    /// <summary>A remote stream must be within the web stand-in's reach (online, with a server set); a local path (file://, absolute, or else under StreamingAssets) must exist.</summary>
     static bool Exists(string url)
     {
         if (string.IsNullOrEmpty(url))
@@ -189,7 +190,7 @@ public class MediaPlayerCtrl : MonoBehaviour
         }
         if (url.StartsWith("http://") || url.StartsWith("https://"))
         {
-            return true;
+            return UnityEngine.Networking.UnityWebRequest.Redirect(url) != null;
         }
         string path = url.StartsWith("file://") ? url.Substring("file://".Length) : url;
         return File.Exists(Path.IsPathRooted(path) ? path : Path.Combine(Application.streamingAssetsPath, path));

@@ -23,7 +23,6 @@ namespace SVGImporter
     [Serializable]
     public struct SVGLayer
     {
-        public string name;
         public SVGShape[] shapes;
     }
 
@@ -39,7 +38,6 @@ namespace SVGImporter
 
     public interface ISVGRenderer
     {
-        SVGAsset vectorGraphics { get; set; }
     }
 
     [Serializable]
@@ -180,12 +178,6 @@ namespace SVGImporter
         {
             get { return _vectorGraphics; }
             set { _vectorGraphics = value; }
-        }
-
-        /// <summary>Stand-in only: the layers as last prepared for rendering (modifiers applied).</summary>
-        public SVGLayer[] preparedLayers
-        {
-            get { return m_PreparedLayers; }
         }
 
         void LateUpdate()

@@ -154,27 +154,6 @@ namespace Spine
             return entry;
         }
 
-        public void ClearTrack(int trackIndex)
-        {
-            TrackEntry current = GetCurrent(trackIndex);
-            if (current == null)
-            {
-                return;
-            }
-            m_Tracks[trackIndex] = null;
-            DisposeNext(current);
-            Fire(current, e => e.OnEnd(), End);
-            Fire(current, e => e.OnDispose(), Dispose);
-        }
-
-        public void ClearTracks()
-        {
-            for (int i = 0; i < m_Tracks.Count; i++)
-            {
-                ClearTrack(i);
-            }
-        }
-
         /// <summary>Advances every track by delta seconds (times the state's and the entry's time scale), firing events, Complete and the switch to queued entries.</summary>
         public void Update(float delta)
         {

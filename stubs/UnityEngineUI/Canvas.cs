@@ -17,7 +17,6 @@ namespace UnityEngine
         public Camera worldCamera;
         public float planeDistance = 100f;
         public float scaleFactor = 1f;
-        public bool overrideSorting;
         public int sortingOrder;
         public string sortingLayerName = "Default";
 
@@ -98,26 +97,5 @@ namespace UnityEngine
     public sealed class CanvasRenderer : Component
     {
         Color m_Color = Color.white;
-        public bool cull;
-
-        public void SetColor(Color color)
-        {
-            m_Color = color;
-        }
-
-        public Color GetColor()
-        {
-            return m_Color;
-        }
-
-        public void SetAlpha(float alpha)
-        {
-            m_Color.a = alpha;
-        }
-
-        public float GetAlpha()
-        {
-            return m_Color.a;
-        }
     }
 }

@@ -1,26 +1,6 @@
-// Stand-in for the text types of Unity's UnityEngine namespace that UI Text uses: Font (a named asset, no glyphs),
-// FontStyle and TextAnchor.
+// Stand-in for the text type of Unity's UnityEngine namespace that UI Text uses: TextAnchor.
 namespace UnityEngine
 {
-    public class Font : Object
-    {
-        public Font()
-        {
-        }
-
-        public Font(string name)
-        {
-            this.name = name;
-        }
-    }
-
-    public enum FontStyle
-    {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        BoldAndItalic = 3
-    }
 
     public enum TextAnchor
     {

@@ -177,17 +177,6 @@ namespace UnityEngine.Purchasing
             get { return m_Products; }
         }
 
-        public void InitiatePurchase(string productId)
-        {
-            Product product = m_Products.WithID(productId);
-            if (product == null)
-            {
-                StandInStore.Log("unknown product '" + productId + "'");
-                return;
-            }
-            InitiatePurchase(product);
-        }
-
         /// <summary>
         /// Declined (PaymentDeclined) unless a test allowed this product's next purchase; an
         /// allowed purchase gets a receipt and is handed to ProcessPurchase.

@@ -71,17 +71,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        public void SetRequestHeader(string name, string value)
-        {
-            m_RequestHeaders[name] = value;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            string value;
-            return m_ResponseHeaders.TryGetValue(name, out value) ? value : null;
-        }
-
         internal Dictionary<string, string> ResponseHeaders
         {
             get { return m_ResponseHeaders; }
@@ -138,7 +127,7 @@ namespace UnityEngine.Networking
         }
 
         /// <summary>The URL the request goes to: the redirect server with the original path and query; null when none may be reached.</summary>
-        static Uri Redirect(string original)
+        internal static Uri Redirect(string original)
         {
             string server = Environment.GetEnvironmentVariable(RedirectVariable);
             Uri from;
@@ -298,10 +287,6 @@ namespace UnityEngine.Networking
 
     public static class UnityWebRequestTexture
     {
-        public static UnityWebRequest GetTexture(string uri)
-        {
-            return GetTexture(uri, false);
-        }
 
         public static UnityWebRequest GetTexture(string uri, bool nonReadable)
         {

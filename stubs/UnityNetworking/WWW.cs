@@ -23,8 +23,6 @@ namespace UnityEngine
         }
 
         public string url { get { return m_Request.url; } }
-        public bool isDone { get { return m_Request.isDone; } }
-        public float progress { get { return m_Request.downloadProgress; } }
 
         /// <summary>Null when the request succeeded; otherwise why it failed ("404 Not Found" for an HTTP error).</summary>
         public string error

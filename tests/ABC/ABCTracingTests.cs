@@ -86,6 +86,7 @@ namespace Tests.ABC
                 settings.feedbacksGradient = new Gradient();
                 settings.secondaryLineRendererGradient = new Gradient();
                 settings.endingParticles = Child(root, "EndingParticles").AddComponent<ParticleSystem>();
+                settings.endingParticleMaterials = new Material(Shader.Find("Particles/Additive"));
                 Child(root, "Character").AddComponent<ABCCharacter>();
                 GameObject tree = Child(root, "Tree");
                 tree.transform.position = new Vector3(6, 3);

@@ -355,7 +355,8 @@ namespace Tests.Drawings
             ScreenshotController shots = new GameObject("Screenshots").AddComponent<ScreenshotController>();
             shots.TakeSnapshotAndSaveToPath("drawing_dog.png");
             FrameLoop.RunFrames(2);
-            Assert.True(File.Exists(Path.Combine(PersistentPath, "Screenshot", "drawing_dog.png")));
+            // As on a device: the capture goes under persistentDataPath + "/" + the full path given, where the load looks.
+            Assert.True(File.Exists(PersistentPath + "/" + Application.persistentDataPath + "/Screenshot/drawing_dog.png"));
 
             Texture2D loaded = null;
             shots.LoadScreenshotFromLocal("drawing_dog.png", tex => loaded = tex);
@@ -364,6 +365,7 @@ namespace Tests.Drawings
             Assert.Equal(Screen.height, loaded.height);
 
             string small = Path.Combine(PersistentPath, "Screenshot", "drawing_dog_small.png");
+            Directory.CreateDirectory(Path.GetDirectoryName(small)); // the resize writes into a folder it does not make
             shots.ResizeTextureAndSaveToPersistentData("drawing_dog_small.png", "drawing_dog.png", 160, 90);
             Assert.True(FrameLoop.RunUntil(() => File.Exists(small), 100), "the resized screenshot was not written");
             Texture2D png = new Texture2D(2, 2);

@@ -29,6 +29,7 @@ namespace Tests.MiniTV
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
             Start.ManagersScene.ComposePopupPanel();
             Start.ManagersScene.ComposeCalculator();
+            Start.ManagersScene.ComposeAnalytics();
 
             Singleton<AddressablesManager>.Init();
             Singleton<ScenesManager>.Init();

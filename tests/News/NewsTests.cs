@@ -153,6 +153,23 @@ namespace Tests
         }
 
         [Fact]
+        public void APageThatIsNotJsonLeavesTheSavedCopy()
+        {
+            string news = PersistentPath + "/Data/News/";
+            Directory.CreateDirectory(news);
+            string saved = "{\"NewsList\":[" + Item(7, 1, kInRange) + "]}";
+            File.WriteAllText(news + "news_v2.json", saved);
+            using (LocalServer cdn = new LocalServer())
+            {
+                cdn.Files[kCdn + "news_v2.json"] = Encoding.UTF8.GetBytes("<html><body>Service unavailable</body></html>");
+                Boot();
+                FrameLoop.RunSeconds(2f);
+            }
+            Assert.Equal(saved, File.ReadAllText(news + "news_v2.json"));
+            Assert.IsType<ArgumentException>(Assert.Single(FrameLoop.Exceptions));
+        }
+
+        [Fact]
         public void NotificationIsShownOnceAndNotAgainAfterItIsRead()
         {
             using (LocalServer cdn = new LocalServer())

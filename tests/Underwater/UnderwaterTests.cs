@@ -87,7 +87,7 @@ namespace Tests.Underwater
                 GameObject carl = Go("Carl", movement.rotationXPivot);
                 PlayerAnimation animation = carl.AddComponent<PlayerAnimation>();
                 animation.spine = carl.AddComponent<SkeletonAnimation>();
-                animation.particles = Go("Trail", carl.transform, typeof(ParticleSystem), typeof(ParticleSystemRenderer)).GetComponent<ParticleSystem>();
+                animation.particles = Go("Trail", carl.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
                 PlayerCustomization customization = root.AddComponent<PlayerCustomization>();
                 customization.bodyRenderer = Add<SpriteRenderer>("Body", carl.transform);
                 customization.detailRenderer = Add<SpriteRenderer>("Sticker", carl.transform);

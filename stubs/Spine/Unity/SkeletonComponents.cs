@@ -91,15 +91,6 @@ namespace Spine.Unity
         [NonSerialized] Skeleton m_Skeleton;
         [NonSerialized] AnimationState m_State;
 
-        public Skeleton Skeleton
-        {
-            get
-            {
-                Initialize(false);
-                return m_Skeleton;
-            }
-        }
-
         public AnimationState AnimationState
         {
             get

@@ -36,24 +36,15 @@ namespace UnityEngine
             get { return Path.Combine(dataPath, "StreamingAssets"); }
         }
 
-        public static string temporaryCachePath
-        {
-            get { return Path.Combine(persistentDataPath, "Cache"); }
-        }
-
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static bool isFocused { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static string installerName { get { return ""; } }
         public static string identifier { get; set; } = "com.studio.app";
         public static string productName { get; set; } = "App";
         public static string companyName { get; set; } = "Studio";
         public static string version { get; set; } = "1.0";
-        public static string unityVersion { get { return "2018.4.0f1"; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         public static SystemLanguage systemLanguage
         {
@@ -76,12 +67,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Reachability for the web stand-in: set UNITY_OFFLINE=1 (or Application.SetOffline) for none.</summary>
-        public static NetworkReachability internetReachability
-        {
-            get { return IsOffline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
-        }
-
         static bool? s_Offline;
 
         public static bool IsOffline
@@ -95,23 +80,6 @@ namespace UnityEngine
             OpenedUrls.Add(url);
             Debug.Log("Application.OpenURL: " + url);
         }
-
-        public static void Quit()
-        {
-            Debug.Log("Application.Quit");
-        }
-
-        public static event Action<string, string, LogType> logMessageReceived;
-        public static event Action lowMemory;
-    }
-
-    public enum LogType
-    {
-        Error = 0,
-        Assert = 1,
-        Warning = 2,
-        Log = 3,
-        Exception = 4
     }
 
     public enum RuntimePlatform
@@ -131,13 +99,6 @@ namespace UnityEngine
         tvOS = 31
     }
 
-    public enum NetworkReachability
-    {
-        NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
-        ReachableViaLocalAreaNetwork = 2
-    }
-
     public enum SystemLanguage
     {
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
@@ -154,25 +115,12 @@ namespace UnityEngine
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static int sleepTimeout { get; set; }
         public static bool fullScreen { get; set; } = true;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
         public static bool autorotateToLandscapeLeft { get; set; } = true;
         public static bool autorotateToLandscapeRight { get; set; } = true;
 
         public static Resolution currentResolution
         {
             get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
-        }
-
-        public static Rect safeArea
-        {
-            get { return new Rect(0f, 0f, width, height); }
-        }
-
-        public static void SetResolution(int w, int h, bool fullscreen)
-        {
-            width = w;
-            height = h;
         }
     }
 
@@ -195,25 +143,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string deviceModel { get { return "Standalone"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
         public static string deviceUniqueIdentifier { get { return "standalone-device"; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static string processorType { get { return "x86_64"; } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static int systemMemorySize { get { return 4096; } }
-        public static int graphicsMemorySize { get { return 1024; } }
-        public static string graphicsDeviceName { get { return "None"; } }
-        public static DeviceType deviceType { get { return DeviceType.Desktop; } }
-        public static float batteryLevel { get { return 1f; } }
-        public static bool supportsGyroscope { get { return false; } }
-    }
-
-    public enum DeviceType
-    {
-        Unknown = 0,
-        Handheld = 1,
-        Console = 2,
-        Desktop = 3
     }
 }

@@ -11,11 +11,9 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public float depth;
         public Color backgroundColor = Color.black;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
-        public RenderTexture targetTexture;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
         public static Camera main
@@ -27,24 +25,13 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current
-        {
-            get { return main; }
-        }
-
         public static Camera[] allCameras
         {
             get { return Object.FindObjectsOfType<Camera>(); }
         }
 
-        public static int allCamerasCount
-        {
-            get { return allCameras.Length; }
-        }
-
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
-        public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
 
         public float aspect
         {
@@ -84,30 +71,11 @@ namespace UnityEngine
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
 
-        public Vector3 ScreenToViewportPoint(Vector3 s)
-        {
-            return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
-        }
-
-        public Vector3 ViewportToScreenPoint(Vector3 v)
-        {
-            return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-        }
-
         public Ray ScreenPointToRay(Vector3 s)
         {
             Vector3 origin = ScreenToWorldPoint(new Vector3(s.x, s.y, orthographic ? 0f : nearClipPlane));
             Vector3 dir = orthographic ? transform.forward : (ScreenToWorldPoint(new Vector3(s.x, s.y, 1f)) - transform.position).normalized;
             return new Ray(origin, dir);
-        }
-
-        public Ray ViewportPointToRay(Vector3 v)
-        {
-            return ScreenPointToRay(ViewportToScreenPoint(v));
-        }
-
-        public void Render()
-        {
         }
     }
 
@@ -126,31 +94,6 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-        }
-
-        public static RenderTexture active { get; set; }
-
-        public static RenderTexture GetTemporary(int width, int height)
-        {
-            return new RenderTexture(width, height, 0);
-        }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-        {
-            return new RenderTexture(width, height, depthBuffer);
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp)
-        {
-        }
-
-        public bool Create()
-        {
-            return true;
-        }
-
-        public void Release()
-        {
         }
     }
 }

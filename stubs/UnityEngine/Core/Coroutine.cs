@@ -132,10 +132,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -155,51 +151,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float m_End;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            m_End = Time.unscaledTime + time;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return Time.unscaledTime + 1e-5f < m_End; }
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !m_Predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return m_Predicate(); }
-        }
-    }
-
     /// <summary>An operation that finishes on a later frame; coroutines may yield it.</summary>
     public class AsyncOperation : YieldInstruction
     {
@@ -211,32 +162,9 @@ namespace UnityEngine
             get { return m_IsDone; }
         }
 
-        public float progress
-        {
-            get { return m_IsDone ? 1f : m_Progress; }
-        }
-
         internal float m_Progress;
 
         public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (m_IsDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    m_Completed += value;
-                }
-            }
-            remove { m_Completed -= value; }
-        }
 
         internal void Complete()
         {

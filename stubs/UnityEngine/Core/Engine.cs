@@ -371,11 +371,6 @@ namespace UnityEngine
             s_Invokes.RemoveAll(e => ReferenceEquals(e.target, target) && (method == null || e.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return s_Invokes.Any(e => ReferenceEquals(e.target, target) && (method == null || e.method == method));
-        }
-
         static void RunInvokes()
         {
             foreach (InvokeEntry e in s_Invokes.ToArray())

@@ -261,11 +261,6 @@ namespace UnityEngine
             return EngineAssets.LoadResource(path, typeof(Object));
         }
 
-        public static Object Load(string path, Type systemTypeInstance)
-        {
-            return EngineAssets.LoadResource(path, systemTypeInstance);
-        }
-
         public static T[] LoadAll<T>(string path) where T : Object
         {
             string dir = Path.Combine(EngineAssets.Root, EngineAssets.ResourcesFolder, path);
@@ -284,11 +279,6 @@ namespace UnityEngine
             return LoadAsync(path, typeof(T));
         }
 
-        public static ResourceRequest LoadAsync(string path)
-        {
-            return LoadAsync(path, typeof(Object));
-        }
-
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             ResourceRequest r = new ResourceRequest();
@@ -302,20 +292,8 @@ namespace UnityEngine
             return EngineAssets.AllObjects(type);
         }
 
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object
-        {
-            return EngineAssets.AllObjects(typeof(T)).Cast<T>().ToArray();
-        }
-
         public static void UnloadAsset(Object assetToUnload)
         {
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Complete();
-            return op;
         }
     }
 
@@ -368,11 +346,6 @@ namespace UnityEngine
         public string text
         {
             get { return System.Text.Encoding.UTF8.GetString(m_Bytes); }
-        }
-
-        public byte[] bytes
-        {
-            get { return m_Bytes; }
         }
 
         public override string ToString()

@@ -60,13 +60,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public bool isStatic { get; set; }
-
-        public SceneManagement.Scene scene
-        {
-            get { return SceneManagement.SceneManager.SceneOf(transform.root.gameObject.m_Scene); }
-        }
-
         public bool activeSelf
         {
             get { return m_ActiveSelf; }
@@ -173,17 +166,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            return m_Components.FirstOrDefault(c => !c.m_Destroyed && c.GetType().Name == type);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             return GetComponents(typeof(T)).Cast<T>().ToArray();
@@ -194,12 +176,6 @@ namespace UnityEngine
             return m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray();
         }
 
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -208,11 +184,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
         }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -228,17 +199,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
         }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
@@ -274,24 +234,9 @@ namespace UnityEngine
             return (T)(object)GetComponentInParent(typeof(T));
         }
 
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            return (T)(object)GetComponentInParent(typeof(T));
-        }
-
         public Component GetComponentInParent(Type type)
         {
             return GetComponentsInParent(type, true).FirstOrDefault();
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
         }
 
         public Component[] GetComponentsInParent(Type type, bool includeInactive)
@@ -307,81 +252,14 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        // ---- messages ----
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            foreach (Component c in LiveComponents.ToArray())
-            {
-                Engine.CallMessage(c, methodName, value);
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Component c in GetComponentsInChildren(typeof(Component), false))
-            {
-                Engine.CallMessage(c, methodName, parameter);
-            }
-        }
-
-        // ---- static finds ----
-
-        public static GameObject Find(string name)
-        {
-            if (name.Contains("/"))
-            {
-                string[] parts = name.Trim('/').Split('/');
-                foreach (GameObject root in Engine.AllGameObjects().Where(g => g.transform.parent == null && g.activeInHierarchy))
-                {
-                    if (root.name == parts[0])
-                    {
-                        Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
-                        if (t != null && t.gameObject.activeInHierarchy)
-                        {
-                            return t.gameObject;
-                        }
-                    }
-                }
-                return null;
-            }
-            return Engine.AllGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return Engine.AllGameObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.AllGameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
 
         internal override void OnEngineDestroy()
         {
             base.OnEngineDestroy();
         }
-    }
-
-    public enum SendMessageOptions
-    {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's JsonUtility, handed to Newtonsoft.Json with Unity's rules: the fields that are public or
-// [SerializeField] (not [NonSerialized], not static), no properties; FromJsonOverwrite fills an existing object.
+// [SerializeField] (not [NonSerialized], not static), no properties; text that is not JSON throws an ArgumentException.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -124,7 +124,15 @@ namespace UnityEngine
                 NullValueHandling = NullValueHandling.Include,
                 MissingMemberHandling = MissingMemberHandling.Ignore,
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-                Error = (s, e) => { Debug.LogWarning("JsonUtility: " + e.ErrorContext.Error.Message); e.ErrorContext.Handled = true; }
+                Error = (s, e) =>
+                {
+                    // a field of the wrong type is skipped, as Unity does; text that is not JSON is not handled here
+                    if (!(e.ErrorContext.Error is JsonReaderException))
+                    {
+                        Debug.LogWarning("JsonUtility: " + e.ErrorContext.Error.Message);
+                        e.ErrorContext.Handled = true;
+                    }
+                }
             };
         }
 
@@ -157,16 +165,14 @@ namespace UnityEngine
             {
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             }
-            return JsonConvert.DeserializeObject(json, type, Settings(false));
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json) || objectToOverwrite == null)
+            try
             {
-                return;
+                return JsonConvert.DeserializeObject(json, type, Settings(false));
             }
-            JsonConvert.PopulateObject(json, objectToOverwrite, Settings(false));
+            catch (JsonReaderException e)
+            {
+                throw new ArgumentException("JSON parse error: " + e.Message);
+            }
         }
 
         /// <summary>Fills a data asset from its JSON; engine objects named in it are looked up by address.</summary>

@@ -144,11 +144,6 @@ namespace UnityEngine
             return (T)Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Cloner.Clone(original, null, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             return (T)Cloner.Clone(original, parent, true, position, rotation);
@@ -157,26 +152,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original)
         {
             return Cloner.Clone(original, null, true, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Clone(original, parent, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Clone(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Clone(original, parent, true, position, rotation);
         }
 
         // ---- Find ----
@@ -194,11 +169,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return Engine.FindObjects(typeof(T), false).Cast<T>().ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return Engine.FindObjects(type, false).ToArray();
         }
     }
 

@@ -40,7 +40,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
 
         public static int GetInt(string key)
@@ -54,21 +53,6 @@ namespace UnityEngine
             if (Values.TryGetValue(key, out v) && (v is long || v is int || v is double || v is float))
             {
                 return System.Convert.ToInt32(v);
-            }
-            return defaultValue;
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object v;
-            if (Values.TryGetValue(key, out v) && (v is long || v is int || v is double || v is float))
-            {
-                return System.Convert.ToSingle(v);
             }
             return defaultValue;
         }
@@ -91,12 +75,6 @@ namespace UnityEngine
         public static bool HasKey(string key)
         {
             return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
         }
 
         public static void DeleteAll()

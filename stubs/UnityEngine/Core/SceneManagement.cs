@@ -24,15 +24,7 @@ namespace UnityEngine.SceneManagement
         }
 
         public string name { get { return Data != null ? Data.name : null; } }
-        public string path { get { return Data != null ? "Assets/Scenes/" + Data.name + ".unity" : null; } }
         public bool isLoaded { get { return Data != null && Data.loaded; } }
-        public int buildIndex { get { return Data != null ? Data.buildIndex : -1; } }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-
-        public bool IsValid()
-        {
-            return Data != null;
-        }
 
         public GameObject[] GetRootGameObjects()
         {
@@ -50,12 +42,6 @@ namespace UnityEngine.SceneManagement
     {
         Single = 0,
         Additive = 1
-    }
-
-    public enum UnloadSceneOptions
-    {
-        None = 0,
-        UnloadAllEmbeddedSceneObjects = 1
     }
 
     public static class SceneManager
@@ -129,11 +115,6 @@ namespace UnityEngine.SceneManagement
             get { return s_Scenes.Count(kv => kv.Value.loaded && kv.Key != DontDestroyOnLoadHandle); }
         }
 
-        public static int sceneCountInBuildSettings
-        {
-            get { return s_BuildScenes.Count; }
-        }
-
         public static Scene GetActiveScene()
         {
             return SceneOf(ActiveHandle);
@@ -176,24 +157,9 @@ namespace UnityEngine.SceneManagement
             LoadScene(sceneName, LoadSceneMode.Single);
         }
 
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            LoadScene(s_BuildScenes[sceneBuildIndex], LoadSceneMode.Single);
-        }
-
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             DoLoad(sceneName, mode);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            return LoadSceneAsync(s_BuildScenes[sceneBuildIndex], LoadSceneMode.Single);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -272,11 +238,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return UnloadSceneAsync(GetSceneByName(sceneName));
-        }
-
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             AsyncOperation op = new AsyncOperation();
@@ -302,29 +263,6 @@ namespace UnityEngine.SceneManagement
             };
             FrameLoop.AddFrameHook(hook);
             return op;
-        }
-
-        public static bool UnloadScene(string sceneName)
-        {
-            Scene s = GetSceneByName(sceneName);
-            if (!s.isLoaded)
-            {
-                return false;
-            }
-            Unload(s.handle);
-            return true;
-        }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            go.transform.root.gameObject.m_Scene = scene.handle;
-        }
-
-        /// <summary>The scenes in the build settings, by name (the host's part).</summary>
-        public static void SetBuildScenes(params string[] names)
-        {
-            s_BuildScenes.Clear();
-            s_BuildScenes.AddRange(names);
         }
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
     }
 
     public enum FilterMode
@@ -22,14 +20,6 @@ namespace UnityEngine
         Point = 0,
         Bilinear = 1,
         Trilinear = 2
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat = 0,
-        Clamp = 1,
-        Mirror = 2,
-        MirrorOnce = 3
     }
 
     public enum TextureFormat
@@ -63,10 +53,6 @@ namespace UnityEngine
             Allocate(width, height);
         }
 
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain)
-        {
-        }
-
         void Allocate(int w, int h)
         {
             m_Width = Math.Max(1, w);
@@ -88,48 +74,6 @@ namespace UnityEngine
             set { }
         }
 
-        public bool isReadable { get { return true; } }
-
-        public static Texture2D whiteTexture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(4, 4);
-                t.SetPixels32(Enumerable.Repeat(new Color32(255, 255, 255, 255), 16).ToArray());
-                return t;
-            }
-        }
-
-        public static Texture2D blackTexture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(4, 4);
-                t.SetPixels32(Enumerable.Repeat(new Color32(0, 0, 0, 255), 16).ToArray());
-                return t;
-            }
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, m_Width - 1);
-            y = Mathf.Clamp(y, 0, m_Height - 1);
-            return m_Pixels[y * m_Width + x];
-        }
-
-        public Color GetPixelBilinear(float u, float v)
-        {
-            float x = u * m_Width - 0.5f;
-            float y = v * m_Height - 0.5f;
-            int x0 = Mathf.FloorToInt(x);
-            int y0 = Mathf.FloorToInt(y);
-            float fx = x - x0;
-            float fy = y - y0;
-            Color a = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx);
-            Color b = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
-            return Color.Lerp(a, b, fy);
-        }
-
         public void SetPixel(int x, int y, Color color)
         {
             if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)
@@ -149,40 +93,11 @@ namespace UnityEngine
             return result;
         }
 
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            Color[] result = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-            {
-                for (int i = 0; i < blockWidth; i++)
-                {
-                    result[j * blockWidth + i] = GetPixel(x + i, y + j);
-                }
-            }
-            return result;
-        }
-
-        public Color32[] GetPixels32()
-        {
-            return (Color32[])m_Pixels.Clone();
-        }
-
         public void SetPixels(Color[] colors)
         {
             for (int i = 0; i < m_Pixels.Length && i < colors.Length; i++)
             {
                 m_Pixels[i] = colors[i];
-            }
-        }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            for (int j = 0; j < blockHeight; j++)
-            {
-                for (int i = 0; i < blockWidth; i++)
-                {
-                    SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-                }
             }
         }
 
@@ -198,41 +113,10 @@ namespace UnityEngine
         {
         }
 
-        public void Apply(bool updateMipmaps)
-        {
-        }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
-        {
-        }
-
         public bool Resize(int w, int h)
         {
             Allocate(w, h);
             return true;
-        }
-
-        public bool Resize(int w, int h, TextureFormat f, bool hasMipMap)
-        {
-            format = f;
-            return Resize(w, h);
-        }
-
-        /// <summary>Reads pixels from the screen; nothing is rendered here, so the area reads blank.</summary>
-        public void ReadPixels(Rect source, int destX, int destY)
-        {
-            ReadPixels(source, destX, destY, false);
-        }
-
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
-        {
-            for (int y = 0; y < (int)source.height; y++)
-            {
-                for (int x = 0; x < (int)source.width; x++)
-                {
-                    SetPixel(destX + x, destY + y, Color.clear);
-                }
-            }
         }
 
         public bool LoadImage(byte[] data)
@@ -266,15 +150,6 @@ namespace UnityEngine
                     int s = srcRow + x * 4;
                     m_Pixels[y * m_Width + x] = new Color32(img.Data[s], img.Data[s + 1], img.Data[s + 2], img.Data[s + 3]);
                 }
-            }
-            return true;
-        }
-
-        public bool LoadRawTextureData(byte[] data)
-        {
-            for (int i = 0; i < m_Pixels.Length && i * 4 + 3 < data.Length; i++)
-            {
-                m_Pixels[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]);
             }
             return true;
         }
@@ -322,39 +197,10 @@ namespace UnityEngine
         }
     }
 
-    public static class ImageConversion
-    {
-        public static bool LoadImage(this Texture2D tex, byte[] data)
-        {
-            return tex.LoadImage(data);
-        }
-
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable)
-        {
-            return tex.LoadImage(data, markNonReadable);
-        }
-
-        public static byte[] EncodeToPNG(this Texture2D tex)
-        {
-            return tex.EncodeToPNG();
-        }
-
-        public static byte[] EncodeToJPG(this Texture2D tex)
-        {
-            return tex.EncodeToJPG();
-        }
-
-        public static byte[] EncodeToJPG(this Texture2D tex, int quality)
-        {
-            return tex.EncodeToJPG(quality);
-        }
-    }
-
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect { get { return rect; } }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
@@ -383,16 +229,5 @@ namespace UnityEngine
             s.name = texture != null ? texture.name : "";
             return s;
         }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit);
-        }
-    }
-
-    public enum SpriteMeshType
-    {
-        FullRect = 0,
-        Tight = 1
     }
 }

@@ -17,9 +17,7 @@ namespace UnityEngine
         public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
         public static float deltaTime { get { return s_DeltaTime; } }
         public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
-        public static float smoothDeltaTime { get { return s_DeltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return s_Time; } }
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get { return s_FrameCount; } }
 

@@ -146,23 +146,6 @@ namespace UnityEngine
             return current;
         }
 
-        public Transform FindChild(string n)
-        {
-            return Find(n);
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parent)
-            {
-                if (t == p)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public int GetSiblingIndex()
         {
             return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : 0;
@@ -187,14 +170,6 @@ namespace UnityEngine
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_Children.ToArray())
-            {
-                c.SetParent(null, true);
-            }
         }
 
         // ---- local and world values ----
@@ -264,17 +239,10 @@ namespace UnityEngine
             set { rotation = Quaternion.LookRotation(value); }
         }
 
-        public bool hasChanged { get; set; }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
             return parent != null ? parent.TransformPoint(local) : local;
-        }
-
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
         }
 
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -282,16 +250,6 @@ namespace UnityEngine
             Vector3 inParent = parent != null ? parent.InverseTransformPoint(p) : p;
             Vector3 v = Quaternion.Inverse(m_LocalRotation) * (inParent - m_LocalPosition);
             return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
-        }
-
-        public Vector3 TransformDirection(Vector3 d)
-        {
-            return rotation * d;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 d)
-        {
-            return Quaternion.Inverse(rotation) * d;
         }
 
         public Vector3 TransformVector(Vector3 v)
@@ -303,105 +261,6 @@ namespace UnityEngine
         {
             return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
         }
-
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z));
-        }
-
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            position += relativeTo != null ? relativeTo.TransformDirection(translation) : translation;
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            Rotate(eulers, Space.Self);
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                m_LocalRotation = m_LocalRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z));
-        }
-
-        public void Rotate(float x, float y, float z, Space relativeTo)
-        {
-            Rotate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Rotate(Vector3 axis, float angle)
-        {
-            Rotate(axis, angle, Space.Self);
-        }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self)
-            {
-                m_LocalRotation = m_LocalRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            Vector3 d = worldPosition - position;
-            if (d != Vector3.zero)
-            {
-                rotation = Quaternion.LookRotation(d);
-            }
-        }
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
-        }
-    }
-
-    public enum Space
-    {
-        World = 0,
-        Self = 1
     }
 
     public sealed partial class RectTransform : Transform
@@ -410,14 +269,6 @@ namespace UnityEngine
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100f, 100f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
-
-        public enum Edge
-        {
-            Left = 0,
-            Right = 1,
-            Top = 2,
-            Bottom = 3
-        }
 
         public enum Axis
         {
@@ -456,28 +307,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-            set
-            {
-                Vector2 max = offsetMax;
-                sizeDelta = max - value;
-                anchoredPosition = value + Vector2.Scale(sizeDelta, pivot);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
-            set
-            {
-                Vector2 min = offsetMin;
-                sizeDelta = value - min;
-                anchoredPosition = min + Vector2.Scale(sizeDelta, pivot);
-            }
-        }
-
         public void GetWorldCorners(Vector3[] fourCornersArray)
         {
             Rect r = rect;
@@ -485,15 +314,6 @@ namespace UnityEngine
             fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
             fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
             fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
-        }
-
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            Rect r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
         }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
@@ -509,16 +329,6 @@ namespace UnityEngine
                 s.y = size - parentPart;
             }
             sizeDelta = s;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            Axis axis = edge == Edge.Left || edge == Edge.Right ? Axis.Horizontal : Axis.Vertical;
-            SetSizeWithCurrentAnchors(axis, size);
-        }
-
-        public void ForceUpdateRectTransforms()
-        {
         }
     }
 }

@@ -69,25 +69,6 @@ namespace UnityEngine
             extents += new Vector3(amount, amount, amount);
         }
 
-        public void Expand(Vector3 amount)
-        {
-            extents += amount * 0.5f;
-        }
-
-        /// <summary>
-        /// True when the boxes touch or overlap (edges included).
-        /// </summary>
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 aMin = min;
-            Vector3 aMax = max;
-            Vector3 bMin = bounds.min;
-            Vector3 bMax = bounds.max;
-            return aMin.x <= bMax.x && aMax.x >= bMin.x
-                && aMin.y <= bMax.y && aMax.y >= bMin.y
-                && aMin.z <= bMax.z && aMax.z >= bMin.z;
-        }
-
         /// <summary>
         /// True when the point is inside the box or on its surface.
         /// </summary>
@@ -159,19 +140,6 @@ namespace UnityEngine
             distance = Math.Max(tMin, 0f);
             return true;
         }
-
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
-        public static bool operator ==(Bounds lhs, Bounds rhs)
-        {
-            return lhs.center == rhs.center && lhs.extents == rhs.extents;
-        }
-
-        public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 
         public override bool Equals(object other)
         {

@@ -1,6 +1,6 @@
 // Stand-in for Unity's audio: AudioClip (length from a WAV file's header; a clip with no readable data lasts a
 // nominal second), AudioSource (play state on the audio clock: a clip plays for its length at the source's pitch,
-// then stops unless it loops) and AudioListener (volume, pause). Nothing is heard.
+// then stops unless it loops) and AudioListener (volume). Nothing is heard.
 using System;
 using System.IO;
 
@@ -13,10 +13,6 @@ namespace UnityEngine
         int m_Samples = kNominalFrequency;
         int m_Channels = 1;
         int m_Frequency = kNominalFrequency;
-
-        public int samples { get { return m_Samples; } }
-        public int channels { get { return m_Channels; } }
-        public int frequency { get { return m_Frequency; } }
 
         public float length
         {
@@ -72,44 +68,17 @@ namespace UnityEngine
 
     public static class AudioListener
     {
-        static bool s_Pause;
-        static float s_PausedAt;
-        static float s_PausedTotal;
-
         public static float volume { get; set; } = 1f;
-
-        public static bool pause
-        {
-            get { return s_Pause; }
-            set
-            {
-                if (value == s_Pause)
-                {
-                    return;
-                }
-                if (value)
-                {
-                    s_PausedAt = Time.unscaledTime;
-                }
-                else
-                {
-                    s_PausedTotal += Time.unscaledTime - s_PausedAt;
-                }
-                s_Pause = value;
-            }
-        }
 
         internal static void Reset()
         {
-            s_Pause = false;
-            s_PausedTotal = 0f;
             volume = 1f;
         }
 
-        /// <summary>The audio clock: real (unscaled) time that stands still while the listener is paused.</summary>
+        /// <summary>The audio clock: real (unscaled) time.</summary>
         internal static float Clock
         {
-            get { return (s_Pause ? s_PausedAt : Time.unscaledTime) - s_PausedTotal; }
+            get { return Time.unscaledTime; }
         }
     }
 
@@ -148,11 +117,7 @@ namespace UnityEngine
             get { return m_Loop; }
             set { m_Loop = value; }
         }
-
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
-        public float panStereo { get; set; }
         public int priority { get; set; } = 128;
 
         float Length
@@ -179,27 +144,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The play position in the clip, in seconds.</summary>
-        public float time
-        {
-            get
-            {
-                if (!m_Playing || m_Clip == null || Elapsed < 0f)
-                {
-                    return 0f;
-                }
-                float t = Elapsed * Mathf.Abs(m_Pitch);
-                return m_Loop ? t % m_Clip.length : Mathf.Min(t, m_Clip.length);
-            }
-            set
-            {
-                if (m_Pitch != 0f)
-                {
-                    m_StartClock = (m_Paused ? m_PausedClock : AudioListener.Clock) - value / Mathf.Abs(m_Pitch);
-                }
-            }
-        }
-
         public void Play()
         {
             PlayDelayed(0f);
@@ -212,42 +156,11 @@ namespace UnityEngine
             m_StartClock = AudioListener.Clock + delay;
         }
 
-        public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip != null && m_Pitch != 0f)
-            {
-                m_OneShotEnd = Mathf.Max(m_OneShotEnd, AudioListener.Clock + clip.length / Mathf.Abs(m_Pitch));
-            }
-        }
-
         public void Stop()
         {
             m_Playing = false;
             m_Paused = false;
             m_OneShotEnd = float.NegativeInfinity;
-        }
-
-        public void Pause()
-        {
-            if (m_Playing && !m_Paused)
-            {
-                m_Paused = true;
-                m_PausedClock = AudioListener.Clock;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (m_Paused)
-            {
-                m_StartClock += AudioListener.Clock - m_PausedClock;
-                m_Paused = false;
-            }
         }
     }
 }

@@ -95,7 +95,6 @@ namespace UnityEngine
         }
 
         public void SetFloat(string propertyName, float value) { Find(propertyName, true).value = new Vector4(value, 0f, 0f, 0f); }
-        public float GetFloat(string propertyName) { Property p = Find(propertyName, false); return p != null ? p.value.x : 0f; }
         public void SetColor(string propertyName, Color value) { Find(propertyName, true).value = value; }
         public void SetVector(string propertyName, Vector4 value) { Find(propertyName, true).value = value; }
         public Vector4 GetVector(string propertyName) { Property p = Find(propertyName, false); return p != null ? p.value : Vector4.zero; }
@@ -237,14 +236,10 @@ namespace UnityEngine
     /// <summary>Screenshots: the file is written at the next frame, showing the main camera's clear colour (nothing is drawn).</summary>
     public static class ScreenCapture
     {
-        public static void CaptureScreenshot(string filename)
-        {
-            CaptureScreenshot(filename, 1);
-        }
-
+        /// <summary>As on a device (not the editor): the file is persistentDataPath + "/" + filename, whatever filename holds.</summary>
         public static void CaptureScreenshot(string filename, int superSize)
         {
-            string path = Path.IsPathRooted(filename) ? filename : Path.Combine(Application.persistentDataPath, filename);
+            string path = Application.persistentDataPath + "/" + filename;
             int scale = Math.Max(1, superSize);
             Action write = null;
             write = () =>

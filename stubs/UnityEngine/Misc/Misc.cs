@@ -1,6 +1,6 @@
 // Stand-in for small parts of Unity the scripts touch: Gizmos (nothing is drawn), Resolution, Caching (the bundle cache
-// folder under persistentDataPath), AssetBundle, the 2D wheel joint and its motor (settings only), SpriteAtlas
-// (sprites looked up by name), Profiler (memory figures from the .NET GC) and Assertions (throwing AssertionException).
+// folder under persistentDataPath), AssetBundle, SpriteAtlas (sprites looked up by name), Profiler (memory figures from
+// the .NET GC) and the Assertions namespace (AssertionException).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawRay(Ray r) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
@@ -50,52 +49,10 @@ namespace UnityEngine
             cachePaths.Clear();
             cachePaths.Add(DefaultCachePath);
         }
-
-        public static bool ClearCache()
-        {
-            Directory.Delete(DefaultCachePath, true);
-            return true;
-        }
     }
 
     public class AssetBundle : Object
     {
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-        }
-    }
-
-    public struct JointMotor2D
-    {
-        public float motorSpeed { get; set; }
-        public float maxMotorTorque { get; set; }
-    }
-
-    /// <summary>The wheel joint's settings; no joint is solved, so the motor does not turn the wheel.</summary>
-    public sealed class WheelJoint2D : Behaviour
-    {
-        public Rigidbody2D connectedBody { get; set; }
-        public Vector2 anchor { get; set; }
-        public Vector2 connectedAnchor { get; set; }
-        public bool useMotor { get; set; }
-        public JointMotor2D motor { get; set; }
-        public bool enableCollision { get; set; }
-
-        public Rigidbody2D attachedRigidbody
-        {
-            get { return GetComponent<Rigidbody2D>(); }
-        }
-
-        /// <summary>The wheel's angular speed relative to the body (degrees a second).</summary>
-        public float jointSpeed
-        {
-            get
-            {
-                Rigidbody2D own = attachedRigidbody;
-                float a = connectedBody != null ? connectedBody.angularVelocity : 0f;
-                return (own != null ? own.angularVelocity : 0f) - a;
-            }
-        }
     }
 }
 
@@ -106,32 +63,11 @@ namespace UnityEngine.U2D
     {
         List<Sprite> m_Sprites = new List<Sprite>();
 
-        public int spriteCount
-        {
-            get { return m_Sprites.Count; }
-        }
-
-        /// <summary>The host's part (the atlas's packed sprites in Unity's editor).</summary>
-        public void AddSprites(params Sprite[] sprites)
-        {
-            m_Sprites.AddRange(sprites.Where(s => s != null));
-        }
-
         /// <summary>A copy of the sprite of that name, named "name(Clone)" as Unity hands out; null when the atlas has none.</summary>
         public Sprite GetSprite(string name)
         {
             Sprite s = m_Sprites.FirstOrDefault(x => x.name == name);
             return s != null ? Instantiate(s) : null;
-        }
-
-        public int GetSprites(Sprite[] sprites)
-        {
-            int n = Math.Min(sprites.Length, m_Sprites.Count);
-            for (int i = 0; i < n; i++)
-            {
-                sprites[i] = Instantiate(m_Sprites[i]);
-            }
-            return n;
         }
     }
 }
@@ -172,70 +108,5 @@ namespace UnityEngine.Assertions
 {
     public class AssertionException : Exception
     {
-        public AssertionException(string message, string userMessage) : base(userMessage != null ? message + "\n" + userMessage : message)
-        {
-        }
-    }
-
-    public static class Assert
-    {
-        static void Fail(string message, string userMessage)
-        {
-            throw new AssertionException(message, userMessage);
-        }
-
-        public static void IsTrue(bool condition, string message = null)
-        {
-            if (!condition)
-            {
-                Fail("Value was False", message);
-            }
-        }
-
-        public static void IsFalse(bool condition, string message = null)
-        {
-            if (condition)
-            {
-                Fail("Value was True", message);
-            }
-        }
-
-        public static void IsNull(object value, string message = null)
-        {
-            if (!IsNullLike(value))
-            {
-                Fail("Value was not Null", message);
-            }
-        }
-
-        public static void IsNotNull(object value, string message = null)
-        {
-            if (IsNullLike(value))
-            {
-                Fail("Value was Null", message);
-            }
-        }
-
-        public static void AreEqual<T>(T expected, T actual, string message = null)
-        {
-            if (!EqualityComparer<T>.Default.Equals(expected, actual))
-            {
-                Fail("Values are not equal.\nExpected: " + expected + " == " + actual, message);
-            }
-        }
-
-        public static void AreNotEqual<T>(T expected, T actual, string message = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(expected, actual))
-            {
-                Fail("Values are equal.\nExpected: " + expected + " != " + actual, message);
-            }
-        }
-
-        static bool IsNullLike(object value)
-        {
-            Object o = value as Object;
-            return value == null || (o is Object && o == null);
-        }
     }
 }

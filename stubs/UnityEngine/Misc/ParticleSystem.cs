@@ -1,6 +1,5 @@
-// Stand-in for Unity's ParticleSystem: play state (Play/Pause/Stop/Clear, with children) and the main module's
-// settings; a system that does not loop stops playing after its duration plus the particles' lifetime on the loop's
-// clock. No particles are simulated or drawn.
+// Stand-in for Unity's ParticleSystem: play state (Play/Pause/Stop/Clear, with children) and the main module's start
+// colour; it comes with its ParticleSystemRenderer, as in Unity. No particles are simulated or drawn.
 using System.Linq;
 
 namespace UnityEngine
@@ -11,37 +10,12 @@ namespace UnityEngine
         StopEmitting = 1
     }
 
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public sealed class ParticleSystem : Component
     {
         bool m_Playing;
         bool m_Paused;
-        float m_PlayStart;
-        float m_PausedAt;
-        float m_Duration = 5f;
-        bool m_Loop = true;
-        float m_StartLifetime = 5f;
-        float m_StartSize = 1f;
-        float m_StartSpeed = 5f;
-        float m_SimulationSpeed = 1f;
-        bool m_PlayOnAwake = true;
         Color m_StartColor = Color.white;
-        bool m_EmissionEnabled = true;
-        float m_RateOverTime = 10f;
-
-        public struct MinMaxCurve
-        {
-            public float constant;
-
-            public MinMaxCurve(float constant)
-            {
-                this.constant = constant;
-            }
-
-            public static implicit operator MinMaxCurve(float constant)
-            {
-                return new MinMaxCurve(constant);
-            }
-        }
 
         public struct MinMaxGradient
         {
@@ -67,28 +41,7 @@ namespace UnityEngine
             {
                 m_System = system;
             }
-
-            public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
-            public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
-            public bool playOnAwake { get { return m_System.m_PlayOnAwake; } set { m_System.m_PlayOnAwake = value; } }
-            public float simulationSpeed { get { return m_System.m_SimulationSpeed; } set { m_System.m_SimulationSpeed = value; } }
-            public MinMaxCurve startLifetime { get { return m_System.m_StartLifetime; } set { m_System.m_StartLifetime = value.constant; } }
-            public MinMaxCurve startSize { get { return m_System.m_StartSize; } set { m_System.m_StartSize = value.constant; } }
-            public MinMaxCurve startSpeed { get { return m_System.m_StartSpeed; } set { m_System.m_StartSpeed = value.constant; } }
             public MinMaxGradient startColor { get { return m_System.m_StartColor; } set { m_System.m_StartColor = value.color; } }
-        }
-
-        public struct EmissionModule
-        {
-            readonly ParticleSystem m_System;
-
-            internal EmissionModule(ParticleSystem system)
-            {
-                m_System = system;
-            }
-
-            public bool enabled { get { return m_System.m_EmissionEnabled; } set { m_System.m_EmissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return m_System.m_RateOverTime; } set { m_System.m_RateOverTime = value.constant; } }
         }
 
         public MainModule main
@@ -96,39 +49,9 @@ namespace UnityEngine
             get { return new MainModule(this); }
         }
 
-        public EmissionModule emission
-        {
-            get { return new EmissionModule(this); }
-        }
-
-        float Elapsed
-        {
-            get { return ((m_Paused ? m_PausedAt : Time.time) - m_PlayStart) * m_SimulationSpeed; }
-        }
-
         public bool isPlaying
         {
-            get { return m_Playing && !m_Paused && (m_Loop || Elapsed < m_Duration + m_StartLifetime); }
-        }
-
-        public bool isPaused
-        {
-            get { return m_Playing && m_Paused; }
-        }
-
-        public bool isStopped
-        {
-            get { return !isPlaying && !isPaused; }
-        }
-
-        public bool isEmitting
-        {
-            get { return isPlaying && m_EmissionEnabled && (m_Loop || Elapsed < m_Duration); }
-        }
-
-        public float time
-        {
-            get { return m_Playing ? (m_Loop ? Elapsed % m_Duration : Mathf.Min(Elapsed, m_Duration)) : 0f; }
+            get { return m_Playing && !m_Paused; }
         }
 
         ParticleSystem[] Systems(bool withChildren)
@@ -145,16 +68,8 @@ namespace UnityEngine
         {
             foreach (ParticleSystem ps in Systems(withChildren))
             {
-                if (ps.m_Paused)
-                {
-                    ps.m_PlayStart += Time.time - ps.m_PausedAt;
-                    ps.m_Paused = false;
-                }
-                else if (!ps.isPlaying)
-                {
-                    ps.m_Playing = true;
-                    ps.m_PlayStart = Time.time;
-                }
+                ps.m_Paused = false;
+                ps.m_Playing = true;
             }
         }
 
@@ -165,21 +80,15 @@ namespace UnityEngine
 
         public void Pause(bool withChildren)
         {
-            foreach (ParticleSystem ps in Systems(withChildren).Where(p => p.m_Playing && !p.m_Paused))
+            foreach (ParticleSystem ps in Systems(withChildren).Where(p => p.m_Playing))
             {
                 ps.m_Paused = true;
-                ps.m_PausedAt = Time.time;
             }
         }
 
         public void Stop()
         {
             Stop(true, ParticleSystemStopBehavior.StopEmitting);
-        }
-
-        public void Stop(bool withChildren)
-        {
-            Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
         }
 
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
@@ -193,10 +102,6 @@ namespace UnityEngine
 
         /// <summary>Removes the live particles; there are none here, so the play state stays as it is.</summary>
         public void Clear()
-        {
-        }
-
-        public void Clear(bool withChildren)
         {
         }
     }

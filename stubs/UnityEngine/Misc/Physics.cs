@@ -1,5 +1,5 @@
-// Stand-in for Unity's 3D physics as the scripts use it: Box and Sphere colliders with real geometry (box as its
-// world-space axis-aligned bounds), Physics.Raycast (hit point, normal, distance, and the box face's texture coordinate)
+// Stand-in for Unity's 3D physics as the scripts use it: Box colliders with real geometry (their world-space
+// axis-aligned bounds), Physics.Raycast (hit point, normal, distance, and the box face's texture coordinate)
 // and Physics.OverlapSphere, both honouring layer masks; Rigidbody keeps its settings and MovePosition moves it.
 using System.Collections.Generic;
 using System.Linq;
@@ -10,18 +10,7 @@ namespace UnityEngine
     {
         bool m_Enabled = true;
 
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { m_Enabled = value; }
-        }
-
         public bool isTrigger { get; set; }
-
-        public Rigidbody attachedRigidbody
-        {
-            get { return gameObject.GetComponentInParent<Rigidbody>(); }
-        }
 
         public abstract Bounds bounds { get; }
 
@@ -34,11 +23,6 @@ namespace UnityEngine
         internal abstract float Intersect(Ray ray, out Vector3 normal, out Vector2 uv);
 
         internal abstract bool OverlapsSphere(Vector3 centre, float radius);
-
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            return bounds.ClosestPoint(position);
-        }
     }
 
     public class BoxCollider : Collider
@@ -90,65 +74,9 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-
-        float WorldRadius
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-            }
-        }
-
-        public override Bounds bounds
-        {
-            get { return new Bounds(transform.TransformPoint(center), Vector3.one * WorldRadius * 2f); }
-        }
-
-        internal override float Intersect(Ray ray, out Vector3 normal, out Vector2 uv)
-        {
-            Vector3 c = transform.TransformPoint(center);
-            float r = WorldRadius;
-            normal = Vector3.zero;
-            uv = Vector2.zero;
-            Vector3 oc = ray.origin - c;
-            float b = Vector3.Dot(oc, ray.direction);
-            float disc = b * b - (oc.sqrMagnitude - r * r);
-            if (oc.sqrMagnitude <= r * r || disc < 0f)
-            {
-                return -1f;
-            }
-            float d = -b - Mathf.Sqrt(disc);
-            if (d < 0f)
-            {
-                return -1f;
-            }
-            normal = (ray.GetPoint(d) - c).normalized;
-            uv = new Vector2(0.5f + Mathf.Atan2(normal.z, normal.x) / (2f * Mathf.PI), 0.5f + Mathf.Asin(normal.y) / Mathf.PI);
-            return d;
-        }
-
-        internal override bool OverlapsSphere(Vector3 centre, float r)
-        {
-            float sum = r + WorldRadius;
-            return (transform.TransformPoint(center) - centre).sqrMagnitude <= sum * sum;
-        }
-    }
-
     public sealed class Rigidbody : Component
     {
         public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
-
-        public Vector3 position
-        {
-            get { return transform.position; }
-            set { transform.position = value; }
-        }
 
         public void MovePosition(Vector3 position)
         {
@@ -163,16 +91,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Vector2 textureCoord { get; set; }
-
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
-
-        public Rigidbody rigidbody
-        {
-            get { return collider != null ? collider.attachedRigidbody : null; }
-        }
     }
 
     public static class Physics

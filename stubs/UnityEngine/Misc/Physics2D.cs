@@ -46,18 +46,6 @@ namespace UnityEngine
         /// <summary>The world-space shape: a circle (centre, radius) or a polygon's corners.</summary>
         internal abstract Shape2D WorldShape();
 
-        public Bounds bounds
-        {
-            get
-            {
-                Shape2D s = WorldShape();
-                Vector2 min = s.Min;
-                Vector2 max = s.Max;
-                float z = transform.position.z;
-                return new Bounds(new Vector3((min.x + max.x) / 2f, (min.y + max.y) / 2f, z), new Vector3(max.x - min.x, max.y - min.y, 0f));
-            }
-        }
-
         public bool OverlapPoint(Vector2 point)
         {
             return WorldShape().Contains(point);
@@ -87,9 +75,6 @@ namespace UnityEngine
             get { return m_Size; }
             set { m_Size = value; }
         }
-
-        public float edgeRadius { get; set; }
-        public bool autoTiling { get; set; }
 
         internal override Shape2D WorldShape()
         {
@@ -253,12 +238,6 @@ namespace UnityEngine
         Static = 2
     }
 
-    public enum ForceMode2D
-    {
-        Force = 0,
-        Impulse = 1
-    }
-
     [Flags]
     public enum RigidbodyConstraints2D
     {
@@ -294,12 +273,6 @@ namespace UnityEngine
             set { m_BodyType = value; }
         }
 
-        public bool isKinematic
-        {
-            get { return m_BodyType == RigidbodyType2D.Kinematic; }
-            set { m_BodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
-
         public bool simulated
         {
             get { return m_Simulated; }
@@ -310,12 +283,6 @@ namespace UnityEngine
         {
             get { return m_GravityScale; }
             set { m_GravityScale = value; }
-        }
-
-        public float mass
-        {
-            get { return m_Mass; }
-            set { m_Mass = Mathf.Max(0.0001f, value); }
         }
 
         public float drag { get; set; }
@@ -331,18 +298,6 @@ namespace UnityEngine
         {
             get { return m_AngularVelocity; }
             set { m_AngularVelocity = value; }
-        }
-
-        public RigidbodyConstraints2D constraints
-        {
-            get { return m_Constraints; }
-            set { m_Constraints = value; }
-        }
-
-        public bool freezeRotation
-        {
-            get { return (m_Constraints & RigidbodyConstraints2D.FreezeRotation) != 0; }
-            set { m_Constraints = value ? m_Constraints | RigidbodyConstraints2D.FreezeRotation : m_Constraints & ~RigidbodyConstraints2D.FreezeRotation; }
         }
 
         public PhysicsMaterial2D sharedMaterial
@@ -367,27 +322,6 @@ namespace UnityEngine
         public void MovePosition(Vector2 position)
         {
             m_EngineMoveTo = position;
-        }
-
-        public void AddForce(Vector2 force)
-        {
-            AddForce(force, ForceMode2D.Force);
-        }
-
-        public void AddForce(Vector2 force, ForceMode2D mode)
-        {
-            if (m_BodyType != RigidbodyType2D.Dynamic)
-            {
-                return;
-            }
-            if (mode == ForceMode2D.Impulse)
-            {
-                m_Velocity += force / m_Mass;
-            }
-            else
-            {
-                m_EngineForce += force;
-            }
         }
 
         internal void Step(float dt)
@@ -437,13 +371,7 @@ namespace UnityEngine
         {
         }
 
-        public PhysicsMaterial2D(string name)
-        {
-            this.name = name;
-        }
-
         public float friction { get; set; } = 0.4f;
-        public float bounciness { get; set; }
     }
 
     public struct RaycastHit2D
@@ -455,19 +383,9 @@ namespace UnityEngine
         public float distance { get; set; }
         public float fraction { get; set; }
 
-        public Rigidbody2D rigidbody
-        {
-            get { return collider != null ? collider.attachedRigidbody : null; }
-        }
-
         public Transform transform
         {
             get { return collider != null ? collider.transform : null; }
-        }
-
-        public static implicit operator bool(RaycastHit2D hit)
-        {
-            return hit.collider != null;
         }
     }
 
@@ -477,47 +395,15 @@ namespace UnityEngine
 
         int m_Mask;
 
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
         public static implicit operator int(LayerMask mask)
         {
             return mask.m_Mask;
-        }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask m;
-            m.m_Mask = intVal;
-            return m;
         }
 
         /// <summary>The built-in layer names (Default, TransparentFX, Ignore Raycast, Water, UI); other names are -1.</summary>
         public static int NameToLayer(string layerName)
         {
             return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_Names, layerName);
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
         }
     }
 
@@ -577,11 +463,6 @@ namespace UnityEngine
             s_LayerMasks[layer] = layerMask;
         }
 
-        public static int GetLayerCollisionMask(int layer)
-        {
-            return s_LayerMasks[layer];
-        }
-
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
             SetBit(layer1, layer2, !ignore);
@@ -596,13 +477,6 @@ namespace UnityEngine
         static void SetBit(int layer, int other, bool on)
         {
             s_LayerMasks[layer] = on ? s_LayerMasks[layer] | (1 << other) : s_LayerMasks[layer] & ~(1 << other);
-        }
-
-        // ---- queries ----
-
-        internal static bool Simulated(Collider2D c)
-        {
-            return c != null && c.InWorld;
         }
 
         static IEnumerable<Collider2D> Candidates(int layerMask)
@@ -620,17 +494,6 @@ namespace UnityEngine
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
         {
             return OverlapPointAll(point, layerMask).FirstOrDefault();
-        }
-
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-        {
-            Shape2D circle = Shape2D.Circle(point, radius);
-            return Candidates(layerMask).Where(c => c.WorldShape().Overlaps(circle)).OrderBy(c => c.transform.position.z).ToArray();
-        }
-
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-        {
-            return OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
         }
 
         /// <summary>Sweeps a circle along the direction; with no direction or no distance it is an overlap test at the origin.

@@ -20,11 +20,6 @@ namespace UnityEngine
             set { m_Enabled = value; }
         }
 
-        public bool isVisible
-        {
-            get { return m_Enabled && gameObject.activeInHierarchy; }
-        }
-
         public Material sharedMaterial
         {
             get { return m_SharedMaterial; }
@@ -53,18 +48,6 @@ namespace UnityEngine
                 m_SharedMaterial = value;
                 m_MaterialIsInstance = true;
             }
-        }
-
-        public Material[] materials
-        {
-            get { return new[] { material }; }
-            set { material = value != null && value.Length > 0 ? value[0] : null; }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return m_SharedMaterial != null ? new[] { m_SharedMaterial } : new Material[0]; }
-            set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
         }
 
         internal virtual string DefaultShader
@@ -174,31 +157,6 @@ namespace UnityEngine
             set { m_Color = value; }
         }
 
-        public bool flipX
-        {
-            get { return m_FlipX; }
-            set { m_FlipX = value; }
-        }
-
-        public bool flipY
-        {
-            get { return m_FlipY; }
-            set { m_FlipY = value; }
-        }
-
-        public SpriteDrawMode drawMode
-        {
-            get { return m_DrawMode; }
-            set { m_DrawMode = value; }
-        }
-
-        /// <summary>The drawn size: the sprite's own size in Simple mode, the set size when Sliced or Tiled.</summary>
-        public Vector2 size
-        {
-            get { return m_DrawMode == SpriteDrawMode.Simple && m_Sprite != null ? (Vector2)m_Sprite.bounds.size : m_Size; }
-            set { m_Size = value; }
-        }
-
         public override Bounds bounds
         {
             get
@@ -290,13 +248,6 @@ namespace UnityEngine
             Array.Copy(positions, m_Positions, Math.Min(positions.Length, m_Positions.Length));
         }
 
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(m_Positions, positions, n);
-            return n;
-        }
-
         public bool useWorldSpace
         {
             get { return m_UseWorldSpace; }
@@ -329,18 +280,6 @@ namespace UnityEngine
         {
             get { return m_ColorGradient.Copy(); }
             set { m_ColorGradient = value != null ? value.Copy() : new Gradient(); }
-        }
-
-        public Color startColor
-        {
-            get { return m_ColorGradient.Evaluate(0f); }
-            set { m_ColorGradient = Gradient.TwoColors(value, endColor); }
-        }
-
-        public Color endColor
-        {
-            get { return m_ColorGradient.Evaluate(1f); }
-            set { m_ColorGradient = Gradient.TwoColors(startColor, value); }
         }
 
         public override Bounds bounds
@@ -378,12 +317,6 @@ namespace UnityEngine
         public float widthMultiplier { get; set; } = 1f;
         public bool emitting { get; set; } = true;
 
-        public Gradient colorGradient
-        {
-            get { return m_ColorGradient.Copy(); }
-            set { m_ColorGradient = value != null ? value.Copy() : new Gradient(); }
-        }
-
         public Color startColor
         {
             get { return m_ColorGradient.Evaluate(0f); }
@@ -420,14 +353,6 @@ namespace UnityEngine
             get { return m_Text; }
             set { m_Text = value; }
         }
-
-        public Color color
-        {
-            get { return m_Color; }
-            set { m_Color = value; }
-        }
-
-        public int fontSize { get; set; }
         public float characterSize { get; set; } = 1f;
     }
 }

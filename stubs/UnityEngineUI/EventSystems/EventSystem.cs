@@ -1,5 +1,5 @@
 // Stand-in for Unity's EventSystem and its event data (BaseEventData, PointerEventData). No input module:
-// the host or a test sends events with ExecuteEvents; IsPointerOverGameObject answers what the host set.
+// the host or a test sends events with ExecuteEvents.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -10,9 +10,6 @@ namespace UnityEngine.EventSystems
 
         GameObject m_CurrentSelected;
         bool m_Selecting;
-
-        /// <summary>Stand-in only: what IsPointerOverGameObject answers (the host says whether a touch is over UI).</summary>
-        public static bool PointerOverGameObject;
 
         public static EventSystem current
         {
@@ -42,11 +39,6 @@ namespace UnityEngine.EventSystems
             s_Systems.Remove(this);
         }
 
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            SetSelectedGameObject(selected, new BaseEventData(this));
-        }
-
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
             if (m_Selecting || selected == m_CurrentSelected)
@@ -58,16 +50,6 @@ namespace UnityEngine.EventSystems
             m_CurrentSelected = selected;
             ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
             m_Selecting = false;
-        }
-
-        public bool IsPointerOverGameObject()
-        {
-            return PointerOverGameObject;
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return PointerOverGameObject;
         }
     }
 
@@ -108,15 +90,8 @@ namespace UnityEngine.EventSystems
         {
             pointerId = -1;
         }
-
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public Vector2 scrollDelta { get; set; }
-        public bool dragging { get; set; }
         public InputButton button { get; set; }
         public Camera pressEventCamera { get; set; }
     }

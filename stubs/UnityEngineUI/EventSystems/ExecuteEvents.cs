@@ -1,6 +1,5 @@
 // Stand-in for Unity's event handler interfaces and ExecuteEvents: an event is sent to every active and enabled
-// component of the target GameObject that implements the handler interface (ExecuteHierarchy bubbles up to the first
-// GameObject that has one).
+// component of the target GameObject that implements the handler interface.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -83,33 +82,6 @@ namespace UnityEngine.EventSystems
                 }
             }
             return handlers.Count > 0;
-        }
-
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            GameObject handler = GetEventHandler<T>(root);
-            if (handler != null)
-            {
-                Execute(handler, eventData, callbackFunction);
-            }
-            return handler;
-        }
-
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
-        {
-            return Handlers<T>(go).Count > 0;
-        }
-
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
-            {
-                if (CanHandleEvent<T>(t.gameObject))
-                {
-                    return t.gameObject;
-                }
-            }
-            return null;
         }
     }
 }

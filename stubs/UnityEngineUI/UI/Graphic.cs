@@ -1,5 +1,6 @@
 // Stand-in for Unity UI's Graphic, MaskableGraphic, Image, RawImage and Text: plain (nothing is drawn) but they keep
-// their state (colour, sprite, fill, texture, text) as the scripts set and read it.
+// their state (colour, sprite, fill, texture, text, material: the shared default UI material when none is set) as the
+// scripts set and read it.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -9,6 +10,9 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] bool m_RaycastTarget = true;
+        [SerializeField] protected Material m_Material;
+
+        static Material s_DefaultMaterial;
 
         public virtual Color color
         {
@@ -16,12 +20,22 @@ namespace UnityEngine.UI
             set { m_Color = value; }
         }
 
-        public virtual Material material { get; set; }
-
-        public virtual bool raycastTarget
+        /// <summary>The graphic's own material, else the default UI material that every such graphic shares.</summary>
+        public virtual Material material
         {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
+            get
+            {
+                if (m_Material != null)
+                {
+                    return m_Material;
+                }
+                if (s_DefaultMaterial == null)
+                {
+                    s_DefaultMaterial = new Material(Shader.Find("UI/Default"));
+                }
+                return s_DefaultMaterial;
+            }
+            set { m_Material = value; }
         }
 
         public RectTransform rectTransform
@@ -33,21 +47,6 @@ namespace UnityEngine.UI
         {
             get { return GetComponentInParent<Canvas>(); }
         }
-
-        public CanvasRenderer canvasRenderer
-        {
-            get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); }
-        }
-
-        /// <summary>Sets the renderer's alpha at once (no fade is drawn).</summary>
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            canvasRenderer.SetAlpha(alpha);
-        }
-
-        public virtual void SetNativeSize()
-        {
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -57,18 +56,10 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3
-        }
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
         public Sprite overrideSprite;
-        public Type type;
         public bool preserveAspect;
 
         public Sprite sprite
@@ -82,46 +73,18 @@ namespace UnityEngine.UI
             get { return m_FillAmount; }
             set { m_FillAmount = Mathf.Clamp01(value); }
         }
-
-        /// <summary>The sprite shown: overrideSprite when set, else sprite.</summary>
-        public Sprite activeSprite
-        {
-            get { return overrideSprite != null ? overrideSprite : m_Sprite; }
-        }
-
-        public override void SetNativeSize()
-        {
-            Sprite s = activeSprite;
-            if (s != null && rectTransform != null)
-            {
-                rectTransform.anchorMax = rectTransform.anchorMin;
-                rectTransform.sizeDelta = s.rect.size;
-            }
-        }
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
         public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
-
-        public override void SetNativeSize()
-        {
-            if (texture != null && rectTransform != null)
-            {
-                rectTransform.anchorMax = rectTransform.anchorMin;
-                rectTransform.sizeDelta = new Vector2(texture.width * uvRect.width, texture.height * uvRect.height);
-            }
-        }
     }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = string.Empty;
-        public Font font;
         public int fontSize = 14;
-        public FontStyle fontStyle;
-        public TextAnchor alignment;
 
         public virtual string text
         {

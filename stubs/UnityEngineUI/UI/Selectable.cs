@@ -10,8 +10,6 @@ namespace UnityEngine.UI
     public struct SpriteState
     {
         public Sprite highlightedSprite;
-        public Sprite pressedSprite;
-        public Sprite selectedSprite;
         public Sprite disabledSprite;
     }
 
@@ -136,18 +134,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_Value;
         public SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value); }
-        }
-
         public float value
         {
             get { return m_Value; }
@@ -172,29 +158,7 @@ namespace UnityEngine.UI
         public class ScrollEvent : UnityEvent<float>
         {
         }
-
-        [SerializeField] float m_Value;
         [SerializeField] float m_Size = 0.2f;
         public ScrollEvent onValueChanged = new ScrollEvent();
-
-        public float value
-        {
-            get { return m_Value; }
-            set
-            {
-                float v = Mathf.Clamp01(value);
-                if (v != m_Value)
-                {
-                    m_Value = v;
-                    onValueChanged.Invoke(v);
-                }
-            }
-        }
-
-        public float size
-        {
-            get { return m_Size; }
-            set { m_Size = Mathf.Clamp01(value); }
-        }
     }
 }
