@@ -26,11 +26,6 @@ public class CalculatorVerificationV2 : ParentsVerification
     private int m_secondOperand;
     private string m_typed = string.Empty;
 
-    public string Question
-    {
-        get { return m_firstOperand + " x " + m_secondOperand; }
-    }
-
     void Start()
     {
         for (int i = 0; i < numberButtons.Length; i++)
@@ -63,7 +58,7 @@ public class CalculatorVerificationV2 : ParentsVerification
         m_typed = string.Empty;
         if (questionText != null)
         {
-            questionText.text = Question;
+            questionText.text = m_firstOperand + " x " + m_secondOperand;
         }
         UpdateAnswerText();
     }

@@ -21,11 +21,6 @@ public class IAPButtonBehaviour : MonoBehaviour
 
     private IAPProductDataScriptableObject m_product;
 
-    public IAPProductDataScriptableObject Product
-    {
-        get { return m_product; }
-    }
-
     void Awake()
     {
         if (buyButton != null)

@@ -210,7 +210,6 @@ public class PopupPanelTools
 
     public void OpenNotificationMessagePanel(MessageNotificationElement element)
     {
-        PopupPanel.gameObject.SetActive(true);
         CloseMainPanel();
 
         PopupPanel.SetMessageNotificationPanel(element);

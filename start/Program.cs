@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using CCDRAWING;
 using ELLEDEX;
 using UnityEngine;
@@ -20,11 +19,6 @@ namespace Start
 
         public static int Main(string[] args)
         {
-            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")))
-            {
-                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "drawings-start"));
-            }
-
             Boot.ComposeAssetsAndScenes();
             SceneManager.LoadScene(kManagersScene);
 

@@ -21,8 +21,6 @@ namespace CCDRAWING
         public GameObject drawingsMenu;
         public Button backButton;
 
-        public bool IsInitialized { get; private set; }
-
         IEnumerator Start()
         {
             if (backButton != null)
@@ -52,7 +50,6 @@ namespace CCDRAWING
                 drawingOfTheWeek.isDrawingOfTheWeek = true;
                 drawingOfTheWeek.Initialize(data.GetDrawingOfTheWeek());
             }
-            IsInitialized = true;
         }
 
         /// <summary>

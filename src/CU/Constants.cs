@@ -39,8 +39,7 @@ namespace CU.Constants
             SummerMap,
             WinterMap,
             NightMap,
-            AlienMap,
-            Paintshop
+            AlienMap
         }
 
         public static string GetSceneFromEnum(SceneName sceneName)
@@ -55,8 +54,6 @@ namespace CU.Constants
                     return "Underwater_Night_Map";
                 case SceneName.AlienMap:
                     return "Underwater_Alien_Map";
-                case SceneName.Paintshop:
-                    return "Underwater_Paintshop";
                 default:
                     return "Underwater_Main_Menu";
             }

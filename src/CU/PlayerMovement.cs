@@ -407,7 +407,6 @@ namespace CU
             TouchManager.RemoveTouchListener(this);
             SoundManager.StopLoopSound(m_SMMotorSound, true);
             ScenesManager.OnSceneLoaded -= OnSceneLoaded;
-            ScenesManager.OnBeforeSceneUnloaded -= OnBeforeSceneUnloaded;
         }
 
         #region API

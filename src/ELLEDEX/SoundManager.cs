@@ -84,7 +84,7 @@ namespace ELLEDEX
                 return null;
             }
             AudioSource source = Instance.gameObject.AddComponent<AudioSource>();
-            SMSound sound = new SMSound(source, clipAddress, pausable);
+            SMSound sound = new SMSound(source, pausable);
             Instance.m_sounds.Add(sound);
             LoadClip(clipAddress, clip => sound.Play(clip));
             return sound;
@@ -233,13 +233,11 @@ namespace ELLEDEX
         private bool m_started;
         private bool m_stopped;
 
-        public string ClipAddress { get; private set; }
         public bool Pausable { get; private set; }
 
-        public SMSound(AudioSource source, string clipAddress, bool pausable)
+        public SMSound(AudioSource source, bool pausable)
         {
             m_source = source;
-            ClipAddress = clipAddress;
             Pausable = pausable;
         }
 

@@ -28,11 +28,6 @@ namespace ELRIRIO
         private int m_selectedSong = -1;
         private Coroutine m_loadingSong;
 
-        /// <summary>
-        /// Index (in the songs given to SetSongs) of the song playing; -1 when none.
-        /// </summary>
-        public int SelectedSong => m_selectedSong;
-
         private void Awake()
         {
             if (audioSource == null)

@@ -672,7 +672,7 @@ namespace ELRIRIO
         /// </summary>
         public void UnlockHomeButton()
         {
-            m_homeButtonLockCount = Mathf.Max(0, m_homeButtonLockCount - 1);
+            m_homeButtonLockCount--;
 
             if(m_homeButtonLockCount == 0)
             {

@@ -151,8 +151,8 @@ namespace ELRIRIO {
         }
 
         /// <summary>
-        /// True when no timestamp is stored or at least 24 hours have passed since it was stored.
-        /// The key is only read here. DateTime.Parse uses the current culture, so a string stored
+        /// True when no timestamp is stored or at least 24 hours have passed since it was stored
+        /// with the daily selection. DateTime.Parse uses the current culture, so a string stored
         /// under another culture may throw.
         /// </summary>
         public bool NewContentNeeded() {
@@ -287,8 +287,7 @@ namespace ELRIRIO {
                             }
                         }
                         // These are reset per entry so one entry's result does not carry into the
-                        // next. channelFound is reset only in the fallback path, and it is set on
-                        // every match.
+                        // next.
                         videoVersionId = -1;
                         code = string.Empty;
                         channelFound = false;
@@ -478,17 +477,15 @@ namespace ELRIRIO {
             StartCoroutine(DownloadAndAssignMusicFiles());
         }
         /// <summary>
-        /// Downloads one song version at a time, in order. m_currentDownloadingSongIndex is counted
-        /// per downloaded version and is never reset, so with more than one version per song, or on
-        /// a second call, it stops matching the song index.
+        /// Downloads one song version at a time, in order. m_currentDownloadingSongIndex holds the
+        /// index of the song being downloaded.
         /// </summary>
         private IEnumerator DownloadAndAssignMusicFiles() {
             string extension = "mp3";
             float currentDownloadProgress = 0.0f;
             for (int i = 0; i < m_musicData.songs.Length; ++i) {
                 for (int j = 0; j < m_musicData.songs[i].music_versions.Length; ++j) {
-                    // Disabled songs are skipped without increasing the index used by
-                    // OnSongDonwloaded.
+                    // Disabled songs are skipped.
                     if (!m_musicData.songs[i].enabled) continue;
                     m_currentDownloadingSongIndex = i;
                     string filename = m_musicData.songs[i].code;

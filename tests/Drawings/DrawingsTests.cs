@@ -92,7 +92,7 @@ namespace Tests.Drawings
             Ui("Paper", week);
             m_menu.drawingOfTheWeek = week.AddComponent<DrawingSelectPaintingAndLoadGameScene>();
 
-            Assert.True(FrameLoop.RunUntil(() => m_menu.IsInitialized, 300), "the main menu was not built");
+            Assert.True(FrameLoop.RunUntil(() => m_menu.categoriesParent.GetComponentsInChildren<CategoryDrawingSelector>().Length > 0, 300), "the main menu was not built");
         }
 
         void ClickCategory(string id)

@@ -257,12 +257,12 @@ namespace Tests.MiniTV
             tabs.musicButton.onClick.Invoke();
             song.onClick.Invoke();
             Assert.True(FrameLoop.RunUntil(() => music.audioSource.isPlaying, 60));
-            Assert.Equal(1, music.SelectedSong);
+            Assert.True(song.transform.localScale.x > 1f);
 
             FrameLoop.RunSeconds(2);
             tabs.videosButton.onClick.Invoke();
             Assert.False(music.audioSource.isPlaying);
-            Assert.Equal(-1, music.SelectedSong);
+            Assert.Equal(Vector3.one, song.transform.localScale);
             Assert.Equal(MiniTVMenus.Videos, MiniTVMainMenuController.Instance.currentMenu);
         }
 

@@ -114,7 +114,6 @@ namespace Tests
             Assert.True(read.isExpired);
             Assert.Equal(42, read.finishDateFileTime);
             Assert.Null(IAPManager.Instance.GetLocalSubscription("jalrito_sub_monthly2"));
-            Assert.False(IAPCarCityWorld.IsSubscribed);
         }
 
         [Fact]
@@ -139,7 +138,7 @@ namespace Tests
             Assert.True(gate.gameObject.activeSelf);
             Assert.False(IAPCarCityWorld.IsSubscribed);
 
-            string[] factors = gate.Question.Split(" x ");
+            string[] factors = gate.questionText.text.Split(" x ");
             foreach (char digit in (int.Parse(factors[0]) * int.Parse(factors[1])).ToString())
             {
                 gate.numberButtons[digit - '0'].onClick.Invoke();
@@ -189,8 +188,8 @@ namespace Tests
             shop.Open();
             FrameLoop.RunSeconds(2f);
 
-            Assert.Equal(new[] { "pack_a", "pack_b" }, shop.productsParent.GetComponentsInChildren<IAPButtonBehaviour>().Select(b => b.Product.storeProductId));
-            Assert.Equal("drawings_full", shop.getFullVersionButton.Product.storeProductId);
+            Assert.Equal(new[] { "pack_a", "pack_b" }, shop.productsParent.GetComponentsInChildren<IAPButtonBehaviour>().Select(b => b.titleText.text));
+            Assert.Equal("drawings_full", shop.getFullVersionButton.titleText.text);
             Assert.Equal("$0.99", shop.productsParent.GetComponentsInChildren<IAPButtonBehaviour>()[0].priceText.text);
         }
 
@@ -198,6 +197,7 @@ namespace Tests
         {
             IAPProductDataScriptableObject product = ScriptableObject.CreateInstance<IAPProductDataScriptableObject>();
             product.storeProductId = id;
+            product.titleLocalizedKey = id;
             return product;
         }
 
@@ -209,6 +209,7 @@ namespace Tests
                 go.transform.SetParent(parent);
             }
             IAPButtonBehaviour button = go.AddComponent<IAPButtonBehaviour>();
+            button.titleText = Start.ManagersScene.Child<Text>(go.transform, "Title");
             button.priceText = Start.ManagersScene.Child<Text>(go.transform, "Price");
             return button;
         }

@@ -259,7 +259,7 @@ namespace ELLEDEX.Functions
             }
         }
 
-        public static void DownloadTextAsync(string uri, UnityAction<string> onTextDownloaded, UnityAction onFailed = null, MonoBehaviour behaviourToCoroutine = null)
+        public static void DownloadTextAsync(string uri, UnityAction<string> onTextDownloaded, UnityAction onFailed, MonoBehaviour behaviourToCoroutine = null)
         {
             if (behaviourToCoroutine)
             {

@@ -17,24 +17,34 @@ namespace ELLEDEX.IAP
 
         private static byte[] DeriveKey(byte[] salt)
         {
-            return Rfc2898DeriveBytes.Pbkdf2(SystemInfo.deviceUniqueIdentifier, salt, kIterations, HashAlgorithmName.SHA256, 32);
+            using (Rfc2898DeriveBytes derive = new Rfc2898DeriveBytes(SystemInfo.deviceUniqueIdentifier, salt, kIterations))
+            {
+                return derive.GetBytes(32);
+            }
         }
 
         public static string Encrypt(string plainText)
         {
-            byte[] salt = RandomNumberGenerator.GetBytes(kSaltSize);
+            byte[] salt = new byte[kSaltSize];
+            using (RandomNumberGenerator random = RandomNumberGenerator.Create())
+            {
+                random.GetBytes(salt);
+            }
             using (Aes aes = Aes.Create())
             {
                 aes.Key = DeriveKey(salt);
                 aes.GenerateIV();
                 byte[] plain = Encoding.UTF8.GetBytes(plainText);
-                byte[] cipher = aes.EncryptCbc(plain, aes.IV);
                 using (MemoryStream stream = new MemoryStream())
                 {
                     stream.Write(salt, 0, salt.Length);
                     stream.Write(aes.IV, 0, aes.IV.Length);
-                    stream.Write(cipher, 0, cipher.Length);
-                    return Convert.ToBase64String(stream.ToArray());
+                    using (CryptoStream crypto = new CryptoStream(stream, aes.CreateEncryptor(), CryptoStreamMode.Write))
+                    {
+                        crypto.Write(plain, 0, plain.Length);
+                        crypto.FlushFinalBlock();
+                        return Convert.ToBase64String(stream.ToArray());
+                    }
                 }
             }
         }
@@ -52,10 +62,13 @@ namespace ELLEDEX.IAP
                 byte[] iv = new byte[aes.BlockSize / 8];
                 Array.Copy(all, kSaltSize, iv, 0, iv.Length);
                 int offset = kSaltSize + iv.Length;
-                byte[] cipher = new byte[all.Length - offset];
-                Array.Copy(all, offset, cipher, 0, cipher.Length);
                 aes.Key = DeriveKey(salt);
-                return Encoding.UTF8.GetString(aes.DecryptCbc(cipher, iv));
+                using (MemoryStream stream = new MemoryStream(all, offset, all.Length - offset))
+                using (CryptoStream crypto = new CryptoStream(stream, aes.CreateDecryptor(aes.Key, iv), CryptoStreamMode.Read))
+                using (StreamReader reader = new StreamReader(crypto, Encoding.UTF8))
+                {
+                    return reader.ReadToEnd();
+                }
             }
         }
     }
