@@ -147,6 +147,8 @@ public class PopupPanel : MonoBehaviour
     {
         // Stops the moving-images flag before any close callbacks run.
         m_movingImagesPopup = false;
+        // Scheduled before the callbacks, so a popup they open cancels it in OpenPanel.
+        Invoke("AllowSceneColliders", tweenTime);
 
         // The rate-us tools are told about the close only while the like panel is open.
         if (ELLEDEX.UIManager.PopupTools.inLikePanel)
@@ -171,12 +173,20 @@ public class PopupPanel : MonoBehaviour
 
     public void ClosePopup()
     {
-        ClosePopup(OnPanelCloseAction);
+        ClosePopup(null);
     }
 
     public void ClosePopupWithoutAction()
     {
         ClosePopup(null);
+    }
+
+    /// <summary>
+    /// Lets touches reach the scene again once a closed popup is gone.
+    /// </summary>
+    public void AllowSceneColliders()
+    {
+        ELLEDEX.UIManager.Instance.allowSceneColliders = true;
     }
     #endregion
     #region Panels

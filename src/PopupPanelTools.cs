@@ -83,6 +83,11 @@ public class PopupPanelTools
     {
         panelOpened = true;
 
+        // A popup takes over from the waiting loader; the loader's own fade-out would end in
+        // CloseMainPanel and close this popup, so it is hidden at once.
+        WaitingMangoOnScreen = false;
+        PopupPanel.waitingMango.transform.DOKill(false);
+        PopupPanel.waitingMango.gameObject.SetActive(false);
         PopupPanel.gameObject.SetActive(true);
         PopupPanel.background.gameObject.SetActive(true);
         PopupPanel.parentCanvas.gameObject.SetActive(true);

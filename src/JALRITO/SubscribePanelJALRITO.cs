@@ -420,7 +420,7 @@ namespace JALRITO
 
                 for (int i = 0; i < annualTexts.Length; i++)
                     if (annualTexts[i])
-                        annualTexts[i].text = annualTexts[i].text.Replace(priceKey, yearlyPriceString);
+                        annualTexts[i].text = annualTexts[i].text.Replace(priceKey, isSymbolBeforePrice ? symbol + monthlyPriceTag : monthlyPriceTag + symbol);
             }
         }
 

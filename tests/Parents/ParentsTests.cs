@@ -128,7 +128,7 @@ namespace Tests
             Assert.True(Popup.imagePlusTextPanel.wifiAnimation.gameObject.activeSelf);
             FrameLoop.RunSeconds(1.1f);
             Popup.cancelButtons[0].onClick.Invoke();
-            Assert.True(noInternetClosed > 0);
+            Assert.Equal(1, noInternetClosed);
             Assert.False(tools.IsNoInternetPanelOpen());
             Assert.False(Popup.parentCanvas.gameObject.activeSelf);
 
@@ -170,6 +170,17 @@ namespace Tests
             Assert.Equal("CAT-Wrong", Popup.imagePlusTextPanel.text.text);
             Popup.imagePlusTextPanel.shortButton.onClick.Invoke();
             Assert.True(errorClosed);
+        }
+
+        [Fact]
+        public void ClosingAPopupGivesTouchesBackToTheScene()
+        {
+            UIManager.PopupTools.OpenNoInternetPanel();
+            Assert.False(UIManager.Instance.allowSceneColliders);
+            FrameLoop.RunSeconds(1.1f);
+            Popup.cancelButtons[0].onClick.Invoke();
+            FrameLoop.RunSeconds(1f);
+            Assert.True(UIManager.Instance.allowSceneColliders);
         }
 
         [Fact]

@@ -117,19 +117,48 @@ namespace Tests
         }
 
         [Fact]
+        public void TheWaitingLoaderGivesWayToTheStoresAnswer()
+        {
+            BootWithSubscriptionStore();
+            PopupPanel popup = UIManager.PopupTools.PopupPanel;
+            System.Action[] asks =
+            {
+                IAPCarCityWorld.Instance.BuySubscribeMonthly,
+                () => { StandInStore.AllowNextPurchase("jalrito_sub_monthly2"); IAPCarCityWorld.Instance.BuySubscribeMonthly(); },
+                IAPManager.Instance.RestorePurchases
+            };
+            foreach (System.Action ask in asks)
+            {
+                ask();
+                FrameLoop.RunSeconds(3f);
+                Assert.True(popup.parentCanvas.gameObject.activeSelf);
+                Assert.False(UIManager.PopupTools.WaitingMangoOnScreen);
+                Assert.False(popup.waitingMango.gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void ASubscriberIsShownThePremiumObjects()
+        {
+            BootWithSubscriptionStore();
+            StandInStore.AllowNextPurchase("jalrito_sub_monthly2");
+            IAPCarCityWorld.Instance.BuySubscribeMonthly();
+            FrameLoop.RunSeconds(2f);
+            GameObject premiumOnly = new GameObject("PremiumOnly");
+            premiumOnly.AddComponent<SetActiveDependingOnUserType>();
+            GameObject freeOnly = new GameObject("FreeOnly");
+            freeOnly.AddComponent<SetActiveDependingOnUserType>().activeIfPremiumOrSubscribedUser = false;
+            FrameLoop.RunFrames(2);
+            Assert.True(premiumOnly.activeSelf);
+            Assert.False(freeOnly.activeSelf);
+        }
+
+        [Fact]
         public void PaywallPurchaseWaitsForTheParentsGate()
         {
             BootWithSubscriptionStore();
-            GameObject root = new GameObject("SubscribePanel", typeof(RectTransform));
-            root.SetActive(false);
-            root.AddComponent<Canvas>();
-            root.AddComponent<CanvasGroup>();
-            SubscribePanelJALRITO paywall = root.AddComponent<SubscribePanelJALRITO>();
-            new GameObject("Content", typeof(RectTransform)).transform.SetParent(root.transform, false);
-            Button monthly = Start.ManagersScene.Child<Button>(root.transform, "Monthly");
-            paywall.monthlyButtons = new[] { monthly };
-            root.SetActive(true);
-            FrameLoop.RunFrames(2);
+            Button monthly = Start.ManagersScene.Child<Button>(null, "Monthly");
+            Paywall(paywall => paywall.monthlyButtons = new[] { monthly });
 
             StandInStore.AllowNextPurchase("jalrito_sub_monthly2");
             monthly.onClick.Invoke();
@@ -147,6 +176,30 @@ namespace Tests
             FrameLoop.RunSeconds(2f);
 
             Assert.True(IAPCarCityWorld.IsSubscribed);
+        }
+
+        [Fact]
+        public void PaywallAnnualLabelShowsTheYearlyPriceAndItsMonthlyShare()
+        {
+            BootWithSubscriptionStore();
+            Text annual = Start.ManagersScene.Child<Text>(null, "Annual");
+            annual.text = "--- a year (*** a month)";
+            Paywall(paywall => paywall.annualTexts = new[] { annual });
+            Assert.Equal("$0.99 a year ($0.08 a month)", annual.text);
+        }
+
+        /// <summary>The hub's paywall as its prefab holds it, with the buttons or labels the test hands it.</summary>
+        static void Paywall(System.Action<SubscribePanelJALRITO> fill)
+        {
+            GameObject root = new GameObject("SubscribePanel", typeof(RectTransform));
+            root.SetActive(false);
+            root.AddComponent<Canvas>();
+            root.AddComponent<CanvasGroup>();
+            SubscribePanelJALRITO paywall = root.AddComponent<SubscribePanelJALRITO>();
+            new GameObject("Content", typeof(RectTransform)).transform.SetParent(root.transform, false);
+            fill(paywall);
+            root.SetActive(true);
+            FrameLoop.RunFrames(2);
         }
 
         [Fact]

@@ -217,7 +217,7 @@ namespace ELLEDEX.IAP
 
         public static bool IsPremiumUser()
         {
-            return GetTypeOfUser() == TypeOfUser.PremiumUser;
+            return GetTypeOfUser() != TypeOfUser.FREE;
         }
 
         public static void RemoveLocalSubscriptionIfMatch(string subsId)
