@@ -46,7 +46,7 @@ public class GameSelectionCanvasJALRITO : Singleton<GameSelectionCanvasJALRITO>,
         // Duplicate instances remove only this component and still run the rest of Start.
         if (Singleton<GameSelectionCanvasJALRITO>.Instance == null)
             Singleton<GameSelectionCanvasJALRITO>.Init();
-        else
+        else if (Singleton<GameSelectionCanvasJALRITO>.Instance != this)
         {
             Destroy(this);
         }

@@ -245,9 +245,7 @@ namespace ELLEDEX
         }
         public static IAsyncOperation PreloadDependencies(AssetReference assetReference, Action<IAsyncOperation> OnCompleted)
         {
-            // Also needs the referenced asset to be loaded already. Otherwise it logs an error and
-            // returns null.
-            if (assetReference != null && assetReference.Asset != null)
+            if (assetReference != null)
             {
                 var loadOp = Addressables.DownloadDependencies(assetReference);
 

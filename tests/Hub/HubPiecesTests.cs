@@ -1,8 +1,11 @@
 using System.Linq;
+using System.Reflection;
 using ELLEDEX;
 using Spine.Unity;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Apps = ELLEDEX.Constants.Apps;
@@ -119,6 +122,44 @@ namespace Tests.Hub
             Assert.InRange(viewport.y, 0.1f, 0.7f);
             Assert.Equal(1.5f, monsterTap.transform.localScale.x, 2);
             Assert.True(monsterTap.allowTouch);
+        }
+
+        [Fact]
+        public void GameSelectionCanvasLinesUpItsCardsAndStaysToListenForTouches()
+        {
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            Singleton<ScenesManager>.Init();
+            Singleton<TouchManager>.Init();
+            GameSelectionCanvasJALRITO canvas = new GameObject("GameSelectionCanvas", typeof(RectTransform)).AddComponent<GameSelectionCanvasJALRITO>();
+            canvas.gamesParent = new GameObject("Games").transform;
+            for (int i = 0; i < 3; i++)
+            {
+                new GameObject("Game" + i, typeof(CarCityWorldGameElement)).transform.SetParent(canvas.gamesParent, false);
+            }
+            FrameLoop.RunFrames(2);
+            Assert.Equal(new[] { 0f, 15f, 30f }, canvas.gamesList.Select(g => g.game.transform.localPosition.x));
+
+            // the only instance stays, and so does its touch listener
+            Assert.True(canvas != null);
+            Assert.Same(canvas, GameSelectionCanvasJALRITO.Instance);
+            Input.SetMouse(Vector3.zero, true);
+            FrameLoop.RunFrame();
+            Assert.Contains("touch began", Debug.Lines);
+        }
+
+        [Fact]
+        public void GameBundleButtonPreloadsItsSceneAndOpensIt()
+        {
+            Singleton<AddressablesManager>.Init();
+            Singleton<ScenesManager>.Init();
+            DownloadAndLoadGameBundle bundle = new GameObject("Download", typeof(RectTransform), typeof(Button)).AddComponent<DownloadAndLoadGameBundle>();
+            bundle.sceneToLoad = new AssetReference();
+            typeof(AssetReference).GetField("m_AssetGUID", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bundle.sceneToLoad, "Puzzles_Main_Menu");
+            FrameLoop.RunFrame();
+
+            bundle.GetComponent<Button>().onClick.Invoke();
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Puzzles_Main_Menu").isLoaded, 600));
+            Assert.DoesNotContain(Debug.Lines, l => l.Contains("asset reference not found"));
         }
 
         [Fact]
