@@ -134,6 +134,7 @@ namespace RENVOZO
         {
             SoundManager.PlaySound(onBadlyPlacedSound);
 
+            transform.DOKill();
             SetSmall();
 
             transform.position = deckPosition;

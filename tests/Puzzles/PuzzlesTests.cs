@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ELLEDEX;
@@ -291,6 +292,55 @@ namespace Tests.Puzzles
         }
 
         [Fact]
+        public void JigsawPiece_DroppedOffTargetWhileGrowing_GoesBackToTheDeckSmall()
+        {
+            RegisterPuzzle<JigsawPiece>("Medium/puzzle_a", false, new Vector2(-2, 0), new Vector2(0, 0));
+            StartGame(GameMode.Jigsaw, GameDifficulty.Medium);
+            Transform piece = m_controller.puzzleInstance.GetComponentsInChildren<JigsawPiece>(true)[0].transform;
+            Vector3 slot = piece.position;
+
+            // held off the deck long enough for the grow tween to start, let go before it ends
+            foreach (int frames in new[] { 10, 13, 19 })
+            {
+                Input.SetMouse(m_camera.WorldToScreenPoint(slot), true);
+                FrameLoop.RunFrames(2);
+                Input.SetMouse(m_camera.WorldToScreenPoint(new Vector3(0, -3, 0)), true);
+                FrameLoop.RunFrames(frames);
+                Input.SetMouse(m_camera.WorldToScreenPoint(new Vector3(0, -3, 0)), false);
+                FrameLoop.RunSeconds(0.5f);
+                AssertXY(slot, piece.position);
+                Assert.True(Mathf.Abs(piece.localScale.x - 0.5f) < 0.001f, frames + " frames: scale " + piece.localScale.x);
+            }
+        }
+
+        [Fact]
+        public void Ending_PlaysEachOfTheFourAnimations()
+        {
+            RegisterPuzzle<JigsawPiece>("Easy/puzzle_a", false, new Vector2(0, 0));
+            UnityEngine.Random.InitState(7);
+            HashSet<int> seen = new HashSet<int>();
+            for (int round = 0; round < 12; round++)
+            {
+                StartGame(GameMode.Jigsaw, GameDifficulty.Easy);
+                Transform puzzle = m_controller.puzzleInstance.transform;
+                Transform piece = puzzle.GetChild(0);
+                Drag(piece.position, Vector3.zero);
+                FrameLoop.RunSeconds(0.3f);
+                Assert.Equal(1, m_controller.placedPieces);
+
+                // 0 shakes the puzzle, 1 spirals it, 2 shrinks the pieces, 3 makes them jump (-1: at rest)
+                for (int frame = 0; frame < 90; frame++)
+                {
+                    FrameLoop.RunFrame();
+                    seen.Add(puzzle.localScale != Vector3.one ? 0 : puzzle.localPosition != Vector3.zero ? 1
+                        : piece.localScale.x < 0.95f ? 2 : piece.position.y > 1f ? 3 : -1);
+                }
+                Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName(kMenu).isLoaded, 600));
+            }
+            Assert.Equal(new[] { -1, 0, 1, 2, 3 }, seen.OrderBy(i => i));
+        }
+
+        [Fact]
         public void Game_WithoutItsPuzzlePrefab_GoesBackToTheMenu()
         {
             m_app.CurrentDifficulty = GameDifficulty.Easy;
@@ -298,6 +348,7 @@ namespace Tests.Puzzles
             Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName(kMenu).isLoaded, 600));
             Assert.Null(m_controller.puzzleInstance);
             Assert.Contains(Debug.Lines, l => l.Contains("addressable was not found"));
+            Assert.Contains(Debug.Lines, l => l.Contains("loading scene '" + kMenu + "'"));
         }
     }
 }

@@ -146,9 +146,8 @@ namespace RENVOZO.Managers
 
             SoundManager.PlaySoundWithDelay(puzzleCompletionSound, 0.2f);
 
-            // Assumes an exclusive upper bound, giving 0 or 1; the branches for 2 and 3 would then
-            // not run.
-            int randomAnim = DataManager.GetRandomRange(0, 2);
+            // The upper bound is exclusive: one of the four animations, 0 to 3.
+            int randomAnim = DataManager.GetRandomRange(0, 4);
 
             if (randomAnim == 0)
             {
@@ -280,7 +279,7 @@ namespace RENVOZO.Managers
             {
                 // On load failure the player is sent back to the selection menu instead of staying
                 // in an empty scene.
-                ScenesManager.Instance.FadeAndLoadScene("Puzzles_Selection_Menu");
+                ScenesManager.Instance.FadeAndLoadSceneAddressable("Puzzles_Selection_Menu");
                 
                 Debug.LogError("game could not be initialized because addressable was not found!");
             }
