@@ -376,10 +376,9 @@ namespace DORVEVO
             if (random == lastShapeIndex)
             {
                 // The result is never equal to the previous index, provided more than one group
-                // exists. With 5 groups and last = 2, a repeat becomes 3; with last = 3 or 4
-                // (length - 2 or higher) it wraps to 0, so the last group is never reached through
-                // this path. With a single group the index stays 0.
-                random = lastShapeIndex < connectionShapeGroups.Length - 2 ? lastShapeIndex + 1 : 0;
+                // exists. With 5 groups and last = 2, a repeat becomes 3; with last = 4 (the last
+                // index) it wraps to 0. With a single group the index stays 0.
+                random = lastShapeIndex < connectionShapeGroups.Length - 1 ? lastShapeIndex + 1 : 0;
             }
 
             lastShapeIndex = random;

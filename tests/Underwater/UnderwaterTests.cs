@@ -260,9 +260,9 @@ namespace Tests.Underwater
         /// <summary>
         /// A shape of three numbers: 1 at (-6, 0), 2 at (0, 4), 3 at (6, 0), and its line.
         /// </summary>
-        private static GameObject ShapePrefab()
+        private static GameObject ShapePrefab(string name = "shape_star")
         {
-            return EngineAssets.Prefab("shape_star", go =>
+            return EngineAssets.Prefab(name, go =>
             {
                 ConnectPointsCreator piece = go.AddComponent<ConnectPointsCreator>();
                 piece.lineRenderer = go.AddComponent<LineRenderer>();
@@ -447,6 +447,62 @@ namespace Tests.Underwater
             Assert.True(FrameLoop.RunUntil(() => controller.currentConnectionPiece != null && controller.currentConnectionPiece != piece, 300));
             Assert.True(piece == null);
             Assert.Equal(-1, controller.currentConnectionPiece.currentPointIndex);
+        }
+
+        [Fact]
+        public void ThePaintshopShowsEachItemsImage()
+        {
+            Boot();
+            Open("Underwater_Summer_Map", () => MapStart(Vector3.zero, 5f, -8f));
+            PaintshopController shop = null;
+            Open("Underwater_Paintshop", () => shop = Paintshop());
+            FrameLoop.RunSeconds(2f);
+
+            Image[] images = new[] { shop.costumesUIScrollLooper, shop.detailsUIScrollLooper }
+                .SelectMany(l => l.scrollRect.content.GetComponentsInChildren<PaintshopUICustomizationElement>())
+                .Select(e => e.transform.GetChild(0).GetComponent<Image>()).ToArray();
+            Assert.Equal(8, images.Length);
+            Assert.All(images, i => Assert.NotNull(i.sprite));
+            Assert.DoesNotContain(Debug.Lines, l => l.Contains("Could not retrive sprite for disguise!"));
+        }
+
+        [Fact]
+        public void WithTwoShapeGroupsTheNextShapeIsNeverFromTheSameGroup()
+        {
+            Boot();
+            GameObject star = ShapePrefab();
+            foreach (string name in new[] { "shape_boat", "shape_fish" })
+            {
+                EngineAssets.RegisterAddressable("Underwater/Addressable_Resources/Prefabs/Minigames/Minigame_Connections/" + name + ".prefab", ShapePrefab(name));
+            }
+            EngineAssets.RegisterAddressable("Underwater/Addressable_Resources/Prefabs/Coins/coin.prefab", CoinPrefab());
+            EngineAssets.RegisterAddressable("Underwater/Addressable_Resources/Prefabs/Coins/coin_spawner.prefab",
+                EngineAssets.Prefab("coin_spawner", go => { go.AddComponent<CoinSpawner>(); go.AddComponent<PoolableGameObject>(); }));
+            UnityEngine.Random.InitState(3);
+            MinigameConnectionsController controller = null;
+            Open("Underwater_Minigame_Connections", () =>
+            {
+                controller = Minigame(star);
+                controller.connectionShapeGroups = new[] { "boat", "fish" }
+                    .Select(id => new MinigameConnectionsController.ConnectionShapes { id = id, shapesFromResources = new[] { "shape_" + id } }).ToArray();
+            });
+
+            List<string> shown = new List<string>();
+            for (int round = 0; round < 8; round++)
+            {
+                ConnectPointsCreator piece = controller.currentConnectionPiece;
+                FrameLoop.RunSeconds(0.5f);
+                Vector3[] dots = piece.points.Select(p => p.position).ToArray();
+                Touch(dots[0], true, 2);
+                Drag(dots[0], dots[1]);
+                Drag(dots[1], dots[2]);
+                Touch(dots[2], false, 2);
+                Assert.True(piece.inEndingConnected);
+                Assert.True(FrameLoop.RunUntil(() => controller.currentConnectionPiece != piece, 900));
+                shown.Add(controller.currentConnectionPiece.name);
+            }
+            Assert.Equal(8, shown.Count(n => n.StartsWith("shape_boat") || n.StartsWith("shape_fish")));
+            Assert.All(Enumerable.Range(1, 7), i => Assert.NotEqual(shown[i - 1], shown[i]));
         }
 
         [Fact]
