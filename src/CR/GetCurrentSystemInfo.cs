@@ -159,8 +159,8 @@ namespace CR
 
         public bool IsInChina ()
         {
-            // Regions "CH" and "CN" both count as a match; a null localRegion would throw.
-            return localRegion.Equals("CH") || localRegion.Equals("CN");
+            // Region "CN" is China ("CH" is Switzerland); a null localRegion would throw.
+            return localRegion.Equals("CN");
         }
 
         private void SetDefaultTime()

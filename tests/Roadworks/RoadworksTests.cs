@@ -153,6 +153,19 @@ namespace Tests.Roadworks
         }
 
         [Fact]
+        public void SystemInfo_InSwitzerland_AsksTheTimeServer()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-CH");
+            Serve("<timestamp time=\"1500000000000000\" delay=\"1\"/>");
+
+            GetCurrentSystemInfo info = StartSystemInfo(null);
+
+            Assert.Equal("CH", info.localRegion);
+            Assert.Equal(DateTimeOffset.FromUnixTimeMilliseconds(1500000000000).UtcDateTime.ToLocalTime(), info.remoteDateTime);
+            Assert.Contains("/actualtime.cgi?lzbc=siqm9b", m_server.Hits);
+        }
+
+        [Fact]
         public void Balloons_FloatOffOneByOneOnlyWhenACarEnters()
         {
             GameObject trigger = new GameObject("Balloons");
