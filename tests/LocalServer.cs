@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine.Networking;
 
@@ -17,6 +18,8 @@ namespace Tests
         readonly HttpListener m_listener = new HttpListener();
         public readonly ConcurrentDictionary<string, byte[]> Files = new ConcurrentDictionary<string, byte[]>();
         public readonly ConcurrentQueue<string> Hits = new ConcurrentQueue<string>();
+        /// <summary>Answers held halfway: the first half of the body is sent, the rest once the path's event is set.</summary>
+        public readonly ConcurrentDictionary<string, ManualResetEventSlim> Held = new ConcurrentDictionary<string, ManualResetEventSlim>();
         public readonly string Url;
 
         public LocalServer()
@@ -56,6 +59,19 @@ namespace Tests
                 c.Response.StatusCode = Files.TryGetValue(c.Request.Url.AbsolutePath, out body) ? 200 : 404;
                 body = body ?? new byte[0];
                 c.Response.ContentLength64 = body.Length;
+                ManualResetEventSlim held;
+                if (Held.TryGetValue(c.Request.Url.AbsolutePath, out held))
+                {
+                    c.Response.OutputStream.Write(body, 0, body.Length / 2);
+                    c.Response.OutputStream.Flush();
+                    _ = Task.Run(() =>
+                    {
+                        held.Wait();
+                        c.Response.OutputStream.Write(body, body.Length / 2, body.Length - body.Length / 2);
+                        c.Response.Close();
+                    });
+                    continue;
+                }
                 c.Response.OutputStream.Write(body, 0, body.Length);
                 c.Response.Close();
             }
@@ -64,6 +80,10 @@ namespace Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable(UnityWebRequest.RedirectVariable, null);
+            foreach (ManualResetEventSlim held in Held.Values)
+            {
+                held.Set();
+            }
             m_listener.Close();
         }
     }

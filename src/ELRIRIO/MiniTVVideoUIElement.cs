@@ -385,7 +385,7 @@ namespace ELRIRIO {
 				for (int i = 0, count = savedVideos.Count; i < count; i++) {
 					if (savedVideos[i].id == id) {
 						isAddedToSavedVideo = true;
-						m_videoLocalPath = "file://" + Application.persistentDataPath + "/Data/CCTV/" + filename + ".mp4";
+						m_videoLocalPath = "file://" + Application.persistentDataPath + "/Data/CCTV/" + filename.Replace(' ', '_') + ".mp4";
 						MiniTVManager.VideoController.UpdateVideoSelectorLocalizedFilePath(index, m_videoLocalPath, isSavedVideo);
 						break;
 					}
@@ -439,6 +439,7 @@ namespace ELRIRIO {
 					SetThumbnailDownloaded(filePath, www);
 				}, (downloadProgress) =>
 				{
+					if (onDownload != null) { onDownload((downloadProgress - m_lastThumbnailDownloadProgress) * 100f); }
 					m_lastThumbnailDownloadProgress = downloadProgress;
 				}, () =>
 				{

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using CCTV;
 using ELLEDEX;
 using ELRIRIO;
@@ -43,16 +44,16 @@ namespace Tests.MiniTV
 
         /// <summary>
         /// Channel c (id c+1) has episodes 1 and 2: video id 10(c+1)+e, English version id 100(c+1)+e,
-        /// labelled CODE_S01E0e. Song "song_a" is disabled, "song_b" is not.
+        /// labelled CODE_S01E0e, licence CODE unless given. Song "song_a" is disabled, "song_b" is not.
         /// </summary>
-        static byte[] Manifest()
+        static byte[] Manifest(string licence = null)
         {
             var channels = kChannels.Select((code, c) => new
             {
                 title = code, code, id = c + 1, titles = new object[0], enabled = true, metadata = new string[0],
                 videos = new[] { 1, 2 }.Select(e => new
                 {
-                    id = 10 * (c + 1) + e, channel_id = c + 1, channel_code = code, code = code + e, licence = code, season = "1", episode_number = e.ToString(),
+                    id = 10 * (c + 1) + e, channel_id = c + 1, channel_code = code, code = code + e, licence = licence ?? code, season = "1", episode_number = e.ToString(),
                     thumbnail_url = "https://videos.example/thumbs/" + code + e + ".png",
                     video_versions = new[] { new { id = 100 * (c + 1) + e, language_code = "ENG", hls_index_url = Stream(code, e), scale_episode_label = code + "_S01E0" + e, full_file_url = "https://videos.example/files/" + code + e + ".mp4" } }
                 })
@@ -167,8 +168,7 @@ namespace Tests.MiniTV
             Assert.False(File.Exists(DataFile("saved.json")));
         }
 
-        [Fact]
-        public void APremiumUsersSaveDownloadsTheVideoAndDeleteRemovesIt()
+        void ServeVideoFiles()
         {
             m_server.Files["/"] = new byte[] { 1 };
             foreach (string code in kChannels)
@@ -176,9 +176,11 @@ namespace Tests.MiniTV
                 m_server.Files["/files/" + code + "1.mp4"] = new byte[] { 1, 2, 3 };
                 m_server.Files["/files/" + code + "2.mp4"] = new byte[] { 1, 2, 3 };
             }
-            Assert.True(StartTV());
+        }
 
-            // the app's shop with its full game, bought through the store (the test lets this one purchase through)
+        /// <summary>The app's shop with its full game, bought through the store (the test lets this one purchase through).</summary>
+        void BuyFullGame()
+        {
             IAPProductDataScriptableObject full = ScriptableObject.CreateInstance<IAPProductDataScriptableObject>();
             full.storeProductId = "minitv_full";
             IAPGameProductsListScriptableObject catalogue = ScriptableObject.CreateInstance<IAPGameProductsListScriptableObject>();
@@ -195,6 +197,24 @@ namespace Tests.MiniTV
             full.BuyProduct();
             FrameLoop.RunSeconds(1f);
             Assert.True(GameManagerMiniAppVideo.IsPremiumUser());
+        }
+
+        /// <summary>Delete mode, mark the saved episode, confirm.</summary>
+        static void DeleteTheSavedEpisode()
+        {
+            Button trash = MiniTVManager.MenusController.rightDownloadButton;
+            trash.onClick.Invoke();
+            MiniTVManager.MenusController.downloadedMenuContentParent.GetComponentInChildren<MiniTVVideoUIElement>(true).deleteButton.onClick.Invoke();
+            trash.onClick.Invoke();
+            FrameLoop.RunFrames(5);
+        }
+
+        [Fact]
+        public void APremiumUsersSaveDownloadsTheVideoAndDeleteRemovesIt()
+        {
+            ServeVideoFiles();
+            Assert.True(StartTV());
+            BuyFullGame();
 
             MiniTVVideoUIElement tile = Tiles[0];
             tile.saveButton.onClick.Invoke();
@@ -202,14 +222,57 @@ namespace Tests.MiniTV
             Assert.Single(Directory.GetFiles(DataFile("CCTV"), "*.mp4"));
             Assert.Equal(1, MiniTVManager.VideoController.GetSavedVideosCount());
 
-            // delete mode, mark the saved episode, confirm
-            Button trash = MiniTVManager.MenusController.rightDownloadButton;
-            trash.onClick.Invoke();
-            MiniTVManager.MenusController.downloadedMenuContentParent.GetComponentInChildren<MiniTVVideoUIElement>(true).deleteButton.onClick.Invoke();
-            trash.onClick.Invoke();
-            FrameLoop.RunFrames(5);
+            DeleteTheSavedEpisode();
             Assert.Empty(Directory.GetFiles(DataFile("CCTV"), "*.mp4"));
             Assert.Equal(0, MiniTVManager.VideoController.GetSavedVideosCount());
+        }
+
+        [Fact]
+        public void AfterARelaunchAnEpisodeSavedUnderATitleWithSpacesPlaysItsStoredFileAndDeletesIt()
+        {
+            m_server.Files["/api/v2/apps/1.json"] = Manifest("Red Car");
+            ServeVideoFiles();
+            Assert.True(StartTV());
+            BuyFullGame();
+            Tiles[0].saveButton.onClick.Invoke();
+            Assert.True(FrameLoop.RunUntil(() => File.Exists(DataFile("saved.json")), 600));
+            string stored = Directory.GetFiles(DataFile("CCTV"), "*.mp4").Single();
+            Assert.StartsWith("Red_Car_S1_E", Path.GetFileName(stored));
+
+            FrameLoop.Reset();
+            Assert.True(StartTV());
+            MediaPlayerCtrl player = MiniTVManager.VideoMediaPlayer;
+            Tiles[0].playButton.onClick.Invoke();
+            Assert.True(FrameLoop.RunUntil(() => player.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING, 300));
+            Assert.Equal("file://" + stored, player.m_strFileName);
+
+            MiniTVManager.VideoController.closeButton.onClick.Invoke();
+            FrameLoop.RunSeconds(1);
+            DeleteTheSavedEpisode();
+            Assert.False(File.Exists(stored));
+        }
+
+        [Fact]
+        public void TheLoadingGiftFillsAsTheThumbnailsDownload()
+        {
+            ManualResetEventSlim release = new ManualResetEventSlim();
+            foreach (string thumbnail in m_server.Files.Keys.Where(k => k.StartsWith("/thumbs/")))
+            {
+                m_server.Held[thumbnail] = release;
+            }
+            MiniTVScene.ComposeManagers();
+            MiniTVScene.ComposeMiniTV();
+            MiniTVMainMenuController menus = MiniTVManager.MenusController;
+            menus.giftMask = MiniTVScene.Add<Image>(menus.transform, "GiftMask");
+            menus.progressDownloadText = MiniTVScene.Add<Text>(menus.transform, "Progress");
+
+            // each of the four thumbnails has the first half of its bytes
+            int length = m_server.Files.First(f => f.Key.StartsWith("/thumbs/")).Value.Length;
+            float half = (float)(length / 2) / length;
+            Assert.True(FrameLoop.RunUntil(() => menus.progressDownloadText.text == (int)(half * 100f) + "%", 120), menus.progressDownloadText.text);
+            Assert.Equal(1f - half, menus.giftMask.fillAmount, 3);
+            release.Set();
+            Assert.True(Loaded(600));
         }
 
         [Fact]
