@@ -439,7 +439,9 @@ namespace ELRIRIO {
 					SetThumbnailDownloaded(filePath, www);
 				}, (downloadProgress) =>
 				{
-					if (onDownload != null) { onDownload((downloadProgress - m_lastThumbnailDownloadProgress) * 100f); }
+					if (onDownload != null) {
+						onDownload((downloadProgress - m_lastThumbnailDownloadProgress) * 100f);
+					}
 					m_lastThumbnailDownloadProgress = downloadProgress;
 				}, () =>
 				{
