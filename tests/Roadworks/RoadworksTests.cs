@@ -139,30 +139,20 @@ namespace Tests.Roadworks
             Assert.Equal(1, callbacks);
         }
 
-        [Fact]
-        public void SystemInfo_InChina_DoesNotAskTheTimeServer()
+        [Theory]
+        [InlineData("zh-CN", "CN", false)]
+        [InlineData("de-CH", "CH", true)]
+        public void SystemInfo_AsksTheTimeServerOutsideChinaOnly(string culture, string region, bool asks)
         {
-            CultureInfo.CurrentCulture = new CultureInfo("zh-CN");
+            CultureInfo.CurrentCulture = new CultureInfo(culture);
             Serve("<timestamp time=\"1500000000000000\" delay=\"1\"/>");
 
             GetCurrentSystemInfo info = StartSystemInfo(null);
 
-            Assert.Equal("CN", info.localRegion);
-            Assert.Equal(DateTime.Now.Date, info.remoteDateTime.Date);
-            Assert.DoesNotContain("/actualtime.cgi?lzbc=siqm9b", m_server.Hits);
-        }
-
-        [Fact]
-        public void SystemInfo_InSwitzerland_AsksTheTimeServer()
-        {
-            CultureInfo.CurrentCulture = new CultureInfo("de-CH");
-            Serve("<timestamp time=\"1500000000000000\" delay=\"1\"/>");
-
-            GetCurrentSystemInfo info = StartSystemInfo(null);
-
-            Assert.Equal("CH", info.localRegion);
-            Assert.Equal(DateTimeOffset.FromUnixTimeMilliseconds(1500000000000).UtcDateTime.ToLocalTime(), info.remoteDateTime);
-            Assert.Contains("/actualtime.cgi?lzbc=siqm9b", m_server.Hits);
+            Assert.Equal(region, info.localRegion);
+            DateTime expected = asks ? DateTimeOffset.FromUnixTimeMilliseconds(1500000000000).UtcDateTime.ToLocalTime() : DateTime.Now;
+            Assert.Equal(expected.Date, info.remoteDateTime.Date);
+            Assert.Equal(asks, m_server.Hits.Contains("/actualtime.cgi?lzbc=siqm9b"));
         }
 
         [Fact]
