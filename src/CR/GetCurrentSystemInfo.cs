@@ -98,8 +98,8 @@ namespace CR
             {
                 storeCurrency = string.Empty;
                 storeInfoInit = true;
-                // Without remote data, remoteInfoInit stays false, so Initialized is never true
-                // and the callback here never fires.
+                // Without remote data, the device clock stands in for the remote date.
+                SetDefaultTime();
                 localInfoInit = true;
             }
                       
@@ -226,9 +226,9 @@ namespace CR
                     catch
                     {
                         Debug.Log("format is not correct for remote date");
-                        // On a parse error only the string is copied; remoteDateTime keeps its
-                        // previous value.
+                        // On a parse error the local date stands in for the remote date.
                         remoteDateString = localDateString;
+                        remoteDateTime = localDateTime;
                         remoteInfoInit = true;
                         if (localInfoInit && storeInfoInit && InitCallback != null)
                         {
