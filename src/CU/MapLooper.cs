@@ -17,9 +17,9 @@ namespace CU
 		private Vector3 replacedPosition;
 		private void Start()
 		{
-			// Taken as last piece x plus first piece x, so it equals the map length only when the
-			// first piece sits near x = 0; with pieces at 0 and 60 the shift is 60.
-			xMargin = mapPieces[mapPieces.Length - 1].position.x + mapPieces[0].position.x; //Get the horizontal length of map
+			// Taken as last piece x minus first piece x, so it does not depend on where the
+			// first piece sits; with pieces at 0 and 60 the shift is 60.
+			xMargin = mapPieces[mapPieces.Length - 1].position.x - mapPieces[0].position.x; //Get the horizontal length of map
 		}
 
         private void Update()
