@@ -18,10 +18,11 @@ namespace CU {
             // Both singletons must exist; otherwise nothing is spawned and coins stays null.
             if (Singleton<MapPoolableObjects>.Instance && Singleton<ScoreCanvasController>.Instance)
             {
-                CoinSpawner coinSpawner = Singleton<MapPoolableObjects>.Instance.Get("coin_spawner").GetComponent<CoinSpawner>();
-                coinSpawner.transform.position = m_poppingStarsPosition.position;
+                var coinSpawnerObject = Singleton<MapPoolableObjects>.Instance.Get("coin_spawner");
+                CoinSpawner coinSpawner = coinSpawnerObject != null ? coinSpawnerObject.GetComponent<CoinSpawner>() : null;
                 if (coinSpawner != null)
                 {
+                    coinSpawner.transform.position = m_poppingStarsPosition.position;
                     // Coins from this burst fly to the unlock canvas group instead of the player.
                     coins = coinSpawner.SpawnCoins(m_numberOfStarsToGet.x, m_numberOfStarsToGet.y, Singleton<ScoreCanvasController>.Instance.unlockCanvasGroup.transform);
                 }
