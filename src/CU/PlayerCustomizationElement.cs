@@ -139,6 +139,12 @@ namespace CU
 		void OnBodyOrStickerLoaded(IAsyncOperation<Sprite> op)
 		{
 			ConsoleProDebug.LogToFilter("Loaded body sprite", "Player");
+			if (bodyRend == null)
+			{
+				if (op.Status == AsyncOperationStatus.Succeeded)
+					bodySprite = op.Result;
+				return;
+			}
 			if (op.Status == AsyncOperationStatus.Succeeded)
 			{
 				bodyRend.sprite = op.Result;
@@ -170,6 +176,12 @@ namespace CU
 
 		void OnDoorLoaded(IAsyncOperation<Sprite> op)
 		{
+			if (doorRend == null)
+			{
+				if (op.Status == AsyncOperationStatus.Succeeded)
+					doorSprite = op.Result;
+				return;
+			}
 			ConsoleProDebug.LogToFilter("Loaded body sprite", "Player");
 			if (op.Status == AsyncOperationStatus.Succeeded)
 			{
@@ -195,6 +207,12 @@ namespace CU
 
 		void OnUIImageLoaded(IAsyncOperation<Sprite> op)
 		{
+			if (UIImage == null)
+			{
+				if (op.Status == AsyncOperationStatus.Succeeded)
+					uiImageSprite = op.Result;
+				return;
+			}
 			if (op.Status == AsyncOperationStatus.Succeeded)
 			{
 				UIImage.sprite = op.Result;
