@@ -237,7 +237,7 @@ namespace CU
             {
                 if (op.Status == AsyncOperationStatus.Succeeded)
                 {
-                    GameObject result = op.Result;
+                    GameObject result = Instantiate(op.Result);
                     clampPositions = result.GetComponent<ClamperTopBottomPositions>();
 
                     if (clampPositions != null)
@@ -256,7 +256,7 @@ namespace CU
                     {
                         if (op2.Status == AsyncOperationStatus.Succeeded)
                         {
-                            GameObject result = op2.Result;
+                            GameObject result = Instantiate(op2.Result);
                             clampPositions = result.GetComponent<ClamperTopBottomPositions>();
 
                             if (clampPositions != null)
@@ -272,8 +272,8 @@ namespace CU
                         op2.Release();
                     });
                 }
-                // The handle is released right after use. The component is kept from the result,
-                // but the release may free or unload the loaded asset.
+                // The handle is released right after use. The component is kept from an instance
+                // of the result, so the release does not affect it.
                 op.Release();
             });
         }
