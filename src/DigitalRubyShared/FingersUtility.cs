@@ -83,9 +83,9 @@ namespace DigitalRubyShared
             // size, pivot, position and rotation are overwritten on every call.
             UnityEngine.RectTransform rectTransform = img.rectTransform;
 
-            // Sets the color on the image's material, so every image that shares this material
-            // changes color too.
-            img.material.color = color;
+            // Sets the color on this image only, so images that share its material keep their
+            // own color.
+            img.color = color;
 
             UnityEngine.Vector3 vector = pointB - pointA;
             float distance = vector.magnitude;
