@@ -106,8 +106,8 @@ public class DownloadAndLoadGameBundle : MonoBehaviour
 			Debug.Log("operation is none ???");
 		}
 
-		// Releases the field, not the callback argument; a second click before this runs has
-		// already replaced op.
-		op.Release();
+		// Releases the callback argument, not the field, since a second click before this runs
+		// has already replaced op.
+		operation.Release();
 	}
 }
