@@ -74,7 +74,7 @@ public class DrawingTexture : MonoBehaviour
 
         ray = Camera.main.ScreenPointToRay(brushPosition.position);
 
-        if (Physics.Raycast(ray, out hitInfo))
+        if (Physics.Raycast(ray, out hitInfo) && hitInfo.collider.gameObject == gameObject)
         {
             HandleClick(hitInfo);
         }
