@@ -461,17 +461,17 @@ namespace ELLEDEX
 
             string nameCurrent = name;
 
-            // The dot split is applied to the original name, not to the result of the slash split.
-            // A dot inside a folder name can therefore select a path segment.
+            // The dot split is applied to the result of the slash split, so only the file name
+            // part is used.
             if (name.Contains("/"))
             {
                 string[] split = name.Split('/');
                 nameCurrent = split[split.Length - 1];
             }
 
-            if (name.Contains("."))
+            if (nameCurrent.Contains("."))
             {
-                string[] split = name.Split('.');
+                string[] split = nameCurrent.Split('.');
                 nameCurrent = split[split.Length - 2];
             }
 
