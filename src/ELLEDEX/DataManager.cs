@@ -104,6 +104,7 @@ namespace ELLEDEX
                 {
                     m_language = Localization.Instance.SelectedLanguage.ToString().ToUpperInvariant();
                     m_twoCharLanguage = m_language.Substring(0, 2);
+                    m_threeCharLanguage = null;
                 }
             }
         }
