@@ -346,6 +346,13 @@ namespace ELLEDEX.Functions
                         if (onSuccess != null)
                             onSuccess();
                     });
+                if (!isConnectionActive && DataManager.Instance && DataManager.Instance.OfflineMode)
+                {
+                    m_isCheckingInternetConnectivity = false;
+                    isConnectionActive = true;
+                    if (onSuccess != null)
+                        onSuccess();
+                }
             }
         }
 
