@@ -349,6 +349,7 @@ namespace ELLEDEX
         {
             // With neither remote nor local JSON, NewsList keeps whatever it held before, which
             // after Start is an empty list, so the panel shows no news.
+            Checked = true;
             OnJsonRead();
         }
 
@@ -567,6 +568,7 @@ namespace ELLEDEX
                         }
                         longNewsUI.Init(NewsList[i]);
                         newsUI.AddNewsUIElement(longNewsUI);
+                        m_loadedNewsGO.Add(go);
                     }
                     else
                     {
@@ -615,6 +617,7 @@ namespace ELLEDEX
                     }
                     twoElementsUIContainer.firstElement.Init(NewsList[i]);
                     newsUI.AddNewsUIElement(twoElementsUIContainer.firstElement);
+                    m_loadedNewsGO.Add(goDuo);
                 }
                 else
                 {
