@@ -70,35 +70,28 @@ namespace ELLEDEX
             // any earlier ones of the same type.
             if (GameObjectTweens.ContainsKey(go))
             {
-                // Given to the replaced tween, so cancelling it also runs the new caller's
-                // callback, not that tween's own callback.
-                Action tweenComplete = () => RemoveFromList(go, descr);
-                tweenComplete += onCompleteCallback;
-
                 // The loop walks backwards because entries are removed during it.
                 int length = GameObjectTweens[go].Count - 1;
                 for (int i = length; i >= 0; --i)
                 {
                     if (GameObjectTweens[go][i].type == descr.type) // cancel all tweens of the same type (ex move)
                     {
-                        GameObjectTweens[go][i].toggle = false; // don't yet start this tween
+                        LTDescr replaced = GameObjectTweens[go][i];
+                        replaced.toggle = false; // don't yet start this tween
                         if (onCompleteCallback != null)
                         {
-                            GameObjectTweens[go][i].setOnComplete(tweenComplete);
                             // Cancel tween and call his callback
-                            LeanTween.cancel(GameObjectTweens[go][i].id, true);
+                            LeanTween.cancel(replaced.id, true);
                         }
                         else
                         {
                             // Cancel tween without call his callback (as if the tween never started).
-                            LeanTween.cancel(GameObjectTweens[go][i].id, false);
+                            LeanTween.cancel(replaced.id, false);
                         }
 
-                        // The cancel callback may already have removed entries, so bounds and null
-                        // are checked again before removing.
-                        if (GameObjectTweens[go] != null && GameObjectTweens[go].Count > i)
-                            if (GameObjectTweens[go][i] != null)
-                                GameObjectTweens[go].Remove(GameObjectTweens[go][i]);
+                        // The cancel callback may already have removed entries, so the replaced
+                        // tween is removed by reference.
+                        GameObjectTweens[go].Remove(replaced);
                     }
                 }
 
@@ -234,10 +227,10 @@ namespace ELLEDEX
                     {
                         if (GameObjectTweens[gameObject][i].id == id)
                         {
-                            // The entry is read again after cancel, which relies on the callback
-                            // not having shifted the list.
-                            LeanTween.cancel(GameObjectTweens[gameObject][i].id, callOnComplete);
-                            RemoveFromList(gameObject, GameObjectTweens[gameObject][i]);
+                            // The entry is kept before cancel, as the callback may shift the list.
+                            LTDescr cancelled = GameObjectTweens[gameObject][i];
+                            LeanTween.cancel(cancelled.id, callOnComplete);
+                            RemoveFromList(gameObject, cancelled);
                             return true;
                         }
                     }
