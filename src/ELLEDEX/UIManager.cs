@@ -678,17 +678,18 @@ namespace ELLEDEX
 
         public static void  OpenGameStore(string iosUrl, string androidUrl, bool useCalculator, string identifier = "", bool checkInternetConnection = false)
         {
-            // Only androidUrl is opened; iosUrl is accepted but not read. An empty URL still logs
+            // iosUrl is opened on iOS devices and androidUrl elsewhere. An empty URL still logs
             // the redirection.
             UnityAction onGoodAnswer = () =>
                 {
                     string appIdentifier = identifier;
                     GAManager.LogOtherGamesRedirection(appIdentifier);
 
-                    if(!string.IsNullOrEmpty(androidUrl))
+                    string storeUrl = Application.platform == RuntimePlatform.IPhonePlayer ? iosUrl : androidUrl;
+                    if(!string.IsNullOrEmpty(storeUrl))
                     {
-                        ConsoleProDebug.LogToFilter("Opening store: " + androidUrl, "Network");
-                        Application.OpenURL(androidUrl);
+                        ConsoleProDebug.LogToFilter("Opening store: " + storeUrl, "Network");
+                        Application.OpenURL(storeUrl);
                     }
                 };
             if (checkInternetConnection)
