@@ -149,11 +149,15 @@ namespace ELRIRIO
 				});			
 			}
 
-			if (hideBlocks != null && hideBlocks.Length > 0)
+			if (hideBlocks == null)
+			{
+				hideBlocks = new GameObject[0];
+			}
+
 			{
 				m_hideBlocksCount = hideBlocks.Length;
 
-				if (m_hideBlocksCount > 0)
+				// The sequences are built even with no blocks, so the playlist still advances.
 				{
 					m_hideScreenAnimation = DOTween.Sequence();
 					m_displayScreenAnimation = DOTween.Sequence();
