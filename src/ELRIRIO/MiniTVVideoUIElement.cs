@@ -280,13 +280,14 @@ namespace ELRIRIO {
 			if (GameManagerMiniAppVideo.IsPremiumUser()) {
 				if (!m_isDownloading) {
 					WWWUtility.GetOnlineConnection(true, () => {
+						if (m_isDownloading) { return; }
 						DownloadAndSaveVideo(() => {
 							bool success = MiniTVManager.Deserializer.AddVideoWithIndexToSavedData(index);
 							Debug.Log("BUG - succes to add video to saved video : " + success);
 							isAddedToSavedVideo = true;
 						});
-						// The flag is set inside the connection callback. Taps made before the
-						// check returns can therefore each queue a download.
+						// The flag is set inside the connection callback. A later callback from
+						// an earlier tap finds it set and returns without a second download.
 						m_isDownloading = true;
 						if (mask) {
 							mask.gameObject.SetActive(true);
