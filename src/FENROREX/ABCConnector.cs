@@ -131,6 +131,7 @@ namespace FENROREX {
                 // num is fixed at 2, so the num <= 2 checks below always pass.
                 var num = 2;
                 lineRenderer.positionCount = num; 
+                numberOfPoints = num;
 
                 if(num <= 2)
                 {
@@ -201,9 +202,9 @@ namespace FENROREX {
                         return false;
                     }
 
-                    // Resizing to numberOfPoints and writing the last slot replaces the newest
+                    // Resizing to numberOfPoints and writing the last slot appends a new
                     // position each call. For example, after StartLine the count is 2; the first
-                    // accepted move makes it 1 and the second makes it 2 again.
+                    // accepted move makes it 3 and the second makes it 4.
                     lineRenderer.positionCount = numberOfPoints;
                     lineRenderer.SetPosition(lineRenderer.positionCount -1, worldPos);
                 }
