@@ -140,7 +140,10 @@ namespace FENROREX
 			// the props at 0.5 s.
 			yield return new WaitForSeconds( 0.1f );
 
-			endingParticles.Play();
+			if ( endingParticles )
+			{
+				endingParticles.Play();
+			}
 
 			yield return new WaitForSeconds( 0.25f );
 
