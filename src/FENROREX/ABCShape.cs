@@ -781,7 +781,7 @@ namespace FENROREX
             //lineRenderers path time execution proportional... if duration is 2, num connectors is 2 then each will have 1
             for (int i = 0; i < connectors.Length; i++)
             {
-                float proportionalDuration = (connectors[i].GetLineRendererPositionCount() / totalPositions);
+                float proportionalDuration = totalPositions > 0f ? (connectors[i].GetLineRendererPositionCount() / totalPositions) : (1f / connectors.Length);
                 float durationForConnector = proportionalDuration * shapePathDuration;
                 connectors[i].splineController.Duration = durationForConnector;
             }
