@@ -105,6 +105,8 @@ namespace FENROREX {
 
         private void OnFirstTweensFinished()
         {
+            if (children == null) return;
+
             Vector3 step = new Vector3();
             float delay = 0;
 
@@ -131,7 +133,7 @@ namespace FENROREX {
 
             // The array is only needed to set up tweens, so it is released afterwards. When both
             // move and scale run, this callback fires twice, and the second call finds the array
-            // null.
+            // null and returns early.
             children = null;
         }
     }
