@@ -80,7 +80,7 @@ public class GameManagerAppExample : Singleton<GameManagerAppExample>
     private void OnApplicationPause(bool pause)
     {
         // Pausing counts as a quit with reason "pause"; the editor is left out.
-        if (!Application.isEditor)
+        if (pause && !Application.isEditor)
         {
             UnityAnalyticsManager
                 .tracker
