@@ -39,6 +39,8 @@ namespace JALRITO
         [SerializeField] private string m_loadingScene;
         [SerializeField] private bool m_loading;
         private IAsyncOperation op;
+        private IAsyncOperation m_extraOp;
+        private int m_loadId;
         
         private int m_numberOfLoadingPoints;
         private float m_changeLoadingPointsTime;
@@ -255,8 +257,11 @@ namespace JALRITO
 						// The extra asset's dependencies load first, and the scene's dependencies
 						// start only in its callback. Until then op stays null and the bar does
 						// not move.
-						AddressablesManager.PreloadDependencies(m_extraAssetToPreload, (IAsyncOperation operation) =>
+						int loadId = m_loadId;
+						m_extraOp = AddressablesManager.PreloadDependencies(m_extraAssetToPreload, (IAsyncOperation operation) =>
                         {
+                            if (loadId != m_loadId)
+                                return;
                             op = AddressablesManager.PreloadDependencies(m_loadingScene, OnCatalogueLoaded);
                         });
 					}
@@ -347,6 +352,13 @@ namespace JALRITO
         /// </summary>
         public void CancelLoadingAndCloseCanvas()
         {
+            m_loadId++;
+            if (m_extraOp != null)
+            {
+                m_extraOp.Release();
+                m_extraOp = null;
+            }
+
             if (op != null)
             {
                 op.Release();
