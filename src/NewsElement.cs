@@ -243,11 +243,17 @@ public class NewsElement
                 if (JALRITO.Managers.GameSelectionUICanvasJALRITO.Instance != null)
                 {
                     ELLEDEX.UIManager.ForParentsTools.Close();
-                    // Invoked by name on GameManager after the parents' panel closes, so a method
-                    // with that exact name must exist there.
-                    GameManager.Instance.Invoke("GoToPlanetCellJALRITO", .66f);
+                    // Run on GameManager's coroutine after a short delay so the parents' panel
+                    // closes first.
+                    GameManager.Instance.StartCoroutine(GoToPlanetCellAfterDelayJALRITO(.66f));
                 }
             }
+        }
+
+        System.Collections.IEnumerator GoToPlanetCellAfterDelayJALRITO(float delay)
+        {
+            yield return new WaitForSeconds(delay);
+            GoToPlanetCellJALRITO();
         }
 
         void GoToPlanetCellJALRITO()
