@@ -23,6 +23,7 @@ namespace Polyglot
 		public Extension extension;
 
 		private Image image;
+		private int loadRequest;
 
 
 		/// <summary>
@@ -36,10 +37,15 @@ namespace Polyglot
 				return;
 			}
 
-			AddressablesManager.LoadAsset<Sprite>(addressablePath + value + "." +extension.ToString(), OnImageLoaded);
-			// Stored after the load starts; the callback reads this field, so a newer call changes
-			// which Image the pending load fills.
+			// Stored before the load starts; the callback reads this field, and only the most recent
+			// load is applied to it.
 			this.image = image;
+			int request = ++loadRequest;
+			AddressablesManager.LoadAsset<Sprite>(addressablePath + value + "." +extension.ToString(), op => {
+				if (request == loadRequest) {
+					OnImageLoaded(op);
+				}
+			});
 		}
 
 		/// <summary>
