@@ -154,6 +154,7 @@ public class PopupPanelTools
         
         PopupPanel.waitingMango.GetComponent<RectTransform>().localScale = Vectors.One;
         CanvasGroup cg = PopupPanel.waitingMango.GetComponent<CanvasGroup>();
+        cg.DOKill(false);
         cg.alpha = 0f;
 
         SetCloseButtonsInteractable(false);
@@ -520,6 +521,7 @@ public class PopupPanelTools
             return;
         panelOpened = false;
         inLikePanel = false;
+        m_currentPanel = PanelType.None;
         //no stars activation at this point, nor background or similar params
         if (PopupPanel == null || UIManager.Instance.PopupPanel == null)
             return;
