@@ -200,6 +200,12 @@ namespace RENVOZO.Managers
 			if (!menu.activeInHierarchy)
 				return;
 
+			if (content.childCount == 0)
+			{
+				onFinished();
+				return;
+			}
+
 			m_scaleTweenersIsZero = false;
 
 			// All children share the same 0.1 s delay, so they shrink together and the last one
@@ -207,8 +213,8 @@ namespace RENVOZO.Managers
 			float delay = 0.1f;
 			for (int i = 0; i < content.childCount; i++)
 			{
-				// Only the last child carries the completion callback; an empty content starts no
-				// tween, so the callback never runs and the gate stays as it was.
+				// Only the last child carries the completion callback; an empty content calls it
+				// directly above without starting a tween.
 				if (i < content.childCount - 1)
                 {
                     content.GetChild(i)
