@@ -76,6 +76,7 @@ public class TroyABCAnimation : MonoBehaviour
             {
                 // Mouth width and height tween independently; the width starts after a short
                 // random delay.
+                mouth.DOKill(true);
                 mouth.DOScaleX(Random.Range(0.5f, 1.5f), Random.Range(0.08f, 0.2f))
                     .SetDelay(Random.Range(0.05f, 0.1f))
                     .SetLoops(2, LoopType.Yoyo)
@@ -94,6 +95,7 @@ public class TroyABCAnimation : MonoBehaviour
 
             if(eyebrows != null)
             {
+                eyebrows.DOKill(true);
                 eyebrows.DOScaleY(Random.Range(1.25f, 1.5f), 0.2f).SetLoops(2, LoopType.Yoyo).SetEase(Ease.InOutSine);
             }
         }
