@@ -30,7 +30,7 @@ public class UIScrollLooper : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 	public float anchoredPosOffset = 0.5f;
 	private Vector2 anchoredPos;
 	/// <summary>
-	/// Last seen x or y of the grid layout, used to move objectToScrollToo by a quarter of each
+	/// Last seen x of the grid layout, used to move objectToScrollToo by a quarter of each
 	/// change in x.
 	/// </summary>
 	private float oldPos;
@@ -112,7 +112,7 @@ public class UIScrollLooper : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 		{
 			// Takes a fresh baseline so the companion object does not jump by the offset caused by
 			// re-placing the children.
-			this.oldPos = (this.scrollRect.horizontal ? this.gridLayout.GetComponent<RectTransform>().localPosition.x : this.gridLayout.GetComponent<RectTransform>().localPosition.y);
+			this.oldPos = this.gridLayout.GetComponent<RectTransform>().localPosition.x;
 		}
 		ConsoleProDebug.LogToFilter("Reseting UI Scroller", "Debug");
 		this.gridLayout.PlaceChildElements();
