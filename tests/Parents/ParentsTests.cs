@@ -173,6 +173,31 @@ namespace Tests
         }
 
         [Fact]
+        public void APopupOrLoaderOpenedOverAnotherTakesItsPlace()
+        {
+            // the no-internet popup replaced by an error: the next loss of connection shows again
+            PopupPanelTools tools = UIManager.PopupTools;
+            tools.OpenNoInternetPanel();
+            tools.OpenErrorPanel();
+            FrameLoop.RunSeconds(1.1f);
+            Popup.imagePlusTextPanel.shortButton.onClick.Invoke();
+            tools.OpenNoInternetPanel();
+            Assert.True(tools.IsNoInternetPanelOpen());
+            Assert.Equal("IAP-INTERNET", Popup.imagePlusTextPanel.text.text);
+            Assert.True(Popup.parentCanvas.gameObject.activeSelf);
+
+            // the loader opened again while it fades out stays up
+            tools.OpenWaitingMango();
+            FrameLoop.RunFrames(2);
+            tools.CloseWaitingMango();
+            FrameLoop.RunFrames(2);
+            tools.OpenWaitingMango();
+            FrameLoop.RunSeconds(2f);
+            Assert.True(tools.WaitingMangoOnScreen);
+            Assert.True(Popup.waitingMango.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
         public void ClosingAPopupGivesTouchesBackToTheScene()
         {
             UIManager.PopupTools.OpenNoInternetPanel();
