@@ -139,6 +139,26 @@ namespace Tests.Roadworks
             Assert.Equal(1, callbacks);
         }
 
+        [Fact]
+        public void SystemInfo_WithoutAUsableRemoteTimeTakesTheDeviceDate()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+            Serve("<html><body>Service unavailable</body></html>");
+            int callbacks = 0;
+
+            GetCurrentSystemInfo info = StartSystemInfo(() => callbacks++);
+            Assert.Equal(DateTime.Now.Date, info.remoteDateTime.Date);
+            Assert.Equal(1, callbacks);
+
+            // set not to ask the time server at all
+            info.remoteDateTime = default(DateTime);
+            info.useRemoteData = false;
+            info.ReloadInfo();
+            Assert.True(info.Initialized);
+            Assert.Equal(DateTime.Now.Date, info.remoteDateTime.Date);
+            Assert.Equal(2, callbacks);
+        }
+
         [Theory]
         [InlineData("zh-CN", "CN", false)]
         [InlineData("de-CH", "CH", true)]
