@@ -216,9 +216,12 @@ namespace Tests.MiniTV
             Assert.True(StartTV());
             BuyFullGame();
 
+            // tapped twice before the connection check answers: one download
             MiniTVVideoUIElement tile = Tiles[0];
             tile.saveButton.onClick.Invoke();
+            tile.saveButton.onClick.Invoke();
             Assert.True(FrameLoop.RunUntil(() => File.Exists(DataFile("saved.json")), 600));
+            FrameLoop.RunSeconds(1f);
             Assert.Single(Directory.GetFiles(DataFile("CCTV"), "*.mp4"));
             Assert.Equal(1, MiniTVManager.VideoController.GetSavedVideosCount());
 
