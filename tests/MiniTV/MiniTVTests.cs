@@ -278,10 +278,18 @@ namespace Tests.MiniTV
             Assert.True(Loaded(600));
         }
 
-        [Fact]
-        public void PlayingATileLoadsItsStreamIntoThePlayerAndMovesToTheNextClipOnEnd()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void PlayingATileLoadsItsStreamIntoThePlayerAndMovesToTheNextClipOnEnd(bool withHideBlocks)
         {
-            Assert.True(StartTV());
+            m_fullVersion = MiniTVScene.ComposeManagers();
+            m_tv = MiniTVScene.ComposeMiniTV();
+            if (!withHideBlocks)
+            {
+                MiniTVManager.VideoController.hideBlocks = null;
+            }
+            Assert.True(Loaded(1200));
             MediaPlayerCtrl player = MiniTVManager.VideoMediaPlayer;
             string[] streams = MiniTVManager.VideoController.GetRemoteVideos().Select(v => v.GetLocalizedHlsIndexUrl()).ToArray();
 
