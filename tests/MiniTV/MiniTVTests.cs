@@ -216,9 +216,12 @@ namespace Tests.MiniTV
             Assert.True(StartTV());
             BuyFullGame();
 
+            // tapped twice before the connection check answers: one download
             MiniTVVideoUIElement tile = Tiles[0];
             tile.saveButton.onClick.Invoke();
+            tile.saveButton.onClick.Invoke();
             Assert.True(FrameLoop.RunUntil(() => File.Exists(DataFile("saved.json")), 600));
+            FrameLoop.RunSeconds(1f);
             Assert.Single(Directory.GetFiles(DataFile("CCTV"), "*.mp4"));
             Assert.Equal(1, MiniTVManager.VideoController.GetSavedVideosCount());
 
@@ -275,10 +278,18 @@ namespace Tests.MiniTV
             Assert.True(Loaded(600));
         }
 
-        [Fact]
-        public void PlayingATileLoadsItsStreamIntoThePlayerAndMovesToTheNextClipOnEnd()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void PlayingATileLoadsItsStreamIntoThePlayerAndMovesToTheNextClipOnEnd(bool withHideBlocks)
         {
-            Assert.True(StartTV());
+            m_fullVersion = MiniTVScene.ComposeManagers();
+            m_tv = MiniTVScene.ComposeMiniTV();
+            if (!withHideBlocks)
+            {
+                MiniTVManager.VideoController.hideBlocks = null;
+            }
+            Assert.True(Loaded(1200));
             MediaPlayerCtrl player = MiniTVManager.VideoMediaPlayer;
             string[] streams = MiniTVManager.VideoController.GetRemoteVideos().Select(v => v.GetLocalizedHlsIndexUrl()).ToArray();
 
