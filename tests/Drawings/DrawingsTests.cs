@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.Drawings
 {
     /// <summary>
-    /// Part 8: the Drawings main menu (category tiles, drawing list, drawing of the week), the brush
+    /// The Drawings main menu (category tiles, drawing list, drawing of the week), the brush
     /// menu and its pattern / stamp / eraser options, painting, the SVG colour fill and screenshots.
     /// </summary>
     public class DrawingsTests : EngineTest
