@@ -307,8 +307,7 @@ namespace ELLEDEX
                 Instance.loadedScenes.Remove(scene);
 
             }
-            var loadOp = Addressables.UnloadScene(scene);
-            return loadOp;
+            return Addressables.UnloadScene(scene);
         }
         public static string GetNameWithoutPathOrExtensions(string name)
         {
@@ -495,12 +494,12 @@ namespace ELLEDEX
             return -1;
         }
 
-        public bool Contains(string randomBG)
+        public bool Contains(string name)
         {
             int listCount = Instance.loadedObjects.Count;
             for (int i = listCount - 1; i >= 0; i--)
             {
-                if (Instance.loadedObjects[i].name.Equals(randomBG))
+                if (Instance.loadedObjects[i].name.Equals(name))
                 {
                     return true;
                 }
@@ -508,7 +507,7 @@ namespace ELLEDEX
             listCount = Instance.loadedObjectsPersistent.Count;
             for (int i = listCount - 1; i >= 0; i--)
             {
-                if (Instance.loadedObjectsPersistent[i].name.Equals(randomBG))
+                if (Instance.loadedObjectsPersistent[i].name.Equals(name))
                 {
                     return true;
                 }

@@ -135,41 +135,41 @@ namespace ELLEDEX
             {
                 if (String.IsNullOrEmpty(m_threeCharLanguage))
                 {
-                    string l = CompleteLanguage;
+                    string language = CompleteLanguage;
 
-                    if (l.Equals("FRENCH"))
+                    if (language.Equals("FRENCH"))
                     {
-                        l = "FRA";
+                        language = "FRA";
                     }
-                    else if (l.Equals("SPANISH"))
+                    else if (language.Equals("SPANISH"))
                     {
-                        l = "ESP";
+                        language = "ESP";
                     }
-                    else if (l.Equals("SIMPLIFIED_CHINESE") || l.Equals("TRADITIONAL_CHINESE"))
+                    else if (language.Equals("SIMPLIFIED_CHINESE") || language.Equals("TRADITIONAL_CHINESE"))
                     {
                         // Unity only detects the writings "Simplified" or "Traditional", so we can't distinguish between both of them.
                         // to do so, we need to use, for example, <see cref="CultureInfo.CurrentCulture"/>
                         // the devices don't support this, but we can simply choose that
                         // SIMPLIFIED_CHINESE is the only one supported and do that:
-                        l = "CHI";
+                        language = "CHI";
                     }
-                    else if (l.Equals("ROMANIAN"))
+                    else if (language.Equals("ROMANIAN"))
                     {
-                        l = "ROU";
+                        language = "ROU";
                     }
 
                     string result = null;
                     // Most of the languages we work with in the company have the FRA, ESP,
                     // etc corresponding abbreviations. Note that these should be uppercase
                     // or else they'll break on clean_name, utilities.cs
-                    if (l.Length == 3)
+                    if (language.Length == 3)
                     {
-                        result = l;
+                        result = language;
                     }
                     else
                     {
                         // Unity static strings
-                        result = l.Substring(0, 3);
+                        result = language.Substring(0, 3);
                     }
                     m_threeCharLanguage = result.ToUpperInvariant();
                 }
@@ -244,8 +244,8 @@ namespace ELLEDEX
         public void StartUserSurvey()
         {
 
-            GameObject g = Instantiate(Resources.Load(welcomeSurveyResourcesPath) as GameObject);
-            g.GetComponent<RectTransform>().SetAsLastSibling();
+            GameObject survey = Instantiate(Resources.Load(welcomeSurveyResourcesPath) as GameObject);
+            survey.GetComponent<RectTransform>().SetAsLastSibling();
 
         }
 
@@ -294,10 +294,10 @@ namespace ELLEDEX
                 // the same results in the random loops (index picks). Take the last 5
                 // characters of the realTime value. This will ensure that you have
                 // always a different seed number in each game.
-                string s = Time.realtimeSinceStartup.ToString();
-                s = s.Length >= 5 ? s.Substring(s.Length - 5) : string.Empty;
+                string timeDigits = Time.realtimeSinceStartup.ToString();
+                timeDigits = timeDigits.Length >= 5 ? timeDigits.Substring(timeDigits.Length - 5) : string.Empty;
 
-                bool success = Int32.TryParse(s, out seed);
+                bool success = Int32.TryParse(timeDigits, out seed);
                 if (success)
                 {
                     globalRandom = new System.Random(seed);

@@ -52,11 +52,11 @@ public class GameManager : Singleton<GameManager>
 
     private void InitializeLocalGameManager()
     {
-        string localGameManager = Constants.Apps.AppBundlesCode;
+        string appCode = Constants.Apps.AppBundlesCode;
 
-        Debug.Log("App Code: " + localGameManager);
+        Debug.Log("App Code: " + appCode);
 
-        if (string.IsNullOrEmpty(localGameManager))
+        if (string.IsNullOrEmpty(appCode))
         {
             Debug.LogError("App is not defined! Could not load game!");
             return;
@@ -64,7 +64,7 @@ public class GameManager : Singleton<GameManager>
         
         // The address follows the pattern "<app code>_GameManager"; for example, code "ABC" loads
         // "ABC_GameManager".
-        string localGameManagerPath = localGameManager + "_GameManager";
+        string localGameManagerPath = appCode + "_GameManager";
 
         AddressablesManager.LoadAsset<GameObject>(localGameManagerPath, OnMainAppLoaded, true);
     }

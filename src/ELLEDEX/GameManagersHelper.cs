@@ -42,7 +42,7 @@ namespace ELLEDEX
                         Resources.Load<GameObject>(
                             kIapStandaloneUIResourcePath
                         )
-                    ) as GameObject;
+                    );
                     if (getFullVersionUiGo)
                     {
                         var uiMenu = getFullVersionUiGo.GetComponent<GetFullVersionCanvasWithCarCityWorld>();

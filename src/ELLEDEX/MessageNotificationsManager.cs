@@ -227,16 +227,16 @@ namespace ELLEDEX
             // Ids are compared as strings against uniqueId.ToString(), so the file must hold plain
             // integers separated by commas with no spaces.
             m_readIds = text.Split(',');
-            var lst = MessageNotificationsContainer.Elements;
-            int count = lst.Count;
+            var elements = MessageNotificationsContainer.Elements;
+            int count = elements.Count;
             for (int i = count - 1; i >= 0; i--)
             {
                 for (int j = 0; j < m_readIds.Length; j++)
                 {
                     Log("found read id - " + m_readIds[j]);
-                    if (lst[i] != null && lst[i].uniqueId.ToString() == m_readIds[j])
+                    if (elements[i] != null && elements[i].uniqueId.ToString() == m_readIds[j])
                     {
-                        Log("removing already read element - " + lst[i].code);
+                        Log("removing already read element - " + elements[i].code);
                         MessageNotificationsContainer.Elements.RemoveAt(i);
                         // Stops after a match since the element at i is gone; the outer loop goes
                         // backwards so i stays valid.

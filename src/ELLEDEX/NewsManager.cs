@@ -105,23 +105,23 @@ namespace ELLEDEX
         /// </summary>
         public bool CheckIfHasNewNews()
         {
-            bool check = false;
+            bool hasNewNews = false;
             bool carryOn = true;
 
             if (NewsList == null)
             {
                 carryOn = false;
-                check = false;
+                hasNewNews = false;
             }
             else if ((m_readIds == null || m_readIds.Length <= 0))
             {
                 carryOn = false;
-                check = true;
+                hasNewNews = true;
             }
 
             if (carryOn)
             {
-                check = false;
+                hasNewNews = false;
                 int count = NewsList.Count;
                 for (int i = 0; i < count; i++)
                 {
@@ -138,18 +138,18 @@ namespace ELLEDEX
                     }
                     if (idWasNotFoundInReadIds)
                     {
-                        check = true;
+                        hasNewNews = true;
                         break;
                     }
                 }
             }
             NewNewsChecked = true;
-            HasNewNews = check;
+            HasNewNews = hasNewNews;
             if (OnNewNewsChecked != null)
             {
                 OnNewNewsChecked();
             }
-            return check;
+            return hasNewNews;
         }
 
         /// <summary>

@@ -266,7 +266,7 @@ namespace ELLEDEX
             {
                 // The instance is renamed to its address key and moved to the last sibling so it
                 // draws above its siblings.
-                GameObject newOnBoardingScreen = (GameObject)Instantiate(op.Result);
+                GameObject newOnBoardingScreen = Instantiate(op.Result);
                 newOnBoardingScreen.name = Constants.Addressables.OnBoardingPrefab;
                 newOnBoardingScreen.transform.SetAsLastSibling ();
             }
@@ -469,12 +469,12 @@ namespace ELLEDEX
                 canvasTools.gameObject.SetActive (false);
             }
         }
-        private void    SetSortingOrderAndDesactivate (GameObject canvasTools)
+        private void    SetSortingOrderAndDesactivate (GameObject canvasObject)
         {
-            if (canvasTools)
+            if (canvasObject)
             {
-                canvasTools.GetComponent<Canvas>().sortingOrder = 10;
-                canvasTools.gameObject.SetActive (false);
+                canvasObject.GetComponent<Canvas>().sortingOrder = 10;
+                canvasObject.SetActive (false);
             }
         }
 
@@ -581,15 +581,15 @@ namespace ELLEDEX
 		{
 			// The subject is the prefix plus the app code, and the body is the localized text
 			// followed by a colon. Both are escaped with spaces turned into %20.
-			string a = EscapeURL(kSubjectEmail + Constants.Apps.AppBundlesCode);
-			string b = EscapeURL(Localization.Get("LIKE-3")) + ":";
+			string subject = EscapeURL(kSubjectEmail + Constants.Apps.AppBundlesCode);
+			string body = EscapeURL(Localization.Get("LIKE-3")) + ":";
 
-			Debug.Log (b);
+			Debug.Log (body);
 
 			try
 			{
 				Debug.Log ("sending email operation finished");
-				string link = "mailto:feedback@company.example" + "?subject=" + a + "&body=" + (b);
+				string link = "mailto:feedback@company.example" + "?subject=" + subject + "&body=" + (body);
 				Debug.Log (link);
 				Application.OpenURL(link);
 			}
@@ -627,10 +627,10 @@ namespace ELLEDEX
 
             // Parsed with the invariant culture so the dot is read as the decimal separator on any
             // device locale. An empty result throws here.
-            decimal series = Convert.ToDecimal(sb.ToString(), CultureInfo.InvariantCulture);
+            decimal iosVersion = Convert.ToDecimal(sb.ToString(), CultureInfo.InvariantCulture);
             // At 10.30 or above nothing opens here; below that, the custom like panel is shown.
             // Either way, the counter is incremented afterwards.
-            if (series >= 10.30m)
+            if (iosVersion >= 10.30m)
             {
             }
             else

@@ -8,18 +8,14 @@ namespace ELLEDEX.Functions
     {
       // The screen point's z sets the distance from the camera at which the world point is taken.
       Vector3 worldPosition = Camera.main.ScreenToWorldPoint(screenPosition);
-      Collider[] collidersFound = UnityEngine.Physics.OverlapSphere(worldPosition, radius);
-
-      return collidersFound;
+      return UnityEngine.Physics.OverlapSphere(worldPosition, radius);
     }
 
     public static Collider2D OverlapScreenPointToWorldPoint2D(Vector3 screenPosition)
     {
       Vector3 worldPosition = Camera.main.ScreenToWorldPoint(screenPosition);
       // Returns a single collider under the point, or null when there is none.
-      Collider2D collider2DFound = UnityEngine.Physics2D.OverlapPoint(worldPosition);
-
-      return collider2DFound;
+      return UnityEngine.Physics2D.OverlapPoint(worldPosition);
     }
 
   }

@@ -48,8 +48,8 @@ namespace ELLEDEX.Functions
         public static bool IsTablet()
         {
             // Screens with a diagonal over 6.5 inches count as tablets. Exactly 6.5 does not.
-            float deviceDiagonalSizeInInches = 6.5f;
-            return DeviceDiagonalSizeInInches() > deviceDiagonalSizeInInches;
+            float tabletMinDiagonalInches = 6.5f;
+            return DeviceDiagonalSizeInInches() > tabletMinDiagonalInches;
 
         } // IsTablet
 

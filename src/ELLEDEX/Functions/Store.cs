@@ -12,20 +12,20 @@ namespace ELLEDEX.Functions
             {
                 // The key format is "<appCode>-STORE-AMAZON" or "<appCode>-STORE-ANDROID". Every
                 // non-Amazon platform uses the ANDROID key.
-                string storeLink = appCode + "-STORE-";
+                string storeLinkKey = appCode + "-STORE-";
 
                 if (ELLEDEX.Constants.Store.IsAmazonPlatform)
                 {
-                    storeLink += "AMAZON";
+                    storeLinkKey += "AMAZON";
                 }
                 else
                 {
-                    storeLink += "ANDROID";
+                    storeLinkKey += "ANDROID";
                 }
 
-                if (Polyglot.Localization.KeyExist(storeLink))
+                if (Polyglot.Localization.KeyExist(storeLinkKey))
                 {
-                    return Polyglot.Localization.Get(storeLink);
+                    return Polyglot.Localization.Get(storeLinkKey);
                 }
             }
 
@@ -42,20 +42,20 @@ namespace ELLEDEX.Functions
             if (!string.IsNullOrEmpty(appCode))
             {
                 // The key format is "<appCode>-UTM-NEWS-" plus AMAZON or ANDROID.
-                string utmNewKey = appCode + "-UTM-NEWS-";
+                string utmNewsKey = appCode + "-UTM-NEWS-";
 
                 if (ELLEDEX.Constants.Store.IsAmazonPlatform)
                 {
-                    utmNewKey += "AMAZON";
+                    utmNewsKey += "AMAZON";
                 }
                 else
                 {
-                    utmNewKey += "ANDROID";
+                    utmNewsKey += "ANDROID";
                 }
 
-                if (Polyglot.Localization.KeyExist(utmNewKey))
+                if (Polyglot.Localization.KeyExist(utmNewsKey))
                 {
-                    return Polyglot.Localization.Get(utmNewKey);
+                    return Polyglot.Localization.Get(utmNewsKey);
                 }
             }
 

@@ -30,7 +30,7 @@ namespace ELLEDEX.Functions
             rt.GetWorldCorners(corners);
             // The unshifted corners are kept so that both the widened and the original corners are
             // tested.
-            Vector3[] cornersDistSeparation = (Vector3[])corners.Clone();
+            Vector3[] originalCorners = (Vector3[])corners.Clone();
             corners[0].x -= overMarginXExtraVerificationCornersSeparation;
             corners[1].x -= overMarginXExtraVerificationCornersSeparation;
             corners[2].x += overMarginXExtraVerificationCornersSeparation;
@@ -46,7 +46,7 @@ namespace ELLEDEX.Functions
                 {
                     isInside = true;
                 }
-                if (screenBounds.Contains(cornersDistSeparation[i]))
+                if (screenBounds.Contains(originalCorners[i]))
                 {
                     isInside = true;
                 }

@@ -201,8 +201,7 @@ namespace ELLEDEX.Functions
 
         public static UnityWebRequest GetFromLocalUrl(string url)
         {
-            UnityWebRequest www = UnityWebRequest.Get("file://" + url);
-            return www;
+            return UnityWebRequest.Get("file://" + url);
         }
 
         public static string GetLocalPersistenFilePath(string path)
@@ -212,14 +211,12 @@ namespace ELLEDEX.Functions
 
         public static string GetLocalFilePath(string url)
         {
-            url = "file://" + url;
-            return url;
+            return "file://" + url;
         }
 
         public static WWW GetFromLocalUrlUsingWWW(string url)
         {
-            WWW www = new WWW("file://" + url);
-            return www;
+            return new WWW("file://" + url);
         }
 
         public static void DownloadTextureAsync(string uri, UnityAction<Texture2D> onTextureDownloaded, UnityAction onFailed, MonoBehaviour behaviourToCoroutine = null)
