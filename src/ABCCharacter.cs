@@ -121,9 +121,9 @@ public class ABCCharacter : MonoBehaviour
         transform.DOScale(m_startScale, 0.5f).SetEase(Ease.InOutSine).SetDelay(0.05f);
         // Requires at least one interpolator, otherwise the index throws.
         m_currentInterpolator = interpolators[0];
-        bool belowThreshold = m_currentInterpolator.StartInterpolation(transform, speed, true, OnInterpolationFinished, eWrapMode.ONCE, OnAlmostEndedCallback);
+        bool started = m_currentInterpolator.StartInterpolation(transform, speed, true, OnInterpolationFinished, eWrapMode.ONCE, OnAlmostEndedCallback);
         // A false result is treated as finished at once, so the chain moves on to the next spline.
-        if (!belowThreshold)
+        if (!started)
         {
             OnInterpolationFinished();
         }
@@ -157,8 +157,8 @@ public class ABCCharacter : MonoBehaviour
         {
             m_currentInterpolator = interpolators[currentIndex];
             // Any spline that also returns false is skipped at once through recursion.
-            bool belowThreshold = m_currentInterpolator.StartInterpolation(transform, speed, true, OnInterpolationFinished, eWrapMode.ONCE, OnAlmostEndedCallback);
-            if (!belowThreshold)
+            bool started = m_currentInterpolator.StartInterpolation(transform, speed, true, OnInterpolationFinished, eWrapMode.ONCE, OnAlmostEndedCallback);
+            if (!started)
             {
                 OnInterpolationFinished();
             }

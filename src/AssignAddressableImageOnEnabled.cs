@@ -20,7 +20,7 @@ public class AssignAddressableImageOnEnabled : MonoBehaviour
         if (m_image == null)
             m_image = GetComponent<Image>();
         if (m_image)
-            AddressablesManager.LoadAsset<Sprite>(spriteAddress, new Action<IAsyncOperation<Sprite>>(OnSpriteLoaded), false);
+            AddressablesManager.LoadAsset<Sprite>(spriteAddress, OnSpriteLoaded, false);
     }
 
     private void OnDisable()

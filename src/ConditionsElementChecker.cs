@@ -12,7 +12,7 @@ using ELLEDEX.Functions;
 [Serializable]
 public class ConditionsElementChecker
 {
-    const string kExample = "dd-MM-yyyy";
+    const string kDateFormat = "dd-MM-yyyy";
 
 
     // ------------------------------------------
@@ -22,9 +22,9 @@ public class ConditionsElementChecker
 
     public bool checkDates;
     [Tooltip("format = dd-MM-yyyy")]
-    public string startDate = kExample;
+    public string startDate = kDateFormat;
     [Tooltip("format = dd-MM-yyyy")]
-    public string endDate = kExample;
+    public string endDate = kDateFormat;
 
     public bool checkLanguages;
     public Language[] languages;
@@ -48,10 +48,10 @@ public class ConditionsElementChecker
         {
             // Dates left empty or still equal to the format placeholder skip the date check
             // entirely.
-            if (!String.IsNullOrEmpty(startDate) && !String.IsNullOrEmpty(endDate) && startDate != kExample && endDate != kExample)
+            if (!String.IsNullOrEmpty(startDate) && !String.IsNullOrEmpty(endDate) && startDate != kDateFormat && endDate != kDateFormat)
             {
-                var dtStart = Date.ToDateTime(startDate, kExample);
-                var dtEnd = Date.ToDateTime(endDate, kExample);
+                var dtStart = Date.ToDateTime(startDate, kDateFormat);
+                var dtEnd = Date.ToDateTime(endDate, kDateFormat);
 
                 bool dateIsBetweenRange = Date.DateIsBetweenRange(DateTime.Now, dtStart, dtEnd);
                 if (!dateIsBetweenRange)

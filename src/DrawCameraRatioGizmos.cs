@@ -12,17 +12,16 @@ public class DrawCameraRatioGizmos : MonoBehaviour
         Camera cam = Camera.main;
         Vector3 center = cam.transform.position;
 
-        // Despite the names, orthHeight holds the aspect ratio and orthWidth holds the
-        // half-height. With size 12, the 4:3 box has a half-width of 16.
-        float orthHeight = 1.33333f;
-        float orthWidth = cam.orthographicSize;
+        // With size 12, the 4:3 box has a half-width of 16.
+        float aspectRatio = ELLEDEX.Functions.ScreenInfo.kSmallRatioReferenceSize;
+        float halfHeight = cam.orthographicSize;
 
-        float width = orthWidth * orthHeight;
+        float width = halfHeight * aspectRatio;
 
         float xMin = center.x - width;
-        float yMin = center.y - orthWidth;
+        float yMin = center.y - halfHeight;
         float xMax = center.x + width;
-        float yMax = center.y + orthWidth;
+        float yMax = center.y + halfHeight;
 
         Vector3 topLeft = new Vector3(xMin, yMax, 0);
         Vector3 topRight = new Vector3(xMax, yMax, 0);
@@ -38,14 +37,14 @@ public class DrawCameraRatioGizmos : MonoBehaviour
 
 
         // With size 12, the 16:9 half-width is about 21.33.
-        orthHeight = 1.777777f;
+        aspectRatio = ELLEDEX.Functions.ScreenInfo.kBigRatioReferenceSize;
 
-        width = orthWidth * orthHeight;
+        width = halfHeight * aspectRatio;
 
         xMin = center.x - width;
-        yMin = center.y - orthWidth;
+        yMin = center.y - halfHeight;
         xMax = center.x + width;
-        yMax = center.y + orthWidth;
+        yMax = center.y + halfHeight;
 
         Vector3 wideTopLeft = new Vector3(xMin, yMax, 0);
         Vector3 wideTopRight = new Vector3(xMax, yMax, 0);

@@ -84,10 +84,7 @@ public class ForParentsMultimenu : ForParentsBase {
         // Stored before opening because OnPanelOpened reads it once the panel is shown.
         m_menuToOpen = menuToOpen;
 
-        if (useCalculator)
-            ELLEDEX.UIManager.ForParentsTools.Open (true, tween);
-        else
-            ELLEDEX.UIManager.ForParentsTools.Open (false, tween);
+        ELLEDEX.UIManager.ForParentsTools.Open (useCalculator, tween);
 	}
 	
 	public void OpenGetFullVersionCanvas(){

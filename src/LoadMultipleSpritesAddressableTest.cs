@@ -22,7 +22,7 @@ public class LoadMultipleSpritesAddressableTest : MonoBehaviour
 		if (load) {
 			AddressablesManager.LoadAssets<Sprite>(spriteReference, null, (op) => {
 				if (op.Status == AsyncOperationStatus.Succeeded) {
-					var sprites = op.Result as IList<Sprite>;
+					var sprites = op.Result;
 					// Index is zero-based, so index must be less than the loaded count; a negative
 					// index would throw here.
 					if (sprites.Count > index) {

@@ -50,8 +50,7 @@ public class MessageNotificationElement
 
             if (pages[i].localizedImageUrls != null && pages[i].localizedImageUrls.Length > 0)
             {
-                var lm = Polyglot.Localization.Instance;
-                var currentLang = lm.SelectedLanguage;
+                var currentLang = Polyglot.Localization.Instance.SelectedLanguage;
                 for (int k = 0; k < pages[i].localizedImageUrls.Length; k++)
                 {
                     if (pages[i].localizedImageUrls[k].language == currentLang)
@@ -68,7 +67,7 @@ public class MessageNotificationElement
             {
                 // The callback writes into the page at index i, so i must not move on before the
                 // download coroutine finishes; the yield guarantees that.
-                pages[i].imageTexture = texture as Texture2D;
+                pages[i].imageTexture = texture;
             });
         }
         // Assumes the manager still exists; the coroutine runs on it, so its destruction stops

@@ -358,8 +358,8 @@ public class VideoSelector {
 
 
 	public int GetLocalizedVideoVersionId() {
-		VideoVersion videoVersions = GetLocalizedVideoVersion();
-		return videoVersions == null ? -1 : videoVersions.id;
+		VideoVersion videoVersion = GetLocalizedVideoVersion();
+		return videoVersion == null ? -1 : videoVersion.id;
 	}
 
 	public VideoVersion GetLocalizedVideoVersion() {
@@ -375,8 +375,8 @@ public class VideoSelector {
 	}
 
 	public string GetLocalizedVideoVersionLocalFile() {
-		VideoVersion videoVersions = GetLocalizedVideoVersion();
-		return videoVersions == null || string.IsNullOrEmpty(videoVersions.local_file_url) ? null : videoVersions.local_file_url;
+		VideoVersion videoVersion = GetLocalizedVideoVersion();
+		return videoVersion == null || string.IsNullOrEmpty(videoVersion.local_file_url) ? null : videoVersion.local_file_url;
 	}
 
 	public int GetLocalizedVideoVersionIndex() {

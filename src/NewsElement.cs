@@ -207,11 +207,11 @@ public class NewsElement
         {
             if (ELLEDEX.Constants.CarCityWorld.IsJALRITO)
             {
-                var gameload = JALRITO.GameLoaderJALRITO.Instance;
+                var gameLoader = JALRITO.GameLoaderJALRITO.Instance;
                 var planetManager = JALRITO.Managers.GameSelectionUICanvasJALRITO.Instance;
                 var appName = ELLEDEX.Constants.Apps.GetAppCodeAsString(appToOpenJALRITO);
                 
-                if (gameload && planetManager)
+                if (gameLoader && planetManager)
                 {
                     // Only the first planet whose bundle name matches the app code is used; no
                     // match does nothing.
@@ -220,7 +220,7 @@ public class NewsElement
                         var planetData = planetManager.GetPlanetDataAtIndex(i);
                         if (planetData != null && planetData.AppBundleName == appName)
                         {
-                            var playFlag = gameload.PreloadGameAndOpenSceneIfAvailable(planetData, planetData.IsLocalGame, false);
+                            var playFlag = gameLoader.PreloadGameAndOpenSceneIfAvailable(planetData, planetData.IsLocalGame, false);
                             // If the game can't be started, the purchase panel is shown instead.
                             if (!playFlag)
                             {
@@ -258,10 +258,10 @@ public class NewsElement
 
         void GoToPlanetCellJALRITO()
         {
-            var _ui = JALRITO.Managers.GameSelectionUICanvasJALRITO.Instance;
-            if (_ui)
+            var planetSelector = JALRITO.Managers.GameSelectionUICanvasJALRITO.Instance;
+            if (planetSelector)
             {
-                _ui.GoToPlanetCell(ELLEDEX.Constants.Apps.GetAppCodeAsString(appToOpenJALRITO));
+                planetSelector.GoToPlanetCell(ELLEDEX.Constants.Apps.GetAppCodeAsString(appToOpenJALRITO));
             }
         }
 

@@ -37,7 +37,7 @@ public class NewsUIElement : MonoBehaviour
     private bool m_playingVideo = false;
     private bool m_closingMenu = false;
     private const string kOkKey = "CAT-OK";
-    private const string kFalloutThumbnailTexture = "Textures/UI/news/news_default_thumbnail";
+    private const string kFallbackThumbnailTexture = "Textures/UI/news/news_default_thumbnail";
     #endregion
 
     #region Unity API Functions
@@ -245,10 +245,10 @@ public class NewsUIElement : MonoBehaviour
     {
         StopWaitingMango();
 
-        Texture2D falloutTexture = Resources.Load<Texture2D>(kFalloutThumbnailTexture);
-        if (falloutTexture)
+        Texture2D fallbackTexture = Resources.Load<Texture2D>(kFallbackThumbnailTexture);
+        if (fallbackTexture)
         {
-            AssignTexture(falloutTexture);
+            AssignTexture(fallbackTexture);
         }
         else
         {

@@ -241,7 +241,7 @@ public class PopupPanelTools
         PopupPanel.SetTitleInfo("LIKE-2TITLE");
         PopupPanel.SetImagePlusTextPanel(PopupPanel.ImagePlusTextPanel.PanelAnimation.HappyCarl,
             true,
-            $"IAP-SUCCESSMES",
+            "IAP-SUCCESSMES",
             "CAT-OK",
             () =>
             {

@@ -33,8 +33,8 @@ public class ProceduralWeekSelector
         var diff = (now - origDate).TotalDays;
         var weeksPassed = (int)Math.Truncate(diff / 7d);
 
-        var calc = 83 * weeksPassed;
-        var rand = new System.Random(calc);
+        var seed = 83 * weeksPassed;
+        var rand = new System.Random(seed);
         // Zero elements returns 0, and a negative count throws ArgumentOutOfRangeException.
         return rand.Next(this.numberOfElements);
 

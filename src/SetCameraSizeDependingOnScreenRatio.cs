@@ -39,7 +39,7 @@ public class SetCameraSizeDependingOnScreenRatio : MonoBehaviour
         var ratio = ScreenInfo.GetAspectRatio();
 
         // Ratios below 1.55 count as small, so 1.33 is small and 1.78 is big.
-        usingSmallRatio = (ratio  < 1.55f);
+        usingSmallRatio = (ratio  < ScreenInfo.kRatioChangeSizeValue);
 
 
 		// Lerping blends the two sizes by ratio and ignores the 1.55 threshold.

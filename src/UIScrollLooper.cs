@@ -278,18 +278,18 @@ public class UIScrollLooper : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 			this.root = base.transform.root.GetComponent<RectTransform>();
 		}
 		// Length of the root along the scroll axis, used as the screen size.
-		float y = this.scrollRect.horizontal ? this.root.GetComponent<RectTransform>().sizeDelta.x : this.root.GetComponent<RectTransform>().sizeDelta.y;
+		float rootLength = this.scrollRect.horizontal ? this.root.GetComponent<RectTransform>().sizeDelta.x : this.root.GetComponent<RectTransform>().sizeDelta.y;
 		// Vertical scrollers always take the looping branch, because this check applies only to
 		// horizontal scrolling.
-		if (this.scrollRect.horizontal && this.margin < y * 2f)
+		if (this.scrollRect.horizontal && this.margin < rootLength * 2f)
 		{
-			ConsoleProDebug.LogToFilter(string.Format("Margin for scroller {0}  is smaller than screen: {1} < {2} ", base.name, this.margin, y * 2f), "Debug");
+			ConsoleProDebug.LogToFilter(string.Format("Margin for scroller {0}  is smaller than screen: {1} < {2} ", base.name, this.margin, rootLength * 2f), "Debug");
 			// Removes OnScroll so a list that is too short never wraps.
 			this.scrollRect.onValueChanged.RemoveAllListeners();
 			this.scrollRect.movementType = ScrollRect.MovementType.Clamped;
 			// Between one and two screens long: the content is resized so it ends at the root
 			// edge, and the arrows stay visible.
-			if (this.margin > y)
+			if (this.margin > rootLength)
 			{
 				ConsoleProDebug.LogToFilter("UIScrollLooper: not big enough, setting to clamped version, should add more variables here!", "Debug");
 				if (this.arrowCanvas)
@@ -298,16 +298,16 @@ public class UIScrollLooper : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 				}
 				RectTransform content = this.scrollRect.content;
 				Vector2 size = new Vector2(content.sizeDelta.x, content.sizeDelta.y);
-				RectTransform component2 = this.scrollRect.content.GetChild(this.scrollRect.content.childCount - 1).GetComponent<RectTransform>();
+				RectTransform lastChild = this.scrollRect.content.GetChild(this.scrollRect.content.childCount - 1).GetComponent<RectTransform>();
 				if (this.scrollRect.horizontal)
 				{
 					float x = this.root.sizeDelta.x;
-					size.x = Mathf.Abs(x - component2.anchoredPosition.x - component2.sizeDelta.x / 2f - this.gridLayout.startPadding);
+					size.x = Mathf.Abs(x - lastChild.anchoredPosition.x - lastChild.sizeDelta.x / 2f - this.gridLayout.startPadding);
 				}
 				else if (this.scrollRect.vertical)
 				{
 					float y2 = this.root.sizeDelta.y;
-					size.y = Mathf.Abs(y2 - component2.anchoredPosition.y - component2.sizeDelta.y / 2f - this.gridLayout.startPadding);
+					size.y = Mathf.Abs(y2 - lastChild.anchoredPosition.y - lastChild.sizeDelta.y / 2f - this.gridLayout.startPadding);
 				}
 				this.gridLayout.ResizeAndPlaceChildElements(size);
 			}
@@ -344,7 +344,7 @@ public class UIScrollLooper : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 		}
 		else
 		{
-			ConsoleProDebug.LogToFilter(string.Format("Margin for scroller {0}  is bigge than screen: {1} < {2} ", base.name, this.margin, y * 2f), "Debug");
+			ConsoleProDebug.LogToFilter(string.Format("Margin for scroller {0}  is bigge than screen: {1} < {2} ", base.name, this.margin, rootLength * 2f), "Debug");
 			if (this.arrowCanvas)
 			{
 				this.arrowCanvas.gameObject.SetActive(true);
@@ -368,7 +368,7 @@ public class UIScrollLooper : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 			this.scrollRect.onValueChanged.RemoveAllListeners();
 			// RemoveAllListeners also drops listeners added by other components to this
 			// ScrollRect.
-			this.scrollRect.onValueChanged.AddListener(new UnityAction<Vector2>(this.OnScroll));
+			this.scrollRect.onValueChanged.AddListener(this.OnScroll);
 			yield return null;
 			this.scrollerPrepared = true;
 		}
@@ -426,9 +426,9 @@ public class UIScrollLooper : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 				// Duration scales with distance. Going 500 units with multiplier 0.1 multiplies
 				// the time by 50 horizontally; vertically it is clamped to between one and three
 				// times the given time.
-				float num = Mathf.Abs(this.scrollRect.content.localPosition.x - x) * distanceMultiplier;
-				ConsoleProDebug.LogToFilter("distance value: " + num, "Debug");
-				time *= num;
+				float distanceFactor = Mathf.Abs(this.scrollRect.content.localPosition.x - x) * distanceMultiplier;
+				ConsoleProDebug.LogToFilter("distance value: " + distanceFactor, "Debug");
+				time *= distanceFactor;
 			}
 			if (this.objectToScrollToo)
 			{
@@ -447,14 +447,14 @@ public class UIScrollLooper : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 		else if (this.scrollRect.vertical)
 		{
 			// Vertical element indices are counted from the last child.
-			int index2 = this.scrollRect.content.childCount - index - 1;
-			float y = this.scrollRect.content.GetChild(index2).localPosition.y;
+			int childIndex = this.scrollRect.content.childCount - index - 1;
+			float y = this.scrollRect.content.GetChild(childIndex).localPosition.y;
 			if (timeDependsOnDistance)
 			{
-				float num2 = Mathf.Abs(this.scrollRect.content.localPosition.y - y) * distanceMultiplier;
-				ConsoleProDebug.LogToFilter("distance value: " + num2, "Debug");
+				float distanceFactor = Mathf.Abs(this.scrollRect.content.localPosition.y - y) * distanceMultiplier;
+				ConsoleProDebug.LogToFilter("distance value: " + distanceFactor, "Debug");
 				float scaledTime = time;
-				scaledTime *= num2;
+				scaledTime *= distanceFactor;
 				time = Mathf.Clamp(scaledTime, time, time * 3f);
 				ConsoleProDebug.LogToFilter("time value: " + time, "Debug");
 			}
@@ -518,13 +518,13 @@ public class UIScrollLooper : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 	/// </summary>
 	public void OnEndDrag(PointerEventData data)
 	{
-		float num = Vector2.Distance(this.startPos, data.position);
-		if (num < this.scrollMaxDistanceToClickElement && data.selectedObject != null)
+		float dragDistance = Vector2.Distance(this.startPos, data.position);
+		if (dragDistance < this.scrollMaxDistanceToClickElement && data.selectedObject != null)
 		{
-			Button component = data.selectedObject.GetComponent<Button>();
-			if (component)
+			Button button = data.selectedObject.GetComponent<Button>();
+			if (button)
 			{
-				component.onClick.Invoke();
+				button.onClick.Invoke();
 			}
 		}
 	}

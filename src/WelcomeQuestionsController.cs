@@ -364,21 +364,21 @@ public class WelcomeQuestionsController : MonoBehaviour {
 		{
 			DataManager.UserInfo.OnAnswered();
 		}
-        float delay = 1.5f;
+        float duration = 1.5f;
         switch (endingAnimation)
         {
             case QuestionEndingAnimationType.rotateDown:
                 for (int i = 0; i < panels.Length; i++)
                 {
-                    Tween.Launch(LeanTween.moveY(panels[i], -1900, delay / 3f * 2f).setEaseInBack());
-                    Tween.Launch(LeanTween.scale(panels[i], panels[i].localScale * 0, delay).setEaseInOutSine());
-                    Tween.Launch(LeanTween.rotateAround(panels[i].gameObject, Vector3.forward, -660f, delay).setEaseInOutSine());
+                    Tween.Launch(LeanTween.moveY(panels[i], -1900, duration / 3f * 2f).setEaseInBack());
+                    Tween.Launch(LeanTween.scale(panels[i], panels[i].localScale * 0, duration).setEaseInOutSine());
+                    Tween.Launch(LeanTween.rotateAround(panels[i].gameObject, Vector3.forward, -660f, duration).setEaseInOutSine());
                 }
                 break;
             case QuestionEndingAnimationType.goUp:
                 for (int i = 0; i < panels.Length; i++)
                 {
-                    Tween.Launch(LeanTween.moveY(panels[i], 1900, delay).setEaseInBack());
+                    Tween.Launch(LeanTween.moveY(panels[i], 1900, duration).setEaseInBack());
                 }
                 break;
             case QuestionEndingAnimationType.goUpStrong:
@@ -390,33 +390,33 @@ public class WelcomeQuestionsController : MonoBehaviour {
             case QuestionEndingAnimationType.zoomOut:
                 for (int i = 0; i < panels.Length; i++)
                 {
-                    Tween.Launch(LeanTween.scale(panels[i], panels[i].localScale * 0, delay).setEaseInOutSine());
+                    Tween.Launch(LeanTween.scale(panels[i], panels[i].localScale * 0, duration).setEaseInOutSine());
                 }
                 break;
             case QuestionEndingAnimationType.zoomOutRotation:
                 for (int i = 0; i < panels.Length; i++)
                 {
-                    Tween.Launch(LeanTween.scale(panels[i], panels[i].localScale * 0, delay).setEaseInBack().setEaseInOutSine());
-                    Tween.Launch(LeanTween.rotateAround(panels[i].gameObject, Vector3.forward, -660f, delay).setEaseInOutSine());
+                    Tween.Launch(LeanTween.scale(panels[i], panels[i].localScale * 0, duration).setEaseInBack().setEaseInOutSine());
+                    Tween.Launch(LeanTween.rotateAround(panels[i].gameObject, Vector3.forward, -660f, duration).setEaseInOutSine());
                 }
                 break;
             case QuestionEndingAnimationType.fold:
                 for (int i = 0; i < panels.Length; i++)
                 {
-                    Tween.Launch(LeanTween.rotateY(panels[i].gameObject, 90f, delay).setEaseInOutSine());
+                    Tween.Launch(LeanTween.rotateY(panels[i].gameObject, 90f, duration).setEaseInOutSine());
                 }
                 break;
             case QuestionEndingAnimationType.goUpElastic:
                 for (int i = 0; i < panels.Length; i++)
                 {
-                    Tween.Launch(LeanTween.moveY(panels[i], -5000, delay).setEaseInElastic());
+                    Tween.Launch(LeanTween.moveY(panels[i], -5000, duration).setEaseInElastic());
                 }
                 break;
         }
 
         // The object is destroyed only after the background fade, which lasts 1.5 s, the same as
         // most ending animations.
-        Tween.Launch(LeanTween.alphaCanvas(background, 0, delay).setEaseInOutSine(), delegate
+        Tween.Launch(LeanTween.alphaCanvas(background, 0, duration).setEaseInOutSine(), delegate
         {
             Destroy(gameObject);
         });
