@@ -41,28 +41,28 @@ namespace CU {
 
             // The random count is rounded to a short; an empty range gives zero coins and an empty
             // array.
-            int random = System.Convert.ToInt16(ELLEDEX.DataManager.GetRandomRange(minMaxOfCoinsToSpawn.x, minMaxOfCoinsToSpawn.y));
+            int coinCount = System.Convert.ToInt16(ELLEDEX.DataManager.GetRandomRange(minMaxOfCoinsToSpawn.x, minMaxOfCoinsToSpawn.y));
             
             ELLEDEX.SoundManager.PlaySound(spawnCoinsSound, false);
 
-            float r = Random.Range(-45f, 45f);
+            float startAngle = Random.Range(-45f, 45f);
             // Coins are spread around a circle with one spare slot, e.g. 3 coins give 360/4 = 90
             // degrees apart, starting from a random offset within plus or minus 45 degrees.
-            float addAngle = 360 / (random + 1);
+            float addAngle = 360 / (coinCount + 1);
 
-            ScoreAdder[] scoreAdderGameObjects = new ScoreAdder[random];
-            for (int i = 0; i < random; i++)
+            ScoreAdder[] spawnedCoins = new ScoreAdder[coinCount];
+            for (int i = 0; i < coinCount; i++)
             {
                 ScoreAdder scoreAdder = Singleton<MapPoolableObjects>.Instance.Get(COIN).GetComponent<ScoreAdder>();
-                scoreAdderGameObjects[i] = scoreAdder;
+                spawnedCoins[i] = scoreAdder;
                 scoreAdder.Init(-1f,coinsGoToPosition,false);
                 scoreAdder.transform.position = this.transform.position;
                 Vector3 originalScale = scoreAdder.transform.localScale;
                 scoreAdder.transform.localScale = ELLEDEX.Constants.Vectors.Zero;
                 // A single coin stays at the spawner's centre.
-                if (random > 1)
+                if (coinCount > 1)
                 {
-                    scoreAdder.transform.eulerAngles = new Vector3(0f,0f, r + addAngle * i );
+                    scoreAdder.transform.eulerAngles = new Vector3(0f,0f, startAngle + addAngle * i );
                     scoreAdder.transform.position += scoreAdder.transform.right*distanceFromCenter;
                     // The rotation is used only to aim the offset along transform.right, then
                     // cleared so the coin is drawn upright.
@@ -74,7 +74,7 @@ namespace CU {
             // The spawner returns itself to the pool 4 s after a burst.
             StartCoroutine(ReleaseAfterTime(4f));
 
-            return scoreAdderGameObjects;
+            return spawnedCoins;
     	}
 
         private IEnumerator ReleaseAfterTime(float time)

@@ -244,8 +244,7 @@ namespace CU
             {
 				return null;
             }
-			GameObject gameObject = GameObjectPool.Get(prefab.gameObject);			
-			return gameObject;
+			return GameObjectPool.Get(prefab.gameObject);
         }
 
 		internal void Release(GameObject gameObject)

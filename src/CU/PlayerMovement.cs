@@ -62,8 +62,7 @@ namespace CU
         {
             get
             {
-                var playerRef = CU.Manager.PlayerControllerUnderwater.Transform;
-                return playerRef.position.x <= m_currentTargetPosition.x ? 1 : -1;
+                return CU.Manager.PlayerControllerUnderwater.Transform.position.x <= m_currentTargetPosition.x ? 1 : -1;
             }
         }
 
@@ -199,12 +198,12 @@ namespace CU
             // for later maps, as long as it survives the unload.
             if (sceneName.Contains("Map") && clampPositions == null) // Try to get clampPositions in each map level
             {
-                ClamperTopBottomPositions[] array = FindObjectsOfType<ClamperTopBottomPositions>();
-                for (int i = 0; i < array.Length; i++)
+                ClamperTopBottomPositions[] clampers = FindObjectsOfType<ClamperTopBottomPositions>();
+                for (int i = 0; i < clampers.Length; i++)
                 {
-                    if (array[i].Type.Equals(ClamperTopBottomPositions.ClamperType.Player))
+                    if (clampers[i].Type.Equals(ClamperTopBottomPositions.ClamperType.Player))
                     {
-                        clampPositions = array[i];
+                        clampPositions = clampers[i];
                         break;
                     }
                 }
@@ -463,9 +462,9 @@ namespace CU
             // 0–20 units, capped at 1, pulls the target back by up to m_dragMarginsDistance.
             if (m_useMarginDistance && PlayerDirection >= 0)
             {
-                Vector2 screenPos = Camera.main.transform.position;
+                Vector2 cameraPos = Camera.main.transform.position;
 
-                float amount = Math.NormalizeRange(Mathf.Abs(screenPos.x - target.x), 0, 20, true); //current distance between finger and center view as a value 0-1
+                float amount = Math.NormalizeRange(Mathf.Abs(cameraPos.x - target.x), 0, 20, true); //current distance between finger and center view as a value 0-1
                 target.x -= (amount * m_dragMarginsDistance); //decrease frog in movement range to silumate distance between feet and clamp position
             }
 
@@ -476,8 +475,8 @@ namespace CU
             {
                 // While dragging, the heading points from the camera centre to the finger, not
                 // from the sub.
-                Vector2 dirCarlToFinger = m_touchWorldPos - Camera.main.transform.position;
-                float angle = Mathf.Atan2(dirCarlToFinger.y, dirCarlToFinger.x) * Mathf.Rad2Deg;
+                Vector2 dirCameraToFinger = m_touchWorldPos - Camera.main.transform.position;
+                float angle = Mathf.Atan2(dirCameraToFinger.y, dirCameraToFinger.x) * Mathf.Rad2Deg;
                 LookAtAngle(angle);
             }
             else
@@ -563,7 +562,7 @@ namespace CU
             lookAtLerpedRotation = lerp ? Quaternion.Slerp(rotationZPivot.rotation, lookAtRotationInOneAxis, Time.deltaTime * targetRotationSpeed) : lookAtRotationInOneAxis;
             rotationZPivot.rotation = lookAtLerpedRotation;
             // Within 4° counts as facing the target. The caller combines this with the X result.
-            bool zAngle = Quaternion.Angle(lookAtRotationInOneAxis, lookAtLerpedRotation) < 4;
+            bool zFacing = Quaternion.Angle(lookAtRotationInOneAxis, lookAtLerpedRotation) < 4;
 
             // Angles beyond ±90° flip the X pivot by 180, which mirrors the sub to face left.
             lookAtRotationInOneAxis = Quaternion.AngleAxis(Mathf.Abs(angle) <= 90 ? m_startXRotationCorrection : 180 + m_startXRotationCorrection, Vector3.right);
@@ -571,9 +570,9 @@ namespace CU
             // settles.
             lookAtLerpedRotation = lerp ? Quaternion.Slerp(rotationXPivot.localRotation, lookAtRotationInOneAxis, Time.deltaTime * targetRotationSpeed * 2.5f) : lookAtRotationInOneAxis;
             rotationXPivot.localRotation = lookAtLerpedRotation;
-            bool xAngle = Quaternion.Angle(lookAtRotationInOneAxis, lookAtLerpedRotation) < 4;
+            bool xFacing = Quaternion.Angle(lookAtRotationInOneAxis, lookAtLerpedRotation) < 4;
 
-            return zAngle && xAngle;
+            return zFacing && xFacing;
         }
 
         public void StopMotorSound()
@@ -769,7 +768,7 @@ namespace CU
         {
             // Only layer 10 colliders start creature animations, and each only once until
             // activeAnimationLaunched resets.
-            if (hit.collider.gameObject.layer.Equals(10))
+            if (hit.collider.gameObject.layer.Equals((int)GameConstants.Layers.ACTIVE_ANIMATION_ZONE))
             {
                 SpineAnimationBase spineAnimationBase = hit.collider.gameObject.GetComponent<SpineAnimationBase>();
                 if (spineAnimationBase == null)

@@ -228,7 +228,6 @@ namespace CU {
             if (m_rotationTween != null)
             {
                 LeanTween.cancel(m_rotationTween.uniqueId);
-                m_rotationTween = null;
             }
             m_rotationTween = null;
             m_consumed = false;

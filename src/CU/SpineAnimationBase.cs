@@ -446,7 +446,7 @@ namespace CU
                     activeTrigger = cc2d.gameObject;
                     // The primary trigger, the exit box and the tap trigger use layers 10, 12 and
                     // 9. The layer decides which physics queries or collisions reach each of them.
-                    cc2d.gameObject.layer = 10;
+                    cc2d.gameObject.layer = (int)GameConstants.Layers.ACTIVE_ANIMATION_ZONE;
                     cc2d.radius = 12f;
                     cc2d.isTrigger = true;
                     cc2d = null;
@@ -464,7 +464,7 @@ namespace CU
                         bc2d = CreateOrGetGOAndPlaceAsChild("active_animation_reset_trigger", tmpGO.transform).AddComponent<BoxCollider2D>();
                     }
                     activeExitTrigger = bc2d.gameObject;
-                    bc2d.gameObject.layer = 12;
+                    bc2d.gameObject.layer = (int)GameConstants.Layers.ACTIVE_ANIMATION_EXIT_TRIGGER;
                     bc2d.size = new Vector2(90, 45);
                     bc2d.isTrigger = true;
                     bc2d = null;
@@ -498,7 +498,7 @@ namespace CU
                     pasiveTrigger = cc2d.gameObject;
                     cc2d.isTrigger = true;
                     cc2d.radius = 2;
-                    cc2d.gameObject.layer = 9;
+                    cc2d.gameObject.layer = (int)GameConstants.Layers.ACTIVE_ANIMATION_TRIGGER;
 
                     LaunchSecondaryAnimationOnTap lsaot = cc2d.gameObject.GetComponent<LaunchSecondaryAnimationOnTap>();
                     if (!lsaot)
@@ -656,7 +656,7 @@ namespace CU
 
             if (onThisPrimaryAnimationStarted != null)
             {
-                onThisPrimaryAnimationStarted((Vector3)transform.position);
+                onThisPrimaryAnimationStarted(transform.position);
             }
         }
 
@@ -929,7 +929,7 @@ namespace CU
             // Picks the spawned effect from the pool when it is poolable and the pool exists,
             // otherwise instantiates the prefab. If neither source gives an object, nothing is
             // spawned and the rest of the method is skipped.
-            GameObject newGO = (instantiateObjectIsPoolable && MapPoolableObjects.Instance != null) ? MapPoolableObjects.Instance.Get(prefabInstanceCode) : (prefabToInstantiate != null) ? Instantiate(prefabToInstantiate) as GameObject : null;
+            GameObject newGO = (instantiateObjectIsPoolable && MapPoolableObjects.Instance != null) ? MapPoolableObjects.Instance.Get(prefabInstanceCode) : (prefabToInstantiate != null) ? Instantiate(prefabToInstantiate) : null;
 
             if (newGO != null)
             {

@@ -70,7 +70,7 @@ namespace DORVEVO
         // PRIVATE VARIABLES --------------------------------------------------
         private ParticleSystem m_selectedNumberParticles;
 
-        private SpriteRenderer m_spriteRend;
+        private SpriteRenderer m_outlineRenderer;
         private float m_startBackgroundAlpha;
 
         private Color m_tutorialColor = Color.white;
@@ -90,7 +90,7 @@ namespace DORVEVO
             {
                 // The outline is parked off-screen until a number is selected.
                 selectedNumberOutline.position = Constants.Vectors.Far;
-                m_spriteRend = selectedNumberOutline.GetComponent<SpriteRenderer>();
+                m_outlineRenderer = selectedNumberOutline.GetComponent<SpriteRenderer>();
                 m_selectedNumberParticles = selectedNumberOutline.GetComponent<ParticleSystem>();
 
                 if (m_selectedNumberParticles == null)
@@ -298,21 +298,21 @@ namespace DORVEVO
                 return;
             }
 
-            if (m_spriteRend)
+            if (m_outlineRenderer)
             {
                 if (animate)
                 {
                     // When animating, the outline starts transparent in the new color and fades to
                     // full alpha over 0.5 s.
-                    Color colorHook = color;
-                    colorHook.a = 0f;
-                    m_spriteRend.color = colorHook;
+                    Color transparentColor = color;
+                    transparentColor.a = 0f;
+                    m_outlineRenderer.color = transparentColor;
 
-                    Tween.LaunchAlpha(m_spriteRend.gameObject, 1f, 0.5f).setEaseInOutSine();
+                    Tween.LaunchAlpha(m_outlineRenderer.gameObject, 1f, 0.5f).setEaseInOutSine();
                 }
                 else
                 {
-                    m_spriteRend.color = color;
+                    m_outlineRenderer.color = color;
                 }
             }
 
@@ -371,21 +371,21 @@ namespace DORVEVO
                 minigameCounter.StartNewGame();
             }
 
-            int random = UnityEngine.Random.Range(0, connectionShapeGroups.Length);
+            int groupIndex = UnityEngine.Random.Range(0, connectionShapeGroups.Length);
 
-            if (random == lastShapeIndex)
+            if (groupIndex == lastShapeIndex)
             {
                 // The result is never equal to the previous index, provided more than one group
                 // exists. With 5 groups and last = 2, a repeat becomes 3; with last = 4 (the last
                 // index) it wraps to 0. With a single group the index stays 0.
-                random = lastShapeIndex < connectionShapeGroups.Length - 1 ? lastShapeIndex + 1 : 0;
+                groupIndex = lastShapeIndex < connectionShapeGroups.Length - 1 ? lastShapeIndex + 1 : 0;
             }
 
-            lastShapeIndex = random;
+            lastShapeIndex = groupIndex;
 
             // Both the group and a shape within that group are chosen at random. An empty
             // shapesFromResources array would throw here.
-            string path = Constants.Apps.Underwater + "/Addressable_Resources/Prefabs/Minigames/Minigame_Connections/" + connectionShapeGroups[random].shapesFromResources[UnityEngine.Random.Range(0, connectionShapeGroups[random].shapesFromResources.Length)] + ".prefab";
+            string path = Constants.Apps.Underwater + "/Addressable_Resources/Prefabs/Minigames/Minigame_Connections/" + connectionShapeGroups[groupIndex].shapesFromResources[UnityEngine.Random.Range(0, connectionShapeGroups[groupIndex].shapesFromResources.Length)] + ".prefab";
             
             operation = AddressablesManager.LoadAsset<GameObject>(path);
             bool resultFound = false;

@@ -299,8 +299,7 @@ namespace DORVEVO
             // bought. The particles follow activeInHierarchy, so they also stop if a parent of the
             // button is inactive.
             confirmButton.gameObject.SetActive(currentCostume.bought && currentDetail.bought);
-            bool active = confirmButton.gameObject.activeInHierarchy;
-            if (active)
+            if (confirmButton.gameObject.activeInHierarchy)
             {
                 productSelectedParticles.Play();
             }
