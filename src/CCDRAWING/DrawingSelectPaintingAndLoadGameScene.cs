@@ -116,8 +116,6 @@ namespace CCDRAWING
                 // thumbnails; ResetSibling restores it when the tween ends.
                 transform.SetAsLastSibling();
 
-                Vector3 euler = tweenParent.transform.localEulerAngles;
-                euler.z -= 360.0f;
                 tweenParent.DOClickedPunch(0.5f).OnComplete(ResetSibling);
             }
 

@@ -40,17 +40,16 @@ namespace CCDRAWING
             }
 
             //get procedural if no element of the array is in range
-            ProceduralWeekSelector pws = new ProceduralWeekSelector();
+            ProceduralWeekSelector weekSelector = new ProceduralWeekSelector();
             // Two separate calculations: first a category index, then a drawing index bounded by
             // that category's drawing count. Throws if categories or the chosen category's
             // drawings are empty.
-            int index = pws.Calculate(categories.Length);
-            int index2 = pws.Calculate(categories[index].drawings.Length);
-            DrawingElementData data = categories[index].drawings[index2];
-            if (data != null)
-                Debug.Log("Drawing of the week is: " + data.id);
+            int categoryIndex = weekSelector.Calculate(categories.Length);
+            int drawingIndex = weekSelector.Calculate(categories[categoryIndex].drawings.Length);
+            DrawingElementData data = categories[categoryIndex].drawings[drawingIndex];
             if (data != null)
             {
+                Debug.Log("Drawing of the week is: " + data.id);
                 return data;
             }
 
@@ -76,31 +75,30 @@ namespace CCDRAWING
                 {
                     yield return www;
 
-                    string strName = www.text;
-                    string jsonString = strName.ToString();
+                    string jsonString = www.text;
                     CategoriesJsonContainer dataJsonContainer = JsonUtility.FromJson<CategoriesJsonContainer>(jsonString);
 
                     if (dataJsonContainer != null)
                     {
-                        CategoryJsonContainer[] cj = dataJsonContainer.categories;
-                        if (cj != null)
+                        CategoryJsonContainer[] savedCategories = dataJsonContainer.categories;
+                        if (savedCategories != null)
                         {
                             for (int i = 0; i < categories.Length; i++)
                             {
                                 if (categories[i] != null)
                                 {
                                     bool found = false;
-                                    for (int j = 0; j < cj.Length; j++)
+                                    for (int j = 0; j < savedCategories.Length; j++)
                                     {
-                                        if (categories[i].id == cj[j].categoryId)
+                                        if (categories[i].id == savedCategories[j].categoryId)
                                         {
-                                            string[] idArray = cj[j].drawingIds;
-                                            string[] idArray2 = categories[i].GetDrawingIds();
+                                            string[] savedDrawingIds = savedCategories[j].drawingIds;
+                                            string[] currentDrawingIds = categories[i].GetDrawingIds();
 
                                             // SequenceEqual is order-sensitive: reordering the
                                             // same ids also marks the category as new. Example:
                                             // saved {a,b} vs current {b,a} gives isNew true.
-                                            categories[i].isNew = !idArray.SequenceEqual(idArray2);
+                                            categories[i].isNew = !savedDrawingIds.SequenceEqual(currentDrawingIds);
                                             found = true;
                                             break;
                                         }

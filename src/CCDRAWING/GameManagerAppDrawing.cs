@@ -137,11 +137,11 @@ namespace CCDRAWING
             ScriptableObjectAddressable<DrawingsDataScriptableObject>.LoadInstance("DrawingsData", AssignDrawingsAndInit);
         }
 
-        void AssignDrawingsAndInit(DrawingsDataScriptableObject ddso, bool succeed)
+        void AssignDrawingsAndInit(DrawingsDataScriptableObject drawingsData, bool succeed)
         {
             if (succeed)
             {
-                DrawingData = ddso;
+                DrawingData = drawingsData;
             }
             else
             {

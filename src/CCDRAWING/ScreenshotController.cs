@@ -40,12 +40,12 @@ namespace CCDRAWING {
         {
             if (!File.Exists(Constants.Data.ScreenshotDataPath))
             {
-                var result = ELLEDEX.Functions.WWWUtility.CreateOrGetLocalDataPath("Data", true);
+                ELLEDEX.Functions.WWWUtility.CreateOrGetLocalDataPath("Data", true);
             }
 
             if (!File.Exists(Constants.Data.ScreenshotDataPath))
             {
-                var result = ELLEDEX.Functions.WWWUtility.CreateOrGetLocalDataPath("Data/" + Constants.Data.ScreenshotFolderName, true);
+                ELLEDEX.Functions.WWWUtility.CreateOrGetLocalDataPath("Data/" + Constants.Data.ScreenshotFolderName, true);
             }
 
             var path = Constants.Data.ScreenshotDataPath + pathName;

@@ -51,24 +51,23 @@ namespace CCTV
         /// The arrays are shared by reference, not copied. number_of_segments, metadata,
         /// licence-independent local flags and the session path are not taken over.
         /// </summary>
-        public virtual void CopyFrom(ABTestBase CopyFrom)
+        public virtual void CopyFrom(ABTestBase source)
         {
-            title = CopyFrom.title;
-            id = CopyFrom.id;
-            channel_id = CopyFrom.channel_id;
-            enabled = CopyFrom.enabled;
-            licence = CopyFrom.licence;
-            season = CopyFrom.season;
-            episode_number = CopyFrom.episode_number;
-            start_date = CopyFrom.start_date;
-            end_date = CopyFrom.end_date;
-            percentage_of_users = CopyFrom.percentage_of_users;
-            ab_test_segments = CopyFrom.ab_test_segments;
-            languages = CopyFrom.languages;
-            userSegment = CopyFrom.userSegment;
-            ab_test_segments = CopyFrom.ab_test_segments;
-            code = CopyFrom.code;
-            is_test = CopyFrom.is_test;
+            title = source.title;
+            id = source.id;
+            channel_id = source.channel_id;
+            enabled = source.enabled;
+            licence = source.licence;
+            season = source.season;
+            episode_number = source.episode_number;
+            start_date = source.start_date;
+            end_date = source.end_date;
+            percentage_of_users = source.percentage_of_users;
+            ab_test_segments = source.ab_test_segments;
+            languages = source.languages;
+            userSegment = source.userSegment;
+            code = source.code;
+            is_test = source.is_test;
         }
 
         /// <summary>
@@ -326,26 +325,26 @@ namespace CCTV
         /// instances. Null arrays become empty arrays. The A/B fields and userSegment are not
         /// copied.
         /// </summary>
-        public EndcardData(EndcardData CopyFrom)
+        public EndcardData(EndcardData source)
         {
-            id = CopyFrom.id;
-            index = CopyFrom.index;
-            enabled = CopyFrom.enabled;
-            code = CopyFrom.code;
-            is_test = CopyFrom.is_test;
+            id = source.id;
+            index = source.index;
+            enabled = source.enabled;
+            code = source.code;
+            is_test = source.is_test;
 
-            if (CopyFrom.metadata != null)
+            if (source.metadata != null)
             {
-                metadata = new string[CopyFrom.metadata.Length];
-                Array.Copy(CopyFrom.metadata, metadata, metadata.Length);
+                metadata = new string[source.metadata.Length];
+                Array.Copy(source.metadata, metadata, metadata.Length);
             }
             else
                 metadata = new string[0];
 
-            if (CopyFrom.endcard_versions != null)
+            if (source.endcard_versions != null)
             {
-                endcard_versions = new EndcardVersionData[CopyFrom.endcard_versions.Length];
-                Array.Copy(CopyFrom.endcard_versions, endcard_versions, endcard_versions.Length);
+                endcard_versions = new EndcardVersionData[source.endcard_versions.Length];
+                Array.Copy(source.endcard_versions, endcard_versions, endcard_versions.Length);
             }
             else
                 endcard_versions = new EndcardVersionData[0];

@@ -208,12 +208,12 @@ namespace CR
                     try
                     {
                         string result = www.downloadHandler.text;
-                        string strip = Regex.Match(result, @"(?<=\btime="")[^""]*").Value;
+                        string timeText = Regex.Match(result, @"(?<=\btime="")[^""]*").Value;
                         // The parsed value is divided by 1000 before being added as milliseconds,
                         // so a value of 1500000000000000 adds 1.5e12 ms from 1970.
-                        double milisec = Convert.ToInt64(strip) / 1000.0;
+                        double milliseconds = Convert.ToInt64(timeText) / 1000.0;
 
-                        System.DateTime date = new System.DateTime(1970, 1, 1).AddMilliseconds(milisec).ToLocalTime();
+                        System.DateTime date = new System.DateTime(1970, 1, 1).AddMilliseconds(milliseconds).ToLocalTime();
                         remoteDateTime = date;
                         remoteDateString = string.Format("{0}/{1}/{2}", date.Day, date.Month, date.Year);
                         PrintText();

@@ -38,7 +38,7 @@ namespace JALRITO
         [SerializeField] private float m_time;
         [SerializeField] private string m_loadingScene;
         [SerializeField] private bool m_loading;
-        private IAsyncOperation op;
+        private IAsyncOperation m_sceneDependenciesOp;
         private IAsyncOperation m_extraOp;
         private int m_loadId;
         
@@ -108,9 +108,9 @@ namespace JALRITO
                 }
                 else
                 {
-                    if (op != null)
+                    if (m_sceneDependenciesOp != null)
                     {
-						m_time = op.PercentComplete * m_loaderValueMultiplier;
+						m_time = m_sceneDependenciesOp.PercentComplete * m_loaderValueMultiplier;
                     }
                 }
                 
@@ -255,19 +255,19 @@ namespace JALRITO
 					if(!string.IsNullOrEmpty(m_extraAssetToPreload))
                     {
 						// The extra asset's dependencies load first, and the scene's dependencies
-						// start only in its callback. Until then op stays null and the bar does
-						// not move.
+						// start only in its callback. Until then m_sceneDependenciesOp stays null and
+						// the bar does not move.
 						int loadId = m_loadId;
 						m_extraOp = AddressablesManager.PreloadDependencies(m_extraAssetToPreload, (IAsyncOperation operation) =>
                         {
                             if (loadId != m_loadId)
                                 return;
-                            op = AddressablesManager.PreloadDependencies(m_loadingScene, OnCatalogueLoaded);
+                            m_sceneDependenciesOp = AddressablesManager.PreloadDependencies(m_loadingScene, OnCatalogueLoaded);
                         });
 					}
                     else
                     {
-						op = AddressablesManager.PreloadDependencies(m_loadingScene, OnCatalogueLoaded);
+						m_sceneDependenciesOp = AddressablesManager.PreloadDependencies(m_loadingScene, OnCatalogueLoaded);
 					}
 				}
                 catch (Exception e)
@@ -359,10 +359,10 @@ namespace JALRITO
                 m_extraOp = null;
             }
 
-            if (op != null)
+            if (m_sceneDependenciesOp != null)
             {
-                op.Release();
-                op = null;
+                m_sceneDependenciesOp.Release();
+                m_sceneDependenciesOp = null;
                 m_time = 0;
             }
 
@@ -436,33 +436,32 @@ namespace JALRITO
             if (op.Status == AsyncOperationStatus.Succeeded)
             {
                 //load the interface go
-                bool hasGoPassed = false;
+                bool gameManagerFound = false;
                 // The prefab must carry a component implementing IGameManagerApp; without it the
                 // load is cancelled.
                 GameObject localApp = Instantiate(op.Result);
                 if (localApp != null)
                 {
                     //find the interface
-                    IGameManagerApp i = localApp.GetComponent<IGameManagerApp>();
-                    if (i != null)
+                    IGameManagerApp gameManager = localApp.GetComponent<IGameManagerApp>();
+                    if (gameManager != null)
                     {
-                        GameManagerJALRITO.SetLocalAppGameManager(i);
-                        i.AddOnGameInitializedListener(OnLocalGameManagerInitialized);
-                        i.InitializeGame();
+                        GameManagerJALRITO.SetLocalAppGameManager(gameManager);
+                        gameManager.AddOnGameInitializedListener(OnLocalGameManagerInitialized);
+                        gameManager.InitializeGame();
 
                         // Games that initialize on their own fire the initialized action here.
                         // Otherwise the game calls back later, and the scene opens from
                         // OnLocalGameManagerInitialized.
-                        bool autoInitialized = i.AutoInitializeGame();
-                        if (autoInitialized)
+                        if (gameManager.AutoInitializeGame())
                         {
-                            i.OnGameInitializedAction();
+                            gameManager.OnGameInitializedAction();
                         }
-                        hasGoPassed = true;
+                        gameManagerFound = true;
                     }
                 }
 
-                if (!hasGoPassed)
+                if (!gameManagerFound)
                 {
                     ConsoleProDebug.LogToFilter("ERROR! Game Manager Loaded but could not instantiate go. Are you sure it implements the IGameManagerApp interface?", "Player");
                     CancelLoadingAndCloseCanvas();
@@ -495,11 +494,11 @@ namespace JALRITO
             appBundleName = appBundleName.ToLower();
             try
             {
-                foreach (string d in Directory.GetDirectories(directory))
+                foreach (string subfolder in Directory.GetDirectories(directory))
                 {
-                    if (d.Contains(appBundleName))
+                    if (subfolder.Contains(appBundleName))
                     {
-                        foldersFound.Add(d);
+                        foldersFound.Add(subfolder);
                     }
                 }
             }

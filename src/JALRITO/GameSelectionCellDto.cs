@@ -71,7 +71,7 @@ namespace JALRITO
         /// </summary>
         public GameSelectionCellDto CopyFromThis()
         {
-            var data = new GameSelectionCellDto()
+            return new GameSelectionCellDto()
             {
                 AppBundleName = this.AppBundleName,
                 PlanetOffset = this.PlanetOffset,
@@ -81,8 +81,6 @@ namespace JALRITO
                 IconGameSprite = this.IconGameSprite,
                 IsFreeGame = this.IsFreeGame
             };
-
-            return data;
         }
     } 
 }

@@ -89,24 +89,24 @@ namespace JALRITO
                 {
                     SoundManager.Settings.PlayOpenPositivePopupSound();
 
-                    int numIndex;
+                    int dataIndex;
                     if (t >= -0.5f)
                     {
-                        numIndex = m_currentPositionIndex % dataCount;
+                        dataIndex = m_currentPositionIndex % dataCount;
                     }
                     else
                     {
-                        numIndex = Mathf.Abs(dataCount + m_currentPositionIndex % dataCount);
+                        dataIndex = Mathf.Abs(dataCount + m_currentPositionIndex % dataCount);
                     }
 
                     // A negative position that is an exact multiple gives dataCount, which wraps
                     // to 0.
-                    if (numIndex == dataCount)
+                    if (dataIndex == dataCount)
                     {
-                        numIndex = 0;
+                        dataIndex = 0;
                     }
 
-                    GoToPlanetCell(numIndex);
+                    GoToPlanetCell(dataIndex);
 
                     m_lastPositionIndex = m_currentPositionIndex;
                 }

@@ -548,17 +548,17 @@ namespace CR.Managers
         /// The previous event is ended with the given callback before the same reference is reused
         /// for the new one.
         /// </summary>
-        private static void EndEventAndStartNewOne(ref EventWithTimer roadLevelEvent, string nameOfNewLevel, LogEventCallback lastModeCallbackLog, bool logAsInt)
+        private static void EndEventAndStartNewOne(ref EventWithTimer trackedEvent, string newEventName, LogEventCallback previousEventCallbackLog, bool logAsInt)
         {
-            if (roadLevelEvent != null)
+            if (trackedEvent != null)
             {
-                EndEventByReference(ref roadLevelEvent, lastModeCallbackLog, logAsInt);
+                EndEventByReference(ref trackedEvent, previousEventCallbackLog, logAsInt);
             }
 
-            StartEventByRefence(ref roadLevelEvent, nameOfNewLevel);
+            StartEventByReference(ref trackedEvent, newEventName);
         }
 
-        private static void StartEventByRefence(ref EventWithTimer eventWithTimer, string eventName)
+        private static void StartEventByReference(ref EventWithTimer eventWithTimer, string eventName)
         {
             eventWithTimer = new EventWithTimer(eventName);
             DebugManager.Log(eventName + "_Started");
@@ -588,8 +588,7 @@ namespace CR.Managers
 
             if (logAsInt)
             {
-                int callbackLogASint = (int)callbackLog;
-                endParam = new Parameter("Ended", callbackLogASint);
+                endParam = new Parameter("Ended", (int)callbackLog);
             }
             else
             {

@@ -21,14 +21,14 @@ namespace JALRITO.Managers
         public static IGameManagerApp LocalAppGameManager { get; private set; }
         
         private UnityAction m_onGameInitialized;
-        private static string m_localAp;
+        private static string m_localAppCode;
 
         /// <summary>
         /// The app set by SetLocalApp; Apps.AppBundlesCode until one is set.
         /// </summary>
         public static string LocalAppCode {
-            get { return string.IsNullOrEmpty(m_localAp) ? ELLEDEX.Constants.Apps.AppBundlesCode : m_localAp; }
-            private set { m_localAp = value; }
+            get { return string.IsNullOrEmpty(m_localAppCode) ? ELLEDEX.Constants.Apps.AppBundlesCode : m_localAppCode; }
+            private set { m_localAppCode = value; }
         }
 
         public void InitializeGame()

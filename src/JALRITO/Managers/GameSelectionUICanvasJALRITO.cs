@@ -348,10 +348,10 @@ namespace JALRITO.Managers
 			}
 			else
             {
-				GameSelectionScrollViewCell [] s = FindObjectsOfType<GameSelectionScrollViewCell>();
-				if (s != null) {
-					for (int i = 0; i < s.Length; i++) {
-						s[i].ReloadUIColors ();
+				GameSelectionScrollViewCell [] sceneCells = FindObjectsOfType<GameSelectionScrollViewCell>();
+				if (sceneCells != null) {
+					for (int i = 0; i < sceneCells.Length; i++) {
+						sceneCells[i].ReloadUIColors ();
 					}
 				}
 			}
@@ -451,8 +451,6 @@ namespace JALRITO.Managers
             {
                 yield break;
             }
-
-            int count = prefabCells.Length;
         }
 
 		///Data setters and actions
