@@ -74,7 +74,7 @@ namespace ELRIRIO
         public UnityAction onDataDownloaded;
         private float m_currentDownloadProgress = 0;
 
-        private bool m_isFinishingLoadignAnimation = false;
+        private bool m_isFinishingLoadingAnimation = false;
         private IEnumerator m_giftAnimation;
         public List<Coroutine> m_giftAnimations = new List<Coroutine>();
         private bool m_isGiftClickable = true;
@@ -90,7 +90,7 @@ namespace ELRIRIO
             // OnDataDownloaded is appended rather than assigned, so any handlers already on
             // onDataDownloaded still run. The combined delegate is passed to every remote tile in
             // OnRemoteDataDeserialized.
-            onDataDownloaded = (UnityAction)System.Delegate.Combine(onDataDownloaded, new UnityAction(OnDataDownloaded));
+            onDataDownloaded += OnDataDownloaded;
 
             ScreenInfo.Calculate();
 
@@ -205,9 +205,7 @@ namespace ELRIRIO
                     {
                         // Here the loop reads Count on every pass, because elements are removed
                         // while it runs.
-                        int count = m_savedVideoUIElements.Count;
                         bool isAnyVideoDeleted = false;
-                        bool hasToLookForUI = false;
 
                         for (int i = 0; i < m_savedVideoUIElements.Count; i++)
                         {
@@ -218,7 +216,6 @@ namespace ELRIRIO
                                 {
                                     if (m_remoteVideoUIElements[j].Id == m_savedVideoUIElements[i].Id)
                                     {
-                                        hasToLookForUI = true;
                                         m_remoteVideoUIElements[j].isAddedToSavedVideo = false;
 
                                         // The first 7 characters of VideoLocalPath are dropped
@@ -235,7 +232,6 @@ namespace ELRIRIO
 
 
                                 m_savedVideoUIElements[i].transform.parent = null;
-                                hasToLookForUI = false;
 
                                 MiniTVManager.VideoController.UpdateVideoSelectorLocalizedFilePath(m_savedVideoUIElements[i].index, string.Empty, true);
                                 MiniTVManager.Deserializer.DeleteVideoFromSavedDataById(m_savedVideoUIElements[i].Id);
@@ -419,7 +415,7 @@ namespace ELRIRIO
 
                 // The mask stops updating while the closing animation runs, so the two do not
                 // fight over fillAmount.
-                if (giftMask && giftMask.gameObject.activeInHierarchy && !m_isFinishingLoadignAnimation)
+                if (giftMask && giftMask.gameObject.activeInHierarchy && !m_isFinishingLoadingAnimation)
                 {
                     giftMask.fillAmount = 1 - (m_currentDownloadProgress / MiniTVManager.Deserializer.NumberOfElementsToDownload / 100);
                 }
@@ -862,11 +858,11 @@ namespace ELRIRIO
 
             // Saved elements are matched to the controller's saved videos by list position. Null
             // entries are skipped, and only elements not yet initialized get Init.
-            VideoSelector desctrange = null;
+            VideoSelector savedVideo = null;
             for (int i = 0; i < m_savedVideoUIElements.Count; i++) {
-              desctrange = MiniTVManager.VideoController.GetSavedVideoWithIndex(i);
+              savedVideo = MiniTVManager.VideoController.GetSavedVideoWithIndex(i);
 
-                if (desctrange == null)
+                if (savedVideo == null)
                 {
                     continue;
                 }
@@ -874,11 +870,11 @@ namespace ELRIRIO
                 if (!m_savedVideoUIElements[i].IsInitialized())
                 {
                     MiniTVVideoUIElement savedElement = m_savedVideoUIElements[i];
-                    savedElement.Init(desctrange.id, desctrange.GetFullTitle(), desctrange.thumbnail_url, desctrange.GetLocalizedVideoVersion().full_file_url, i);
+                    savedElement.Init(savedVideo.id, savedVideo.GetFullTitle(), savedVideo.thumbnail_url, savedVideo.GetLocalizedVideoVersion().full_file_url, i);
                     savedElement.OnThumbnailDownloaded = () => { savedElement.AssignThumbnail(); };
                 }
 
-                desctrange = null;
+                savedVideo = null;
             }
 
             // The scroller is rebuilt only when the number of content children has changed since

@@ -451,24 +451,24 @@ namespace ELRIRIO
 		{
 			if (videoSelector != null)
 			{
-				string localVideoVersion = videoSelector.GetLocalizedVideoVersionLocalFile();
+				string videoPath = videoSelector.GetLocalizedVideoVersionLocalFile();
 				
 				// A local file wins over the HLS stream, and the stream is used only when no local
 				// path is set.
-				if (String.IsNullOrEmpty(localVideoVersion))
+				if (String.IsNullOrEmpty(videoPath))
 				{
-					localVideoVersion = videoSelector.GetLocalizedHlsIndexUrl();
+					videoPath = videoSelector.GetLocalizedHlsIndexUrl();
 				}
 
-				if (!String.IsNullOrEmpty(localVideoVersion))
+				if (!String.IsNullOrEmpty(videoPath))
 				{
-					Debug.Log("Playing video : " + localVideoVersion);
-					PlayVideo(localVideoVersion);
+					Debug.Log("Playing video : " + videoPath);
+					PlayVideo(videoPath);
 				}
 				else
 				{
 					Debug.LogError("Video URL not found: " + videoSelector.title, gameObject);
-					Debug.LogError("Tried to access to url : " + localVideoVersion);
+					Debug.LogError("Tried to access to url : " + videoPath);
 					
 					Debug.LogError("Video Information : " + videoSelector.channel_code + " (" + videoSelector.channel_id +
 					               ") ; " + videoSelector.code + " (" + videoSelector.id + ") ;" +
@@ -536,8 +536,7 @@ namespace ELRIRIO
 				float newWidth = parentRectTransform.sizeDelta.x;
 				float newHeight = newWidth * 9 / 16f;
 
-				Vector2 newSizeDelta = new Vector2(newWidth, newHeight);
-				screenRectTransform.sizeDelta = newSizeDelta;
+				screenRectTransform.sizeDelta = new Vector2(newWidth, newHeight);
 			}
 			else
 			{
@@ -547,17 +546,14 @@ namespace ELRIRIO
 				float newHeight = parentRectTransform.sizeDelta.y;
 				float newWidth = newHeight * 16 / 9f;
 				
-				Vector2 newSizeDelta = new Vector2(newWidth, newHeight);
-				screenRectTransform.sizeDelta = newSizeDelta;
+				screenRectTransform.sizeDelta = new Vector2(newWidth, newHeight);
 			}
 		}
 
 
 		private IEnumerator HideCloseButton(float delay, float tweenDuration)
 		{
-			WaitForSeconds wfs = new WaitForSeconds(delay);
-
-			yield return wfs;
+			yield return new WaitForSeconds(delay);
 
 			// Skipped while the button is already moving, so a tap during the delay is not undone.
 			if (closeButton && m_closeButtonRectTransform && !DOTween.IsTweening(m_closeButtonRectTransform))

@@ -354,8 +354,7 @@ namespace ELRIRIO {
 			}
 
 			if (savedButtonIcon) {
-				Color x = new Color(savedButtonIcon.color.r, savedButtonIcon.color.g, savedButtonIcon.color.b, 1f);
-				savedButtonIcon.color = x;
+				savedButtonIcon.color = new Color(savedButtonIcon.color.r, savedButtonIcon.color.g, savedButtonIcon.color.b, 1f);
 			}
 
 			if (mask) {

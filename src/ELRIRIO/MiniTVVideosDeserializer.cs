@@ -171,19 +171,19 @@ namespace ELRIRIO {
         /// </summary>
         private RandomVideoData GetRandomVideoWithNoRepetition(DataContainer dataContainer, ref List<int> randomChannelList,
                                                                int maxRandomChannelIndex, System.Random rand) {
-            int randomCI;
+            int randomChannelIndex;
             do {
                 // Picks channel indices in the range 0..maxRandomChannelIndex inclusive and
                 // retries until it finds one not yet in randomChannelList. The loop never ends
                 // once every index is in the list, so callers must ask for fewer videos than there
                 // are channels.
-                randomCI = rand.Next(0, maxRandomChannelIndex + 1);
-            } while (randomChannelList.Contains(randomCI));
+                randomChannelIndex = rand.Next(0, maxRandomChannelIndex + 1);
+            } while (randomChannelList.Contains(randomChannelIndex));
 
-            RandomVideoData videoData = GetRandomVideoFromSpecificChannel(dataContainer, rand, dataContainer.app.channels[randomCI].id);
+            RandomVideoData videoData = GetRandomVideoFromSpecificChannel(dataContainer, rand, dataContainer.app.channels[randomChannelIndex].id);
 
             if (videoData != null) {
-                randomChannelList.Add(randomCI);
+                randomChannelList.Add(randomChannelIndex);
                 return videoData;
             } else {
                 // Recursion depth grows with each null result. If no channel can give a localized
@@ -233,32 +233,32 @@ namespace ELRIRIO {
             filePath = Application.isEditor ? Application.dataPath + "/" + jsonPath + "/" + currentDataFilename : Application.persistentDataPath + "/" + jsonPath + "/" + currentDataFilename;
             RandomDataContainer container = new RandomDataContainer();
             if (NewContentNeeded()) {
-                List<int> rndChList = new List<int>();
-                int maxRndChIndex = dataContainer.app.channels.Count - 1;
+                List<int> usedChannelIndices = new List<int>();
+                int maxChannelIndex = dataContainer.app.channels.Count - 1;
                 System.Random rand = new System.Random();
-                VideoData[] vData = null;
-                var scaleEpisodeCatlogue = Resources.Load<TextAsset>(VideoSelectionScriptableObject.cctvFileName);
-                if (scaleEpisodeCatlogue != null) {
-                    var container2 = JsonUtility.FromJson<VideoSelectionJSONContainer>(scaleEpisodeCatlogue.text);
-                    vData = container2.container.GetCurrentVideosSelection();
+                VideoData[] catalogueVideos = null;
+                var scaleEpisodeCatalogue = Resources.Load<TextAsset>(VideoSelectionScriptableObject.cctvFileName);
+                if (scaleEpisodeCatalogue != null) {
+                    var catalogueContainer = JsonUtility.FromJson<VideoSelectionJSONContainer>(scaleEpisodeCatalogue.text);
+                    catalogueVideos = catalogueContainer.container.GetCurrentVideosSelection();
                 }
 
-                if (vData != null) {
+                if (catalogueVideos != null) {
                     Debug.Log("TEST - videos loaded from catalogue");
                     int videoVersionId = -1;
                     String code = string.Empty;
                     int i = 0;
                     bool channelFound = false;
-                    for (int selectionIndex = 0; selectionIndex < vData.Length; selectionIndex++) {
+                    for (int selectionIndex = 0; selectionIndex < catalogueVideos.Length; selectionIndex++) {
                         i = 0;
                         for (; i < dataContainer.app.channels.Count; i++) {
                             // The channel code is the part of the scale episode label before the
                             // first underscore, compared case-insensitively. For example, "abc_12"
                             // matches channel code "ABC".
-                            code = vData[selectionIndex].scaleEpisodeLabel.Split('_')[0];
+                            code = catalogueVideos[selectionIndex].scaleEpisodeLabel.Split('_')[0];
                             if (code.Equals(dataContainer.app.channels[i].code, System.StringComparison.OrdinalIgnoreCase)) {
                                 channelFound = true;
-                                videoVersionId = dataContainer.app.channels[i].GetVideoVersionIdByScaleEpisodeLabel(vData[selectionIndex].scaleEpisodeLabel);
+                                videoVersionId = dataContainer.app.channels[i].GetVideoVersionIdByScaleEpisodeLabel(catalogueVideos[selectionIndex].scaleEpisodeLabel);
                                 if (videoVersionId != -1) {
                                     // The new entry is then written through index selectionIndex.
                                     // This only lines up while every earlier iteration added
@@ -270,7 +270,7 @@ namespace ELRIRIO {
 
                                     // Marks this channel as used so the random fallback for later
                                     // entries skips it.
-                                    rndChList.Add(i);
+                                    usedChannelIndices.Add(i);
                                 }
                                 break;
                             }
@@ -283,7 +283,7 @@ namespace ELRIRIO {
                                 container.info.videoData.Add(GetRandomVideoFromSpecificChannel(dataContainer, rand, dataContainer.app.channels[i].id));
                                 channelFound = false;
                             } else {
-                                container.info.videoData.Add(GetRandomVideoWithNoRepetition(dataContainer, ref rndChList, maxRndChIndex, rand));
+                                container.info.videoData.Add(GetRandomVideoWithNoRepetition(dataContainer, ref usedChannelIndices, maxChannelIndex, rand));
                             }
                         }
                         // These are reset per entry so one entry's result does not carry into the
@@ -296,7 +296,7 @@ namespace ELRIRIO {
                     // With no catalogue, 4 distinct channels are needed. Fewer than 4 usable
                     // channels would hang GetRandomVideoWithNoRepetition.
                     for (int count = 0; count < 4; ++count) {
-                        container.info.videoData.Add(GetRandomVideoWithNoRepetition(dataContainer, ref rndChList, maxRndChIndex, rand));
+                        container.info.videoData.Add(GetRandomVideoWithNoRepetition(dataContainer, ref usedChannelIndices, maxChannelIndex, rand));
                     }
                 }
                 for (int i = 0; i < dataContainer.app.musics.Count; ++i) {
@@ -498,7 +498,7 @@ namespace ELRIRIO {
                                         "CCTV",
                                         extension,
                                         false,
-                                        OnSongDonwloaded, (float downloadProgress) => {
+                                        OnSongDownloaded, (float downloadProgress) => {
                                             currentDownloadProgress = downloadProgress;
                                         }, 
                                         OnSongDownloadFailed,
@@ -515,7 +515,7 @@ namespace ELRIRIO {
             Debug.LogError("Song could not be downloaded");
         }
 
-        private void OnSongDonwloaded(string localPath, UnityWebRequest www) {
+        private void OnSongDownloaded(string localPath, UnityWebRequest www) {
             MiniTVManager.MusicSelector.AddSongElement(
                 Application.isEditor ? "file://" + localPath : localPath,
                 m_currentDownloadingSongIndex

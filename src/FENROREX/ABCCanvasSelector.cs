@@ -154,7 +154,7 @@ namespace FENROREX
             lettersGradient.TweenAlpha(1, fadeSpeed);
 
             // NUMBERS
-            m_delay = (int)m_selectedMenu == 0 ? 1f : 0;
+            m_delay = m_selectedMenu == SelectedABCMenu.None ? 1f : 0;
             if (m_selectedMenu == SelectedABCMenu.Numbers)
             {
                 // Only the first renderer's tween turns the background off. All renderers share
@@ -273,7 +273,7 @@ namespace FENROREX
             numbersGradient.TweenAlpha(1, fadeSpeed);
 
             // LETTERS
-            m_delay = (int)m_selectedMenu == 0 ? 1f : 0;
+            m_delay = m_selectedMenu == SelectedABCMenu.None ? 1f : 0;
             if (m_selectedMenu == SelectedABCMenu.Letters)
             {
                 letterRenderers[0].DOFade(0, fadeSpeed).OnComplete(() => { lettersBackgroundParent.gameObject.SetActive(false); });

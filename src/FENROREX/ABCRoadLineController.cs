@@ -15,12 +15,12 @@ namespace FENROREX
 
         private void Start()
         {
-            SpriteRenderer childrenSpriteRenderers = GetComponentInChildren<SpriteRenderer>();
+            SpriteRenderer childSpriteRenderer = GetComponentInChildren<SpriteRenderer>();
 
-            Vector3 childScale = childrenSpriteRenderers.transform.localScale;
-            childrenSpriteRenderers.transform.localScale = ELLEDEX.Constants.Vectors.Zero;
+            Vector3 childScale = childSpriteRenderer.transform.localScale;
+            childSpriteRenderer.transform.localScale = ELLEDEX.Constants.Vectors.Zero;
 
-            childrenSpriteRenderers.transform.DOScale(childScale, animationTime).SetDelay(delay).SetEase(Ease.OutSine);
+            childSpriteRenderer.transform.DOScale(childScale, animationTime).SetDelay(delay).SetEase(Ease.OutSine);
         }
     }
 }

@@ -69,20 +69,20 @@ namespace FENROREX
                 // throws.
                 if (!GameManagerAppABC.IsPremiumUser() && !GameManagerAppABC.Instance.Symbols[symbolIndex].isFree)
                 {
-                    SetAvailableUI();
+                    SetUnavailableUI();
                 }
             }
             else
             {
                 //wait for the gamemanager before assigning the blocked ui
-                GameManagerAppABC.OnInitializedSingleton += SetAvailableUI;
+                GameManagerAppABC.OnInitializedSingleton += SetUnavailableUI;
             }
         }
 
         /// <summary>
         /// Applies the locked look only.
         /// </summary>
-        void SetAvailableUI()
+        void SetUnavailableUI()
         {
             SetUIBlocked();
 

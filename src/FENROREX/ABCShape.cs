@@ -229,7 +229,7 @@ namespace FENROREX
 
                         if (settings.secondLineGoesBack)
                         {
-                            lineRenderer.sortingLayerID = 0;
+                            lineRenderer.sortingLayerID = Constants.SortingLayers.Default;
                         }
 
                         //add the offset to the width
@@ -295,11 +295,11 @@ namespace FENROREX
 
                 for (int k = 0; k < connectors.Length; k++)
                 {
-                    int num = connectors[k].GetLineRendererPositionCount();
+                    int positionCount = connectors[k].GetLineRendererPositionCount();
 
-                    if (num >= 2)
+                    if (positionCount >= 2)
                     {
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < positionCount; i++)
                         {
                             Gizmos.DrawWireSphere(connectors[k].lineRenderer.GetPosition(i), 0.05f);
                         }
@@ -473,9 +473,7 @@ namespace FENROREX
 
                 if (shapeType == ShapeType.Object)
                 {
-                    bool distanceCheck = Vector2.Distance(m_lastInstantiationPoint, worldPos) >= distanceToInstantiateInstantiationObject;
-
-                    if (distanceCheck)
+                    if (Vector2.Distance(m_lastInstantiationPoint, worldPos) >= distanceToInstantiateInstantiationObject)
                     {
                         InstantiateShape(worldPos);
                     }
@@ -701,15 +699,15 @@ namespace FENROREX
                 Vector3 lastNode = currentConnector.GetNodeTransform(lastIndex - 1).position;
 
                 //previous
-                Vector3 pre = currentConnector.GetNodeTransform(lastIndex - 2).position;
+                Vector3 previousNode = currentConnector.GetNodeTransform(lastIndex - 2).position;
 
                 //before previous
-                Vector3 preBefore = currentConnector.GetNodeTransform(lastIndex - 3).position;
+                Vector3 nodeBeforePrevious = currentConnector.GetNodeTransform(lastIndex - 3).position;
 
-                float actualDistance = Vector2.Distance(lastNode, pre); //get the distance between the first and the second point to verify if its increasing
-                float preDist = Vector2.Distance(lastNode, preBefore); //get the distance between the first and the thirth point to verify if its decresing
+                float distanceToPrevious = Vector2.Distance(lastNode, previousNode); //get the distance between the first and the second point to verify if its increasing
+                float distanceToNodeBeforePrevious = Vector2.Distance(lastNode, nodeBeforePrevious); //get the distance between the first and the thirth point to verify if its decresing
 
-                bool forward = actualDistance <= preDist;
+                bool forward = distanceToPrevious <= distanceToNodeBeforePrevious;
 
                 if (!forward)
                 {
@@ -768,15 +766,12 @@ namespace FENROREX
         /// </summary>
         void SetPathDuration()
         {
-            float intensity = 0.005f;
             float totalPositions = 0f;
 
             for (int i = 0; i < connectors.Length; i++)
             {
                 totalPositions += connectors[i].GetLineRendererPositionCount();
             }
-
-            intensity *= totalPositions;
 
             //lineRenderers path time execution proportional... if duration is 2, num connectors is 2 then each will have 1
             for (int i = 0; i < connectors.Length; i++)
@@ -821,21 +816,21 @@ namespace FENROREX
                     // Samples two points per node, e.g. 5 nodes give 10 line positions.
                     splinePoints = currentConnector.splineController.Interpolator.GetPositions(2 * splineNodeCount);
 
-                    int num = splinePoints.Count;
+                    int pointCount = splinePoints.Count;
 
-                    currentConnector.numberOfPoints = num;
+                    currentConnector.numberOfPoints = pointCount;
 
-                    ConsoleProDebug.LogToFilter("set num of points same as splinepoints: " + num, "Debug");
+                    ConsoleProDebug.LogToFilter("set num of points same as splinepoints: " + pointCount, "Debug");
 
-                    //num, positioncount and spline points are the same
-                    currentConnector.lineRenderer.positionCount = num;
+                    //pointCount, positioncount and spline points are the same
+                    currentConnector.lineRenderer.positionCount = pointCount;
 
                     if (currentConnector.secondLineRenderer != null)
                     {
-                        currentConnector.secondLineRenderer.positionCount = num;
+                        currentConnector.secondLineRenderer.positionCount = pointCount;
                     }
 
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < pointCount; i++)
                     {
                         currentConnector.lineRenderer.SetPosition(i, splinePoints[i]);
 

@@ -39,9 +39,9 @@ namespace RENVOZO {
         categorySVGImage = transform.GetComponentInChildren<SVGImage>();
       }
       if (boxImage == null) {
-        Transform boxImagTransform = transform.Find("Box_Image");
-        if (boxImagTransform) {
-          boxImage = boxImagTransform.GetComponent<UnityEngine.UI.Image>();
+        Transform boxImageTransform = transform.Find("Box_Image");
+        if (boxImageTransform) {
+          boxImage = boxImageTransform.GetComponent<UnityEngine.UI.Image>();
         }
       }
       if (openCategoryButton == null) {

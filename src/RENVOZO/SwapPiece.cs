@@ -153,8 +153,7 @@ namespace RENVOZO {
 
     private bool InGoodPosition() {
       // Only x and y are compared, so the z offsets from dragging do not affect the match.
-      bool result = Vector2.Distance(m_currentLocalPosition, piece.startLocalPosition) < distanceToConsiderInPosition;
-      return result;
+      return Vector2.Distance(m_currentLocalPosition, piece.startLocalPosition) < distanceToConsiderInPosition;
     }
 
     private void FeedbackOnGoodPosition() {

@@ -196,9 +196,9 @@ namespace RENVOZO.Managers
             else if (randomAnim == 3)
             {
                 // At most the first four pieces jump, 0.33 s apart.
-                int puzzlesCount = Mathf.Min(piecesData.Length, 4);
+                int jumpingPiecesCount = Mathf.Min(piecesData.Length, 4);
                 float delay = 0.5f;
-                for (int i = 0; i < puzzlesCount; i++)
+                for (int i = 0; i < jumpingPiecesCount; i++)
                 {
                     piecesData[i].piece.DOJump(piecesData[i].startPosition, 4f, 1, 0.45f).
                         SetDelay(delay);
@@ -526,7 +526,7 @@ namespace RENVOZO.Managers
                     dataArray[i].disorderedPosition = piecesData[i].startLocalPosition;
                 }
 
-                bool isCorrect = true;
+                bool noPieceInOriginalSlot = true;
 
                 for (int i = 0; i < dataArray.Length; i++)
                 {
@@ -536,11 +536,11 @@ namespace RENVOZO.Managers
 
                     if (dataArray[i].startIndex == dataArray[i].disorderedIndex)
                     {
-                        isCorrect = false;
+                        noPieceInOriginalSlot = false;
                     }
                 }
 
-                if (isCorrect)
+                if (noPieceInOriginalSlot)
                 {
                     shuffling = false;
                     Debug.Log("ENDED DISORDERING PIECES");
@@ -556,20 +556,20 @@ namespace RENVOZO.Managers
             // piece within minDistanceToTakePiece.
             if (currentGameMode != GameMode.Swap)
             {
-                float min = minDistanceToTakePiece;
+                float closestDistance = minDistanceToTakePiece;
 
                 for (int i = 0; i < m_piecesBehaviour.Length; i++)
                 {
                     if (!m_piecesBehaviour[i].inGoodPosition && m_piecesBehaviour[i].allowTouch)
                     {
-                        float d = Vector2.Distance(m_piecesBehaviour[i].transform.position, worldPos);
+                        float distance = Vector2.Distance(m_piecesBehaviour[i].transform.position, worldPos);
 
-                        if (d < min)
+                        if (distance < closestDistance)
                         {
                             // A piece without a JigsawPiece component sets this to null even if it
                             // is the nearest.
                             m_currentDraggingJigsawPiece = m_piecesBehaviour[i].GetComponent<JigsawPiece>();
-                            min = d;
+                            closestDistance = distance;
                         }
                     }
                 }
