@@ -24,12 +24,12 @@ namespace Spine
                     index = data.bones.Count,
                     name = (string)b["name"],
                     parent = parent == null ? null : data.FindBone(parent),
-                    length = F(b, "length", 0f) * Scale,
-                    x = F(b, "x", 0f) * Scale,
-                    y = F(b, "y", 0f) * Scale,
-                    rotation = F(b, "rotation", 0f),
-                    scaleX = F(b, "scaleX", 1f),
-                    scaleY = F(b, "scaleY", 1f)
+                    length = ReadFloat(b, "length", 0f) * Scale,
+                    x = ReadFloat(b, "x", 0f) * Scale,
+                    y = ReadFloat(b, "y", 0f) * Scale,
+                    rotation = ReadFloat(b, "rotation", 0f),
+                    scaleX = ReadFloat(b, "scaleX", 1f),
+                    scaleY = ReadFloat(b, "scaleY", 1f)
                 });
             }
             foreach (JObject s in Items(root["slots"]))
@@ -91,7 +91,7 @@ namespace Spine
             foreach (JProperty e in Properties(root["events"]))
             {
                 JObject o = (JObject)e.Value;
-                data.events.Add(new EventData { name = e.Name, Int = (int)F(o, "int", 0f), Float = F(o, "float", 0f), String = (string)o["string"] ?? "" });
+                data.events.Add(new EventData { name = e.Name, Int = (int)ReadFloat(o, "int", 0f), Float = ReadFloat(o, "float", 0f), String = (string)o["string"] ?? "" });
             }
             foreach (JProperty a in Properties(root["animations"]))
             {
@@ -103,9 +103,9 @@ namespace Spine
                     animation.events.Add(new Event
                     {
                         Data = eventData,
-                        Time = F(keyed, "time", 0f),
-                        Int = (int)F(keyed, "int", eventData.Int),
-                        Float = F(keyed, "float", eventData.Float),
+                        Time = ReadFloat(keyed, "time", 0f),
+                        Int = (int)ReadFloat(keyed, "int", eventData.Int),
+                        Float = ReadFloat(keyed, "float", eventData.Float),
                         String = (string)keyed["string"] ?? eventData.String
                     });
                 }
@@ -150,7 +150,7 @@ namespace Spine
             return token is JObject ? ((JObject)token).Properties() : Enumerable.Empty<JProperty>();
         }
 
-        static float F(JObject o, string key, float defaultValue)
+        static float ReadFloat(JObject o, string key, float defaultValue)
         {
             JToken t = o[key];
             return t == null ? defaultValue : (float)t;

@@ -105,10 +105,10 @@ namespace UnityEngine.Networking
 
         Task<Response> Start()
         {
-            string u = url ?? "";
-            if (u.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || u.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            string address = url ?? "";
+            if (address.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || address.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
             {
-                Uri target = Redirect(u);
+                Uri target = Redirect(address);
                 if (target == null)
                 {
                     return Task.FromResult(Response.Failed("Cannot resolve destination host"));
@@ -123,7 +123,7 @@ namespace UnityEngine.Networking
                 Transfer transfer = m_Transfer;
                 return Task.Run(() => Fetch(target, headers, transfer, token));
             }
-            return Task.FromResult(ReadFile(u));
+            return Task.FromResult(ReadFile(address));
         }
 
         /// <summary>The URL the request goes to: the redirect server with the original path and query; null when none may be reached.</summary>
@@ -198,9 +198,9 @@ namespace UnityEngine.Networking
             }
         }
 
-        static Response ReadFile(string u)
+        static Response ReadFile(string address)
         {
-            string path = u;
+            string path = address;
             if (path.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {
                 path = path.Substring("file://".Length);

@@ -36,7 +36,7 @@ namespace Spine.Unity
             {
                 return;
             }
-            skeleton = SkeletonUtility.NewSkeleton(skeletonDataAsset, initialSkinName);
+            skeleton = SkeletonFactory.NewSkeleton(skeletonDataAsset, initialSkinName);
             valid = true;
         }
     }
@@ -111,7 +111,7 @@ namespace Spine.Unity
             {
                 return;
             }
-            m_Skeleton = SkeletonUtility.NewSkeleton(skeletonDataAsset, initialSkinName);
+            m_Skeleton = SkeletonFactory.NewSkeleton(skeletonDataAsset, initialSkinName);
             m_State = new AnimationState(m_Skeleton.data);
             if (!string.IsNullOrEmpty(startingAnimation))
             {
@@ -131,7 +131,7 @@ namespace Spine.Unity
         }
     }
 
-    internal static class SkeletonUtility
+    internal static class SkeletonFactory
     {
         internal static Skeleton NewSkeleton(SkeletonDataAsset asset, string initialSkinName)
         {

@@ -41,11 +41,7 @@ namespace UnityEngine
             }
             foreach (KeyValuePair<Object, Object> kv in map.ToArray())
             {
-                if (kv.Key is Component && !(kv.Key is Transform))
-                {
-                    CopyFields(kv.Key, kv.Value, map);
-                }
-                else if (kv.Key is RectTransform)
+                if (kv.Key is Component && (!(kv.Key is Transform) || kv.Key is RectTransform))
                 {
                     CopyFields(kv.Key, kv.Value, map);
                 }
@@ -68,10 +64,8 @@ namespace UnityEngine
                 parent.m_Children.Add(t);
                 if (worldStays && !position.HasValue)
                 {
-                    Vector3 lp = go.transform.localPosition;
-                    Quaternion lr = go.transform.localRotation;
-                    t.position = lp;
-                    t.rotation = lr;
+                    t.position = go.transform.localPosition;
+                    t.rotation = go.transform.localRotation;
                 }
             }
             if (position.HasValue)
@@ -134,15 +128,15 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                Component nc = (Component)Activator.CreateInstance(c.GetType(), true);
-                nc.m_GameObject = clone;
-                clone.m_Components.Add(nc);
+                Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                copy.m_GameObject = clone;
+                clone.m_Components.Add(copy);
                 Behaviour b = c as Behaviour;
                 if (b != null)
                 {
-                    ((Behaviour)nc).m_Enabled = b.m_Enabled;
+                    ((Behaviour)copy).m_Enabled = b.m_Enabled;
                 }
-                map[c] = nc;
+                map[c] = copy;
             }
             foreach (Transform child in source.transform.m_Children)
             {
@@ -150,9 +144,9 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                GameObject cc = CloneHierarchy(child.gameObject, map);
-                cc.transform.m_Parent = clone.transform;
-                clone.transform.m_Children.Add(cc.transform);
+                GameObject childClone = CloneHierarchy(child.gameObject, map);
+                childClone.transform.m_Parent = clone.transform;
+                clone.transform.m_Children.Add(childClone.transform);
             }
             return clone;
         }
@@ -228,10 +222,10 @@ namespace UnityEngine
             {
                 IList src = (IList)value;
                 IList dst = (IList)Activator.CreateInstance(t);
-                Type et = t.GetGenericArguments()[0];
+                Type elementType = t.GetGenericArguments()[0];
                 foreach (object item in src)
                 {
-                    dst.Add(CopyValue(item, et, map, depth + 1));
+                    dst.Add(CopyValue(item, elementType, map, depth + 1));
                 }
                 return dst;
             }

@@ -36,8 +36,8 @@ namespace UnityEngine
 
         internal bool IsReady(bool endOfFrame)
         {
-            object w = m_Wait;
-            if (w is WaitForEndOfFrame)
+            object wait = m_Wait;
+            if (wait is WaitForEndOfFrame)
             {
                 return endOfFrame;
             }
@@ -45,21 +45,21 @@ namespace UnityEngine
             {
                 return false;
             }
-            if (w == null)
+            if (wait == null)
             {
                 return true;
             }
-            WaitForSeconds ws = w as WaitForSeconds;
+            WaitForSeconds ws = wait as WaitForSeconds;
             if (ws != null)
             {
                 return Time.time + 1e-5f >= m_WaitStart + ws.m_Seconds;
             }
-            Coroutine other = w as Coroutine;
+            Coroutine other = wait as Coroutine;
             if (other != null)
             {
                 return other.m_Done;
             }
-            AsyncOperation op = w as AsyncOperation;
+            AsyncOperation op = wait as AsyncOperation;
             if (op != null)
             {
                 return op.isDone;
@@ -93,11 +93,11 @@ namespace UnityEngine
                     m_Stack.Pop();
                     continue;
                 }
-                object y = top.Current;
-                IEnumerator nested = y as IEnumerator;
-                if (nested != null && !(y is Coroutine))
+                object yielded = top.Current;
+                IEnumerator nested = yielded as IEnumerator;
+                if (nested != null && !(yielded is Coroutine))
                 {
-                    CustomYieldInstruction custom = y as CustomYieldInstruction;
+                    CustomYieldInstruction custom = yielded as CustomYieldInstruction;
                     if (custom != null && !custom.keepWaiting)
                     {
                         continue;
@@ -110,7 +110,7 @@ namespace UnityEngine
                     }
                     continue;
                 }
-                m_Wait = y;
+                m_Wait = yielded;
                 m_WaitStart = Time.time;
                 return;
             }

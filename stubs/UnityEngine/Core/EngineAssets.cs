@@ -28,7 +28,7 @@ namespace UnityEngine
         /// <summary>Composes a prefab: the GameObjects made inside compose are assets, outside the scene and not awake.</summary>
         public static GameObject Prefab(string name, Action<GameObject> compose)
         {
-            bool was = Engine.ComposingAsset;
+            bool wasComposing = Engine.ComposingAsset;
             Engine.ComposingAsset = true;
             try
             {
@@ -41,7 +41,7 @@ namespace UnityEngine
             }
             finally
             {
-                Engine.ComposingAsset = was;
+                Engine.ComposingAsset = wasComposing;
             }
         }
 

@@ -74,8 +74,8 @@ namespace UnityEngine
             {
                 position = pos;
                 rotation = rot;
-                Vector3 ps = p != null ? p.lossyScale : Vector3.one;
-                m_LocalScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+                Vector3 parentScale = p != null ? p.lossyScale : Vector3.one;
+                m_LocalScale = new Vector3(Div(scale.x, parentScale.x), Div(scale.y, parentScale.y), Div(scale.z, parentScale.z));
             }
             bool isActive = gameObject.activeInHierarchy;
             if (wasActive != isActive)
