@@ -95,18 +95,18 @@ namespace Start
             popup.titleInfo.birdAnimation = ComposeBird(popup.titleInfo.animationsParent);
             popup.titleInfo.taupeAnimation = Child<PopupBaseAnimation>(popup.titleInfo.animationsParent, "Taupe");
 
-            PopupPanel.ImagePlusTextPanel image = new PopupPanel.ImagePlusTextPanel();
-            image.panel = Rect(p, "ImagePlusText").gameObject;
-            Transform ip = image.panel.transform;
-            image.animationsParent = Rect(ip, "Animations");
-            image.carlHappyImage = Child<Image>(image.animationsParent, "CarlHappy");
-            image.lapinAnimation = Child<PopupBaseAnimation>(image.animationsParent, "Lapin");
-            image.carlSadAnimation = Child<PopupBaseAnimation>(image.animationsParent, "CarlSad");
-            image.wifiAnimation = Child<PopupBaseAnimation>(image.animationsParent, "Wifi");
-            image.text = Child<Text>(ip, "Text");
-            image.longButton = ButtonWithText(ip, "LongButton");
-            image.shortButton = ButtonWithText(ip, "ShortButton");
-            popup.imagePlusTextPanel = image;
+            PopupPanel.ImagePlusTextPanel imagePlusText = new PopupPanel.ImagePlusTextPanel();
+            imagePlusText.panel = Rect(p, "ImagePlusText").gameObject;
+            Transform ip = imagePlusText.panel.transform;
+            imagePlusText.animationsParent = Rect(ip, "Animations");
+            imagePlusText.carlHappyImage = Child<Image>(imagePlusText.animationsParent, "CarlHappy");
+            imagePlusText.lapinAnimation = Child<PopupBaseAnimation>(imagePlusText.animationsParent, "Lapin");
+            imagePlusText.carlSadAnimation = Child<PopupBaseAnimation>(imagePlusText.animationsParent, "CarlSad");
+            imagePlusText.wifiAnimation = Child<PopupBaseAnimation>(imagePlusText.animationsParent, "Wifi");
+            imagePlusText.text = Child<Text>(ip, "Text");
+            imagePlusText.longButton = ButtonWithText(ip, "LongButton");
+            imagePlusText.shortButton = ButtonWithText(ip, "ShortButton");
+            popup.imagePlusTextPanel = imagePlusText;
 
             PopupPanel.YesNoPanel yesNo = new PopupPanel.YesNoPanel();
             yesNo.panel = Rect(p, "YesNo").gameObject;

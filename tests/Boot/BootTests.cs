@@ -16,7 +16,7 @@ namespace Tests
             Start.Boot.ComposeAssetsAndScenes();
             SceneManager.LoadScene(Start.Program.kManagersScene);
 
-            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, 3000));
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, Start.Program.kMaxFrames));
             FrameLoop.RunFrames(5);
 
             Assert.IsType<GameManagerAppDrawing>(GameManager.Instance.MainGameManager);

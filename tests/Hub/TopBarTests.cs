@@ -16,7 +16,7 @@ namespace Tests.Hub
         {
             Start.Boot.ComposeAssetsAndScenes();
             SceneManager.LoadScene(Start.Program.kManagersScene);
-            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, 3000));
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, Start.Program.kMaxFrames));
         }
 
         [Fact]

@@ -85,7 +85,7 @@ namespace Tests
             {
                 UIManager.ForParentsTools.Open(ForParentsMultimenu.SubmenuType.news, false);
             }
-            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, 3000));
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, Start.Program.kMaxFrames));
             return NewsManager.Instance.newsUI;
         }
 

@@ -24,7 +24,7 @@ namespace Tests
         {
             Start.Boot.ComposeAssetsAndScenes();
             SceneManager.LoadScene(Start.Program.kManagersScene);
-            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, 3000));
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, Start.Program.kMaxFrames));
             FrameLoop.RunFrames(5);
             GAManager.AddListener(this);
             Application.OpenedUrls.Clear();
@@ -422,11 +422,11 @@ namespace Tests
                 foreach (string gender in new[] { "girl", "boy", "other" })
                 {
                     Type type = typeof(WelcomeQuestionsController).GetNestedType("AgeButton", BindingFlags.NonPublic);
-                    object button = Activator.CreateInstance(type);
-                    Button b = Child<Button>(t, gender);
-                    Set(button, "button", b, "monsterPosition", Child<RectTransform>(b.transform, "MonsterPosition"),
-                        "selectedImage", Child<RectTransform>(b.transform, "Selected"));
-                    Set(w, gender + "Button", button);
+                    object ageButton = Activator.CreateInstance(type);
+                    Button uiButton = Child<Button>(t, gender);
+                    Set(ageButton, "button", uiButton, "monsterPosition", Child<RectTransform>(uiButton.transform, "MonsterPosition"),
+                        "selectedImage", Child<RectTransform>(uiButton.transform, "Selected"));
+                    Set(w, gender + "Button", ageButton);
                 }
             }));
         }

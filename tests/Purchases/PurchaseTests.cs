@@ -33,7 +33,7 @@ namespace Tests
         {
             Start.Boot.ComposeAssetsAndScenes();
             SceneManager.LoadScene(Start.Program.kManagersScene);
-            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, 3000));
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, Start.Program.kMaxFrames));
         }
 
         /// <summary>Boots the app, then starts the hub's purchase handler, which initialises the store.</summary>
