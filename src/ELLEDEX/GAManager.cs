@@ -324,9 +324,9 @@ namespace ELLEDEX
 
         public static void LogScreenTime(string screenToLog, bool isGame = false)
         {
-            // Nothing is logged while loading, so loading time keeps adding to the screen that
+            // The loading screen's own time is not logged, so it keeps adding to the screen that
             // follows.
-            if(!TrackerInit() || Instance.CurrentScreen.Equals(ScreenType.loading_screen)) { return; }
+            if(!TrackerInit() || screenToLog.Equals(ScreenType.loading_screen.ToString())) { return; }
 
             // Skips reports that involve the splash screen and the first one after launch. The
             // first-load flag is cleared only once the screen for logs is no longer the splash, so

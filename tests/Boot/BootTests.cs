@@ -30,6 +30,25 @@ namespace Tests
         }
 
         [Fact]
+        public void LeavingTheMainMenuForAnotherSceneLogsTheTimeSpentOnIt()
+        {
+            // the analytics managers of earlier tests are still subscribed to this static event
+            ScenesManager.OnBeforeSceneUnloaded = null;
+            Start.Boot.ComposeAssetsAndScenes();
+            SceneManager.LoadScene(Start.Program.kManagersScene);
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Main_Menu").isLoaded, Start.Program.kMaxFrames));
+            FrameLoop.RunSeconds(3f);
+
+            SceneManager.RegisterScene("Drawings_Game", scene => { });
+            ScenesManager.Instance.FadeAndLoadSceneAddressable("Drawings_Game");
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetSceneByName("Drawings_Game").isLoaded, 600));
+
+            string logged = Debug.Lines.Single(line => line.StartsWith("[GoogleAnalytics] event game / main_menu_screen / time_screen / "));
+            Assert.True(int.Parse(logged.Split(' ').Last()) >= 3);
+            Assert.DoesNotContain(Debug.Lines, line => line.Contains("/ loading_screen /"));
+        }
+
+        [Fact]
         public void CatalogueMarksCategoriesNewAgainstTheSavedListAndPicksTheDrawingOfTheWeek()
         {
             Singleton<AddressablesManager>.Init();
