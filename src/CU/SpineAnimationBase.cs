@@ -210,9 +210,9 @@ namespace CU
             skeletonAnimation.AnimationState.End += OnAnimationEnded;
 
             // A reset is only needed when the secondary animation ends on a different idle loop
-            // than the first one. With identical idles the object already looks like it did at the
-            // start.
-            needsReset = (usePasiveAnimation && !(idleLoopAnimation.Equals(idleLoopEndedAnimation)));
+            // than the first one, or when taps stay blocked until the distance reset. With
+            // identical idles the object already looks like it did at the start.
+            needsReset = (usePasiveAnimation && (secondaryNeedsDistanceReset || !(idleLoopAnimation.Equals(idleLoopEndedAnimation))));
 
             if (starAnimation == null)
             {

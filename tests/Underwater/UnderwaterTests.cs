@@ -539,5 +539,39 @@ namespace Tests.Underwater
             Assert.True(PlayerControllerUnderwater.Movement.AllowTouchMovement);
             Assert.True(fish.activeAnimationLaunched);
         }
+
+        [Fact]
+        public void ACreatureWhoseTapWaitsForADistanceResetPlaysAgainOnlyAfterThePlayerWentAway()
+        {
+            Boot();
+            SpineAnimationBase fish = null;
+            Open("Underwater_Summer_Map", () =>
+            {
+                MapStart(new Vector3(-12f, 0f, 0f), 5f, -8f);
+                Singleton<UpdateOnPlayerDistanceManager>.Init();
+                fish = Go("Fish").AddComponent<SpineAnimationBase>();
+                fish.transform.position = new Vector3(6f, 0f, 0f);
+                fish.idleLoopAnimation = fish.idleLoopEndedAnimation = "idle";
+                fish.usePasiveAnimation = true;
+                fish.pasiveAnimationName = "wave";
+                fish.secondaryNeedsDistanceReset = true;
+                fish.setScaleTransformsActiveAnimation = new Transform[0];
+                fish.InitData(false, true);
+            });
+            int played = 0;
+            fish.onThisSecondaryAnimationStarted = position => played++;
+
+            Tap(fish.transform.position);
+            FrameLoop.RunSeconds(1.5f);
+            Tap(fish.transform.position);
+            Assert.Equal(1, played);
+
+            PlayerControllerUnderwater.Transform.position = new Vector3(80f, 0f, 0f);
+            FrameLoop.RunFrames(3);
+            PlayerControllerUnderwater.Transform.position = new Vector3(-12f, 0f, 0f);
+            FrameLoop.RunFrames(3);
+            Tap(fish.transform.position);
+            Assert.Equal(2, played);
+        }
     }
 }
