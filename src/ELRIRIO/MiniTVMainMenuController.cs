@@ -368,10 +368,10 @@ namespace ELRIRIO
             }
 
             // Remote tiles and container.videos are read by the same index, which assumes the tile
-            // order matches the data order.
+            // order matches the data order. Tiles beyond the videos are left as they are.
             int remoteVideoArrayLength = m_remoteVideoUIElements.Length;
 
-            for (int i = 0; i < remoteVideoArrayLength; i++)
+            for (int i = 0; i < remoteVideoArrayLength && i < m_remoteDataContainer.videos.Length; i++)
             {
                 m_remoteVideoUIElements[i].AssignThumbnail();
                 m_remoteDataContainer.videos[i].UpdateLocalizedVideoVersionLocalFile(m_remoteVideoUIElements[i].VideoLocalPath);
@@ -436,10 +436,10 @@ namespace ELRIRIO
             m_remoteDataContainer = container;
 
             // The tiles come from the menu hierarchy, not the data, and are paired with
-            // container.videos by index. A container with fewer videos than tiles throws here.
+            // container.videos by index. Tiles beyond the videos are left as they are.
             m_remoteVideoUIElements = videosMenu.GetComponentsInChildren<MiniTVVideoUIElement>();
 
-            for (int i = 0; i < m_remoteVideoUIElements.Length; i++)
+            for (int i = 0; i < m_remoteVideoUIElements.Length && i < container.videos.Length; i++)
             {
                 m_remoteVideoUIElements[i].Init(container.videos[i].id, container.videos[i].GetFullTitle(), container.videos[i].thumbnail_url, container.videos[i].GetLocalizedVideoVersion().full_file_url, i, onDataDownloaded, UpdateLoadingAnimation);
             }

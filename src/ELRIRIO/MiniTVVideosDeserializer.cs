@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
@@ -166,17 +167,18 @@ namespace ELRIRIO {
 
         /// <summary>
         /// Returns one random video from a channel not used yet, and records that channel's index
-        /// in randomChannelList. A channel whose pick yields null is not recorded, so the recursive
-        /// retry can draw it again.
+        /// in randomChannelList. A channel whose pick yields null is recorded too, so the recursive
+        /// retry draws another one. Null once every channel is in the list.
         /// </summary>
         private RandomVideoData GetRandomVideoWithNoRepetition(DataContainer dataContainer, ref List<int> randomChannelList,
                                                                int maxRandomChannelIndex, System.Random rand) {
+            if (Enumerable.Range(0, maxRandomChannelIndex + 1).All(randomChannelList.Contains)) {
+                return null;
+            }
             int randomChannelIndex;
             do {
                 // Picks channel indices in the range 0..maxRandomChannelIndex inclusive and
-                // retries until it finds one not yet in randomChannelList. The loop never ends
-                // once every index is in the list, so callers must ask for fewer videos than there
-                // are channels.
+                // retries until it finds one not yet in randomChannelList.
                 randomChannelIndex = rand.Next(0, maxRandomChannelIndex + 1);
             } while (randomChannelList.Contains(randomChannelIndex));
 
@@ -186,16 +188,14 @@ namespace ELRIRIO {
                 randomChannelList.Add(randomChannelIndex);
                 return videoData;
             } else {
-                // Recursion depth grows with each null result. If no channel can give a localized
-                // version, this keeps recursing.
+                randomChannelList.Add(randomChannelIndex);
                 return GetRandomVideoWithNoRepetition(dataContainer, ref randomChannelList, maxRandomChannelIndex, rand);
             }
         }
 
         /// <summary>
         /// Returns null when the id matches no channel or when the chosen video has no localized
-        /// version. Callers add the result to the list as it is, so null entries can reach the
-        /// list.
+        /// version.
         /// </summary>
         private RandomVideoData GetRandomVideoFromSpecificChannel(DataContainer dataContainer, System.Random rand, int channelId) {
             int channelIndex = dataContainer.app.GetChannelIndexById(channelId);
@@ -277,10 +277,12 @@ namespace ELRIRIO {
                         }
                         // A catalogue entry that gave no version falls back to a random video. If
                         // its channel exists, the video comes from that same channel, using i left
-                        // over from the break. Otherwise it comes from any unused channel.
+                        // over from the break. Otherwise, or when that video has no localized version,
+                        // it comes from any unused channel.
                         if (videoVersionId == -1) {
                             if (channelFound) {
-                                container.info.videoData.Add(GetRandomVideoFromSpecificChannel(dataContainer, rand, dataContainer.app.channels[i].id));
+                                container.info.videoData.Add(GetRandomVideoFromSpecificChannel(dataContainer, rand, dataContainer.app.channels[i].id)
+                                    ?? GetRandomVideoWithNoRepetition(dataContainer, ref usedChannelIndices, maxChannelIndex, rand));
                                 channelFound = false;
                             } else {
                                 container.info.videoData.Add(GetRandomVideoWithNoRepetition(dataContainer, ref usedChannelIndices, maxChannelIndex, rand));
@@ -293,12 +295,14 @@ namespace ELRIRIO {
                         channelFound = false;
                     }
                 } else {
-                    // With no catalogue, 4 distinct channels are needed. Fewer than 4 usable
-                    // channels would hang GetRandomVideoWithNoRepetition.
+                    // With no catalogue, 4 videos from distinct channels. Fewer usable channels
+                    // give fewer videos.
                     for (int count = 0; count < 4; ++count) {
                         container.info.videoData.Add(GetRandomVideoWithNoRepetition(dataContainer, ref usedChannelIndices, maxChannelIndex, rand));
                     }
                 }
+                // Picks that found no channel left are dropped.
+                container.info.videoData.RemoveAll(video => video == null);
                 for (int i = 0; i < dataContainer.app.musics.Count; ++i) {
                     container.info.musicData.Add(new RandomMusicData());
                     container.info.musicData[i].musicId = dataContainer.app.musics[i].id;
@@ -386,8 +390,7 @@ namespace ELRIRIO {
             loadedVideos.videos = new VideoSelector[randCount];
             for (int i = 0; i < randCount; ++i) {
                 RandomVideoData vRandData = randContainer.info.videoData[i];
-                // GetChannelById or GetVideoById returning null would throw here. A null entry
-                // from the random pickers fails on vRandData.channelId.
+                // GetChannelById or GetVideoById returning null would throw here.
                 loadedVideos.videos[i] = dataContainer.app.GetChannelById(vRandData.channelId).GetVideoById(vRandData.videoId);
             }
             // Invoked directly, with no null check, unlike InvokeOnDeserialized. This throws when

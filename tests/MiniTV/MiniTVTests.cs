@@ -43,19 +43,20 @@ namespace Tests.MiniTV
         }
 
         /// <summary>
-        /// Channel c (id c+1) has episodes 1 and 2: video id 10(c+1)+e, English version id 100(c+1)+e,
-        /// labelled CODE_S01E0e, licence CODE unless given. Song "song_a" is disabled, "song_b" is not.
+        /// Channel c (id c+1) of the first given count has episodes 1 and 2: video id 10(c+1)+e, English
+        /// version id 100(c+1)+e (Spanish for the untranslated channel), labelled CODE_S01E0e, licence
+        /// CODE unless given. Song "song_a" is disabled, "song_b" is not.
         /// </summary>
-        static byte[] Manifest(string licence = null)
+        static byte[] Manifest(string licence = null, int channelCount = 4, string untranslated = null)
         {
-            var channels = kChannels.Select((code, c) => new
+            var channels = kChannels.Take(channelCount).Select((code, c) => new
             {
                 title = code, code, id = c + 1, titles = new object[0], enabled = true, metadata = new string[0],
                 videos = new[] { 1, 2 }.Select(e => new
                 {
                     id = 10 * (c + 1) + e, channel_id = c + 1, channel_code = code, code = code + e, licence = licence ?? code, season = "1", episode_number = e.ToString(),
                     thumbnail_url = "https://videos.example/thumbs/" + code + e + ".png",
-                    video_versions = new[] { new { id = 100 * (c + 1) + e, language_code = "ENG", hls_index_url = Stream(code, e), scale_episode_label = code + "_S01E0" + e, full_file_url = "https://videos.example/files/" + code + e + ".mp4" } }
+                    video_versions = new[] { new { id = 100 * (c + 1) + e, language_code = code == untranslated ? "SPA" : "ENG", hls_index_url = Stream(code, e), scale_episode_label = code + "_S01E0" + e, full_file_url = "https://videos.example/files/" + code + e + ".mp4" } }
                 })
             });
             var musics = new[] { "song_a", "song_b" }.Select((code, i) => new
@@ -352,17 +353,35 @@ namespace Tests.MiniTV
             Assert.Equal(2, Tiles[1].thumbnail.texture.width);
         }
 
-        [Fact]
-        public void ACatalogueEpisodeOfAMissingChannelIsReplacedByAnotherChannelsVideo()
+        /// <summary>The second episode is of a channel the manifest lacks, or of one with no English version.</summary>
+        [Theory]
+        [InlineData("BOATS", null)]
+        [InlineData("TRUCKS", "TRUCKS")]
+        public void ACatalogueEpisodeThatGivesNoVideoIsReplacedByAnotherChannelsVideo(string channel, string untranslated)
         {
+            m_server.Files["/api/v2/apps/1.json"] = Manifest(untranslated: untranslated);
             EngineAssets.RegisterResource(VideoSelectionScriptableObject.cctvFileName, new TextAsset(
-                "{\"container\":{\"weeks\":[{\"videos\":[{\"scaleEpisodeLabel\":\"CARS_S01E02\"},{\"scaleEpisodeLabel\":\"BOATS_S01E01\"},{\"scaleEpisodeLabel\":\"PLANES_S01E01\"},{\"scaleEpisodeLabel\":\"TRAINS_S01E01\"}]}]}}"));
+                "{\"container\":{\"weeks\":[{\"videos\":[{\"scaleEpisodeLabel\":\"CARS_S01E02\"},{\"scaleEpisodeLabel\":\"" + channel + "_S01E01\"},{\"scaleEpisodeLabel\":\"PLANES_S01E01\"},{\"scaleEpisodeLabel\":\"TRAINS_S01E01\"}]}]}}"));
 
             Assert.True(StartTV());
             int[] ids = Tiles.Select(t => t.Id).ToArray();
             Assert.Equal(12, ids[0]);
             Assert.Equal(new[] { 31, 41 }, ids.Skip(2));
             Assert.Contains(ids[1], new[] { 21, 22, 31, 32, 41, 42 });
+            Assert.NotEqual(untranslated, kChannels[ids[1] / 10 - 1]);
+        }
+
+        [Fact]
+        public void WithoutAWeekInTheCatalogueFewerChannelsThanTilesFillOneTileEach()
+        {
+            m_server.Files["/api/v2/apps/1.json"] = Manifest(channelCount: 3);
+            EngineAssets.RegisterResource(VideoSelectionScriptableObject.cctvFileName, new TextAsset("{\"container\":{\"weeks\":[]}}"));
+            m_fullVersion = MiniTVScene.ComposeManagers();
+            m_tv = MiniTVScene.ComposeMiniTV();
+
+            Assert.True(FrameLoop.RunUntil(() => Tiles.Take(3).All(t => t.thumbnail.texture != null) && !UIManager.PopupTools.WaitingMangoOnScreen, 1200));
+            Assert.Equal(new[] { 1, 2, 3 }, Tiles.Take(3).Select(t => t.Id / 10).OrderBy(c => c));
+            Assert.Empty(FrameLoop.Exceptions);
         }
     }
 }
